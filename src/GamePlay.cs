@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Collections;
-using DarkTonic.MasterAudio;
 using System.Collections.Generic;
 using Parse;
 using UnityEngine.UI;
-using Holoville.HOTween;
 using System.Linq;
 
 /// <summary>
@@ -407,7 +405,7 @@ public abstract class GamePlay : MonoBehaviour {
 
             touchUpChild();
             movebool = false;
-            if (GameManager.instance.stateType == StateType.LOADED)
+            if (GameManager.instance.stateType == StateType.RUNNING)
             {
                 // Both checks must pass: every colour has a circleIndex entry, and segments plus
                 // bridge cells reach 100%.
@@ -1364,7 +1362,7 @@ public abstract class GamePlay : MonoBehaviour {
     /// </summary>
     public void suggestLines(int matrix, int level,int hint)
     {
-        if (GameManager.instance.stateType == StateType.LOADED)
+        if (GameManager.instance.stateType == StateType.RUNNING)
         {
             // Stored count is hint - 1 even if hint is already zero; the caller decides whether a
             // hint is allowed.

@@ -1,15 +1,12 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using DG.Tweening;
 using System.Collections.Generic;
-using Com.TormeLin.PuzzleLine.JsonData;
 using System.Linq;
 using UnityEngine.UI;
 using System;
 using System.Collections;
 using System.Threading.Tasks;
 using Parse;
-using T= TextID;
 
 public class Pack : GamePlay {
 
@@ -71,7 +68,7 @@ public class Pack : GamePlay {
 				UIGameManager.instance.SetControlsButtonEnable(true);
 			}
 		}
-		if(GameManager.instance.playStyle != PlayType.PLAYING && GameManager.instance.playStyle != PlayType.BONUS && GameManager.instance.playStyle != PlayType.BRIDGE){
+		if(GameManager.instance.playStyle != PlayType.NORMAL && GameManager.instance.playStyle != PlayType.PLAYING && GameManager.instance.playStyle != PlayType.BONUS && GameManager.instance.playStyle != PlayType.BRIDGE){
 			return;
 		}
 		if(GameManager.instance.stateType != StateType.RUNNING){
@@ -85,7 +82,7 @@ public class Pack : GamePlay {
 	public override void onStarLoad() {
 		gamescreen = gamescreen1;
 		loadLevel (GameManager.instance.levelIndex, GameManager.instance.matrixIndex);
-		if(GameManager.instance.playMode == PlayMode.ONEPLAY){
+		if(GameManager.instance.playMode == PlayMode.SINGLEPLAY){
 			packLoadAnimation ();
 		}
 		if(GameManager.instance.playMode == PlayMode.MULTIPLAY){
@@ -208,7 +205,7 @@ public class Pack : GamePlay {
 		
 		GameManager.instance.levelHasBridges = GameManager.instance.bridgeCount>0 ? true : false;
 		
-		if (GameManager.instance.playMode == PlayMode.ONEPLAY) {
+		if (GameManager.instance.playMode == PlayMode.SINGLEPLAY) {
 			uiGame.setTextLevel (lv + "/"+GameManager.instance.GetTotalLevelsInPack());
 		}
 		
@@ -685,7 +682,7 @@ public class Pack : GamePlay {
         }
 
         GameManager.instance.stateType = StateType.COMPLETE;
-        if(GameManager.instance.playMode == PlayMode.ONEPLAY){
+        if(GameManager.instance.playMode == PlayMode.SINGLEPLAY){
 			// Two stars when moves are at most circle count + 3, e.g. 5 pairs (circleCount 5)
 			// allows 8 moves; transformLineTextTure may then change GameManager.instance.star,
 			// which is read back below.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using Spine;
-using Stores;
 
 /// <summary>
 /// Settings menu: music and sound switches, looping tutorial, credits and purchase restore.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
-using Prime31;
 using UnityEngine.Purchasing;
 
 public class UIDialogEndRound : MonoBehaviour {

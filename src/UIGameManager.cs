@@ -369,7 +369,7 @@ public class UIGameManager : MonoBehaviour
 		{
 			return;
 		}
-		if (GameManager.instance.playMode == PlayMode.SINGLE)
+		if (GameManager.instance.playMode == PlayMode.SINGLEPLAY)
 		{
 			AnalyticsManager.instance.GiveUp(pack.EndPlayingTimer());
 			ShowDialogLoading();

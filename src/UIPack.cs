@@ -37,7 +37,7 @@ public class UIPack : MonoBehaviour
         indexDisplay = Display[0];
         var viewport = Display[0].transform.GetChild(0);
         var rectview = viewport.gameObject.GetComponent<RectTransform>();
-        if (GameManager.instance.playMode == PlayMode.GAME)
+        if (GameManager.instance.playMode == PlayMode.SINGLEPLAY)
         {
             loadCountMapFinish(Const.NOMAL_PACK_NAME);
 

@@ -1,0 +1,102 @@
+// Stand-in for the engine's UI (UnityEngine.UI, UnityEngine.EventSystems, UnityEngine.Events): plain data, nothing is drawn.
+using System;
+using System.Collections.Generic;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public abstract class UnityEventBase { }
+    public class UnityEvent : UnityEventBase
+    {
+        readonly List<UnityAction> calls = new List<UnityAction>();
+        public void AddListener(UnityAction call) => calls.Add(call);
+        public void RemoveAllListeners() => calls.Clear();
+        public void Invoke() { foreach (var c in calls.ToArray()) c(); }
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public class UIBehaviour : MonoBehaviour { }
+    public class EventSystem : UIBehaviour { }
+    public class PointerEventData { public PointerEventData(EventSystem eventSystem) { } }
+    public interface IPointerClickHandler { void OnPointerClick(PointerEventData eventData); }
+}
+
+namespace UnityEngine.UI
+{
+    using UnityEngine.Events;
+
+    public class Graphic : UIBehaviour
+    {
+        public Color color { get; set; } = Color.white;
+        public RectTransform rectTransform => transform as RectTransform;
+    }
+    public class MaskableGraphic : Graphic { }
+
+    public class Text : MaskableGraphic
+    {
+        public string text { get; set; } = "";
+        public int fontSize { get; set; } = 14;
+        public TextAnchor alignment { get; set; }
+        public float preferredWidth => (text ?? "").Length * fontSize * 0.5f;
+    }
+
+    public class Image : MaskableGraphic
+    {
+        public Sprite sprite { get; set; }
+        public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
+        float fill = 1;
+    }
+
+    public struct ColorBlock
+    {
+        public Color normalColor { get; set; }
+        public Color highlightedColor { get; set; }
+        public Color pressedColor { get; set; }
+        public Color disabledColor { get; set; }
+        public float colorMultiplier { get; set; }
+        public float fadeDuration { get; set; }
+        public static ColorBlock defaultColorBlock => new ColorBlock
+        {
+            normalColor = Color.white, highlightedColor = new Color(0.96f, 0.96f, 0.96f), pressedColor = new Color(0.78f, 0.78f, 0.78f),
+            disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f), colorMultiplier = 1, fadeDuration = 0.1f
+        };
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        public bool interactable { get; set; } = true;
+        public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
+        public virtual void Select() { }
+    }
+
+    public class Button : Selectable { public UnityEvent onClick { get; set; } = new UnityEvent(); }
+    public class Toggle : Selectable { public bool isOn { get; set; } }
+
+    public class Slider : Selectable
+    {
+        float min, max = 1, v;
+        public float minValue { get => min; set { min = value; this.value = v; } }
+        public float maxValue { get => max; set { max = value; this.value = v; } }
+        public float value { get => v; set => v = Mathf.Clamp(value, min, max); }
+    }
+
+    public class ScrollRect : UIBehaviour
+    {
+        public float verticalNormalizedPosition { get; set; }
+    }
+
+    public class InputField : Selectable, IPointerClickHandler
+    {
+        string t = "";
+        public string text { get => t; set { t = value ?? ""; if (characterLimit > 0 && t.Length > characterLimit) t = t.Substring(0, characterLimit); } }
+        public int characterLimit { get; set; }
+        public bool isFocused { get; private set; }
+        public int selectionFocusPosition { get; set; }
+        public void ActivateInputField() { isFocused = true; selectionFocusPosition = t.Length; }
+        public override void Select() => ActivateInputField();
+        public virtual void OnPointerClick(PointerEventData eventData) => ActivateInputField();
+    }
+}
