@@ -39,5 +39,6 @@ public static partial class SceneTable {
 		GeneralObject genObj = Add<GeneralObject>(general);
 		genObj.BtnskeletonDataAsset = new Spine.Unity.SkeletonDataAsset();
 		manager.GetComponent<ObjectManager>().GenObj = genObj;
+		BoardObjects(manager, genObj);
 	}
 }

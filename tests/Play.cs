@@ -10,10 +10,17 @@ public class Play {
 	public readonly GameHost Host;
 	public static readonly string Dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
 
+	/// <summary>A new run on this device; freshFiles starts with no progress and an empty backend.</summary>
 	public Play(string device = "device1", bool freshFiles = true) {
 		Directory.CreateDirectory(Dir);
 		UnityEngine.PlayerPrefs.FilePath = Path.Combine(Dir, device + ".prefs");
-		if (freshFiles) File.Delete(UnityEngine.PlayerPrefs.FilePath);
+		Parse.ParseStandIn.StorePath = Path.Combine(Dir, "parse-store.json");
+		Parse.ParseStandIn.DeviceId = device;
+		if (freshFiles) {
+			File.Delete(UnityEngine.PlayerPrefs.FilePath);
+			File.Delete(Parse.ParseStandIn.StorePath);
+		}
+		Parse.ParseStandIn.Reset();
 		Host = new GameHost(Out);
 	}
 
