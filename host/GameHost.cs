@@ -96,10 +96,25 @@ public class GameHost {
 		if (t == typeof(int)) return int.Parse(arg);
 		if (t == typeof(float)) return float.Parse(arg, CultureInfo.InvariantCulture);
 		if (t == typeof(bool)) return bool.Parse(arg);
-		GameObject go = GameObject.Find(arg) ?? throw new Exception("no object " + arg);
+		GameObject go = GameObject.Find(arg) ?? FindAny(arg) ?? throw new Exception("no object " + arg);
 		if (t == typeof(GameObject)) return go;
 		if (t == typeof(Transform)) return go.transform;
 		return go.GetComponent(t) ?? throw new Exception(arg + " has no " + t.Name);
+	}
+
+	// A button's argument may be an inactive object (a hidden panel), which GameObject.Find does not see.
+	static GameObject FindAny(string path) {
+		string[] parts = path.Trim('/').Split('/');
+		foreach (GameObject root in Engine.Roots) {
+			Transform t = root.name == parts[0] ? root.transform : null;
+			for (int i = 1; i < parts.Length && t != null; i++) {
+				Transform next = null;
+				for (int k = 0; k < t.childCount && next == null; k++) if (t.GetChild(k).name == parts[i]) next = t.GetChild(k);
+				t = next;
+			}
+			if (t != null) return t.gameObject;
+		}
+		return null;
 	}
 
 	public static string PathOf(GameObject go) {
@@ -115,7 +130,7 @@ public class GameHost {
 			GameObject go = GameObject.Find(path) ?? throw new Exception("no object " + path);
 			Print(go.transform, 0, sb);
 		} else {
-			foreach (GameObject root in Engine.Roots) if (root.activeSelf) Print(root.transform, 0, sb);
+			foreach (GameObject root in Engine.Roots) if (root.activeSelf && root.hideFlags != HideFlags.HideInHierarchy) Print(root.transform, 0, sb);
 		}
 		output.Write(sb.ToString());
 	}

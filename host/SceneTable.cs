@@ -10,8 +10,9 @@ public static partial class SceneTable {
 
 	public static void Register() {
 		Engine.Scenes[BootScene] = Boot;
-		Engine.Scenes["MenuScene"] = Menu;
-		Engine.Prefabs["LevelButton"] = LevelButton;
+		RegisterMenu();
+		RegisterGame();
+		RegisterMultiplayer();
 	}
 
 	/// <summary>A new object under parent with the given components.</summary>

@@ -47,8 +47,7 @@ public class Manager : MonoBehaviour {
 	}
 
 	void Start () {
-		// Looked up only once, so the premium-pack cases below need a UIPack in the scene at
-		// Start.
+		// Looked up again when an offer arrives (the menu is built later).
 		uiPack = FindObjectOfType<UIPack>();
 		// The handler is subscribed before StartPlugin, so it is already attached when the plugin
 		// starts.
@@ -82,6 +81,7 @@ public class Manager : MonoBehaviour {
 	private void BatchRedeemAutomaticOffer(Offer offer)
 	{
 		Debug.Log("BatchRedeemAutomaticOffer");
+		uiPack = FindObjectOfType<UIPack>();
 
 		// Récupérer les Feature de l'Offer
 		foreach(Feature feature in offer.Features)
@@ -97,25 +97,25 @@ public class Manager : MonoBehaviour {
 				// refresh fails.
 				PlayerPrefs.SetInt("ChristmasLOCK",1);	
 				PlayerPrefs.Save();
-				uiPack.OpenPremiumPacks();//perform unlock premium pack in xMasWinter
+				uiPack?.OpenPremiumPacks();//perform unlock premium pack in xMasWinter
 				break;
 
 				case "TOKYO_PREMIUM_PACK":
 				PlayerPrefs.SetInt("TokyoLOCK",1);	
 				PlayerPrefs.Save();
-				uiPack.OpenPremiumPacks();//perform unlock premium pack in tokyo
+				uiPack?.OpenPremiumPacks();//perform unlock premium pack in tokyo
 				break;
 				
 				case "PARIS_PREMIUM_PACK":
 				PlayerPrefs.SetInt("ParisLOCK",1);	
 				PlayerPrefs.Save();
-				uiPack.OpenPremiumPacks();//perform unlock premium pack in paris
+				uiPack?.OpenPremiumPacks();//perform unlock premium pack in paris
 				break;
 
 				case "LONDON_PREMIUM_PACK":
 				PlayerPrefs.SetInt("LondonLOCK",1);	
 				PlayerPrefs.Save();
-				uiPack.OpenPremiumPacks();//perform unlock premium pack in london
+				uiPack?.OpenPremiumPacks();//perform unlock premium pack in london
 				break;
 
 				default:

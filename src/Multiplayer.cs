@@ -109,6 +109,12 @@ public class Multiplayer : MonoBehaviour {
 
 		} else {
 
+			// A player who signed in on an earlier run is signed in again from the device's saved session.
+			if (MultiplayerManager.instance.player == null && ParseUser.CurrentUser != null) {
+				MultiplayerManager.instance.player = ParseUser.CurrentUser;
+				MultiplayerManager.instance.fetchProComp = true;
+			}
+
 			// rePlay cast to 0 is the "not replaying" value: do a normal list load and arm the
 			// watchdog after a one-second delay.
 			if((int)MultiplayerManager.instance.rePlay == 0){

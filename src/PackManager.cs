@@ -271,7 +271,7 @@ public class PackManager : MonoBehaviour
         titlepack.text = "Paris";
         titlepack.color = new Color(147f / 255f, 123f / 255, 163f / 255f);
         GameManager.instance.packTitleColor = titlepack.color;
-        // Unlike the other premium packs, this handler leaves isPremiumPack at its previous value.
+        GameManager.instance.isPremiumPack = true;
         ChangeImageCity(8);
         GameManager.instance.playStyle = PlayType.NORMAL;
         GameManager.instance.matrixIndex = 8;

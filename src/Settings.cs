@@ -37,6 +37,7 @@ public class Settings : MonoBehaviour
 	{
 		// ske is only set while the tutorial runs, so this guards against closing twice.
 		if (ske != null) {
+			StopAllCoroutines ();
 			Object.Destroy (go);
 			ske = null;
 			panelTutorial.gameObject.SetActive (false);

@@ -23,7 +23,10 @@ public class SwichMenu : MonoBehaviour
 			MenuFirst.SetActive (false);
 			menuMiddle.SetActive (true);
 			MenuLast.SetActive (false);
-			ScreenManager.instance.preScreen.Remove (MenuLast);
+			// The back stack holds the last visit's menus (this scene's are new): drop the grid, point the rest here.
+			ScreenManager.instance.preScreen.RemoveAt (ScreenManager.instance.preScreen.Count - 1);
+			ScreenManager.instance.preScreen[ScreenManager.instance.preScreen.Count - 2] = MenuFirst;
+			ScreenManager.instance.preScreen[ScreenManager.instance.preScreen.Count - 1] = menuMiddle;
 			ScreenManager.instance.menuIndex = menuMiddle;
 			ScreenManager.instance.screenType = ScreenManager.ScreenType.PACKMENU;
 			GameManager.instance.stateType = StateType.MENUPACK;

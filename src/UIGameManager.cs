@@ -409,7 +409,7 @@ public class UIGameManager : MonoBehaviour
 		// Reset before the guards so even an ignored tap restarts the idle wait for the shake.
 		pack.Timer = 0;
 		SoundManager.instance.SoundButton();
-		if (GameManager.instance.stateType != StateType.UNLOAD || !isEnableNavigation)
+		if (GameManager.instance.stateType != StateType.RUNNING || !isEnableNavigation)
 		{
 			return;
 		}
@@ -878,7 +878,6 @@ public class UIGameManager : MonoBehaviour
 			return;
         }
         GameManager.instance.playStyle = PlayType.PACK;
-        instance.onExitInGame();
 		onExitInGame();
 	}
 

@@ -28,6 +28,7 @@ namespace Batch
 
 		// Test hook: hands an offer to the subscribers as the service would.
 		public void DeliverOfferForTest(Offer offer) => RedeemAutomaticOffer?.Invoke(offer);
+		internal void Forget() => RedeemAutomaticOffer = null;
 	}
 
 	public class BatchPlugin

@@ -49,10 +49,13 @@ namespace Facebook.Unity
 		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null)
 		{
 			IsInitialized = true;
+			UnityEngine.Debug.Log("facebook: initialized");
 			onInitComplete?.Invoke();
 		}
 
-		public static void ActivateApp() { }
+		public static void LogOut() { AccessToken.CurrentAccessToken = null; }
+
+		public static void ActivateApp() { UnityEngine.Debug.Log("facebook: app activated"); }
 
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
 		{

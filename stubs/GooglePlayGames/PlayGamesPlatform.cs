@@ -1,4 +1,4 @@
-// Stand-in for Google Play Games (GooglePlayGames): activation does nothing; incremental progress goes to the Social stand-in's in-memory list.
+// Stand-in for Google Play Games (GooglePlayGames): activation prints; incremental progress goes to the Social stand-in's in-memory list.
 using System;
 using UnityEngine;
 
@@ -21,7 +21,7 @@ namespace GooglePlayGames
 		public static bool DebugLogEnabled;
 
 		public static void InitializeInstance(BasicApi.PlayGamesClientConfiguration configuration) { }
-		public static PlayGamesPlatform Activate() => Instance;
+		public static PlayGamesPlatform Activate() { Engine.Out.WriteLine("play games: activated"); return Instance; }
 
 		public void IncrementAchievement(string achievementID, int steps, Action<bool> callback)
 		{

@@ -1,4 +1,4 @@
-// Stand-in for the Heyzap ads SDK: ads are always available; showing one prints it and reports it shown, then hidden (a rewarded video completed in between).
+// Stand-in for the Heyzap ads SDK: ads are always available; starting, fetching and showing print; a shown ad reports shown, then hidden (a rewarded video completed in between).
 using UnityEngine;
 
 namespace Heyzap
@@ -7,7 +7,7 @@ namespace Heyzap
 	{
 		public const int FLAG_NO_OPTIONS = 0;
 
-		public static void Start(string publisherId, int options) { }
+		public static void Start(string publisherId, int options) => Engine.Out.WriteLine("heyzap: started");
 		public static void ShowMediationTestSuite() => Engine.Out.WriteLine("heyzap: test suite");
 	}
 
@@ -17,7 +17,7 @@ namespace Heyzap
 		static AdDisplayListener listener;
 
 		public static void SetDisplayListener(AdDisplayListener l) => listener = l;
-		public static void Fetch() { }
+		public static void Fetch() => Engine.Out.WriteLine("heyzap: interstitial fetched");
 
 		public static void Show()
 		{
@@ -33,7 +33,7 @@ namespace Heyzap
 		static AdDisplayListener listener;
 
 		public static void SetDisplayListener(AdDisplayListener l) => listener = l;
-		public static void Fetch() { }
+		public static void Fetch() => Engine.Out.WriteLine("heyzap: rewarded video fetched");
 		public static bool IsAvailable() => true;
 
 		public static void Show()

@@ -1,4 +1,4 @@
-// Stand-in for the Tapdaq ads SDK (global Tapdaq, TapdaqNativeAd): no native ad; its events fire only from a test's own Raise call.
+// Stand-in for the Tapdaq ads SDK (global Tapdaq, TapdaqNativeAd): no native ad unless a test's own Raise call offers one; impressions and clicks print.
 using System;
 using UnityEngine;
 
@@ -18,9 +18,12 @@ public class Tapdaq
 	public static event Action hasNoNativeAdvertAvailable;
 	public static event Action<string, string, string> hasNativeAdvertsAvailableForAdUnit;
 
-	public static TapdaqNativeAd GetNativeAd(TDNativeAdUnit unit, TDNativeAdSize size, TDOrientation orientation) => null;
-	public static void SendNativeImpression(TapdaqNativeAd ad) { }
-	public static void SendNativeClick(TapdaqNativeAd ad) { }
+	// The offered ad: a blank creative of the unit's size.
+	public static TapdaqNativeAd GetNativeAd(TDNativeAdUnit unit, TDNativeAdSize size, TDOrientation orientation) =>
+		new TapdaqNativeAd { adSize = size, creativeImage = new Texture2D(320 * ((int)size + 1), 50 * ((int)size + 1)) };
+	public static void SendNativeImpression(TapdaqNativeAd ad) => Engine.Out.WriteLine("tapdaq: impression " + ad.adSize);
+	public static void SendNativeClick(TapdaqNativeAd ad) => Engine.Out.WriteLine("tapdaq: click " + ad.adSize);
+	internal static void Forget() { didFailToLoadNative = null; hasNoNativeAdvertAvailable = null; hasNativeAdvertsAvailableForAdUnit = null; }
 
 	// Test hooks.
 	public static void RaiseDidFailToLoadNative() => didFailToLoadNative?.Invoke();

@@ -11,6 +11,7 @@ namespace UnityEngine.Purchasing
 		public static IEnumerable<string> Owned => owned;
 
 		public static void PayNext() => paid++;
+		internal static void Forget() { paid = 0; owned.Clear(); }   // a new run: nothing paid or owned
 
 		public static bool Purchase(string productId)
 		{

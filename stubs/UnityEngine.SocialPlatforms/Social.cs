@@ -21,7 +21,7 @@ namespace UnityEngine.SocialPlatforms
 	class LocalUser : ILocalUser
 	{
 		public string id => "local";
-		public void Authenticate(Action<bool> callback) => callback?.Invoke(true);
+		public void Authenticate(Action<bool> callback) { Engine.Out.WriteLine("social: local user signed in"); callback?.Invoke(true); }
 	}
 
 	// Progress is a percentage (ReportProgress) or a step count (IncrementAchievement).
@@ -54,6 +54,8 @@ namespace UnityEngine
 		}
 
 		public static void LoadAchievements(Action<IAchievement[]> callback) => callback?.Invoke(kept.Values.ToArray<IAchievement>());
+
+		internal static void Forget() => kept.Clear();
 
 		public static void ShowAchievementsUI()
 		{

@@ -138,9 +138,10 @@ namespace UnityEngine
     {
         public Dictionary<string, object> parameters = new Dictionary<string, object>();   // every parameter set, by name
         public float speed { get; set; } = 1;
+        float setAt; bool reverse;   // a bool set starts a 1 s state: true plays the clip forward, false backwards (the game's show/hide controllers)
         public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
-        public void SetBool(string name, bool value) => parameters[name] = value;
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { normalizedTime = 1, speed = speed };
+        public void SetBool(string name, bool value) { parameters[name] = value; setAt = Time.time; reverse = !value; }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { normalizedTime = Time.time - setAt, speed = reverse ? -speed : speed };
         public bool IsInTransition(int layerIndex) => false;
     }
 

@@ -91,7 +91,8 @@ namespace UnityEngine.UI
     public class InputField : Selectable, IPointerClickHandler
     {
         string t = "";
-        public string text { get => t; set { t = value ?? ""; if (characterLimit > 0 && t.Length > characterLimit) t = t.Substring(0, characterLimit); } }
+        public string text { get => t; set { t = value ?? ""; if (characterLimit > 0 && t.Length > characterLimit) t = t.Substring(0, characterLimit); if (textComponent != null) textComponent.text = t; } }
+        public Text textComponent { get; set; }   // the label that shows the text
         public int characterLimit { get; set; }
         public bool isFocused { get; private set; }
         public int selectionFocusPosition { get; set; }
