@@ -1,5 +1,4 @@
 // The "Multiplayer" scene's table: the lobby, the wheel, the leaderboard and the multiplayer dialogs.
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -13,7 +12,7 @@ public static partial class SceneTable {
 		Engine.Prefabs["Dialog/UIDialogLogin"] = LoginDialog;
 		Engine.Prefabs["Dialog/UIDialogBuySlot"] = () => TwoButtonDialog("UIDialogBuySlot", "All your match slots are in use. Buy unlimited slots?");
 		Engine.Prefabs["Dialog/UIDialogWatchVideoAdsOffer"] = () => TwoButtonDialog("UIDialogWatchVideoAdsOffer", "Watch a video for one more hint?");
-		// AddHintAnim, UIDialogOK, UIDialogLoading(Multi) and UIDialogEndRound_2 are the board's (GameScene.cs).
+		// UIDialogOK, UIDialogLoading(Multi), UIDialogEndRound_2 and AddHintAnim come from the menu and board tables.
 	}
 
 	static Text MpT(string name, Transform parent, string text = "") {
