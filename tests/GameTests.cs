@@ -271,7 +271,7 @@ public class GameTests {
 		var play = Open("Amsterdam", 20);
 		play.Run(Solve());
 		string output = play.Run("seconds 4", "call ShareImage.shareImage", "seconds 2");
-		string file = Path.Combine(Play.Dir, "citylines-screenshot.png");
+		string file = Directory.GetFiles(Play.Dir, "*-screenshot.png").Single();
 		byte[] png = File.ReadAllBytes(file);
 		Assert.Equal(0x89, png[0]);
 		Assert.Equal(1037, png[16] << 24 | png[17] << 16 | png[18] << 8 | png[19]);
