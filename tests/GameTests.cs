@@ -32,7 +32,7 @@ public class GameTests {
 		play.Run("seconds 1");
 		if (tutorialSeen) { PlayerPrefs.SetInt("TUTORIAL", 1); PlayerPrefs.SetInt("TUTORIAL_BRIDGE", 1); }
 		prefs?.Invoke();
-		play.Run("call UImanager.onSinglePlayClick /Canvas/menuMiddle", "call PackManager.on" + (pack == "Kid" ? "KidPack" : pack) + "Click",
+		play.Run("call UImanager.onSinglePlayClick /Canvas/menuMiddle", "call PackManager.on" + (pack == "Kid" ? "KidPack" : pack.Split(' ')[0]) + "Click",
 			"call LevelSelection.Clicked /Canvas/MenuLast/LevelGrid/Page0/" + Math.Min(level, 25));
 		if (level > 25) Engine.Run(() => { Gm.levelIndex = level; UnityEngine.SceneManagement.SceneManager.LoadScene("InGameScene"); });
 		play.Run("seconds 0.5");
@@ -121,6 +121,16 @@ public class GameTests {
 		Assert.Equal(355, UIGameManager.instance.NextCompleteButton.transform.localPosition.y);
 		Assert.Contains("title \"Congratulations!\"", tree);
 		Assert.Contains("text \"You have unlocked Multiplayer mode.\"", tree);
+	}
+
+	[Fact]
+	public void FinishingLevel100OfRioOrSydneyAnnouncesTheNextCity() {
+		string hundred = string.Concat(Enumerable.Range(1, 99).Select(i => i + "-"));
+		foreach (var (pack, next) in new[] { ("Rio", "Sydney"), ("Sydney", "New York") }) {
+			var play = Open(pack, 100, prefs: () => { PlayerPrefs.SetString("Saigon", hundred); PlayerPrefs.SetString("Rio de Janeiro", hundred + "100-"); });
+			play.Run(Solve());
+			Assert.Contains("text \"" + next + " City is now available in Free Packs screen.\"", play.Run("seconds 5", "tree /Canvas"));
+		}
 	}
 
 	/// <summary>Opens Amsterdam 20, taps circles to switch colour (each switch is a move), draws the cover and returns the stars.</summary>
