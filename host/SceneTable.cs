@@ -1,7 +1,6 @@
 // The host's scene and prefab tables: the root objects of each scene with the project's components
 // and the inspector values that must be real data. Everything else gets a blank placeholder.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
