@@ -74,6 +74,9 @@ public class GameHost {
 		Type type = typeof(GameManager).Assembly.GetTypes().FirstOrDefault(t => t.FullName == typeName || t.Name == typeName)
 			?? typeof(Engine).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName);
 		if (type == null) throw new Exception("no type " + typeName);
+		// Purchases are granted only through the store's buttons, never by a call of their own.
+		if (type == typeof(InAppManager) || type == typeof(ADSManager) && method.StartsWith("removeads"))
+			throw new Exception(target + " grants a purchase: only the store's buttons reach it");
 		Component comp;
 		if (path != null) {
 			GameObject go = GameObject.Find(path) ?? throw new Exception("no object " + path);
@@ -81,9 +84,9 @@ public class GameHost {
 		} else {
 			comp = (Component)UnityEngine.Object.FindObjectOfType(type) ?? throw new Exception("no active " + typeName);
 		}
-		var candidates = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
+		var candidates = type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
 			.Where(m => m.Name == method && m.GetParameters().Length == (arg == null ? 0 : 1)).ToList();
-		if (candidates.Count == 0) throw new Exception("no method " + target + (arg == null ? "()" : "(arg)"));
+		if (candidates.Count == 0) throw new Exception("no public method " + target + (arg == null ? "()" : "(arg)"));
 		MethodInfo mi = candidates[0];
 		object[] args = arg == null ? new object[0] : new[] { Convert(arg, mi.GetParameters()[0].ParameterType) };
 		output.WriteLine("called " + type.Name + "." + method + " on " + PathOf(comp.gameObject));

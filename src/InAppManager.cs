@@ -3,9 +3,9 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 
 /// <summary>
-/// In-app purchases; only a paid one grants its item, then runs onPurchaseSuccess with the product id.
+/// In-app purchases through the store; only a paid one grants its item, then runs onPurchaseSuccess with the product id.
 /// </summary>
-public class InAppManager : MonoBehaviour {
+public class InAppManager : MonoBehaviour, IStoreListener {
 	public static InAppManager instance = null;
 	public const string HINT5 = "hint5";
 	public const string HINT20 = "hint20";
@@ -20,9 +20,32 @@ public class InAppManager : MonoBehaviour {
 	PauseSettings pauseSettings;
 	StateType stateTmp;
 	ScreenManager.ScreenType screenTmp;
+	IStoreController storeController;
 
 	void Awake () {
 		instance = this;
+	}
+
+	void Start () {
+		ConfigurationBuilder builder = ConfigurationBuilder.Instance (StandardPurchasingModule.Instance ());
+		builder.AddProduct (HINT5, ProductType.Consumable);
+		builder.AddProduct (HINT20, ProductType.Consumable);
+		builder.AddProduct (HINT100, ProductType.Consumable);
+		builder.AddProduct (REMOVEADS, ProductType.NonConsumable);
+		builder.AddProduct (UNLOCKALLPACKS, ProductType.NonConsumable);
+		builder.AddProduct (UNLIMITEDSLOT, ProductType.NonConsumable);
+		for (int i = 0; i < Const.PREMIUM_PACK_NAME.Length; i++) {
+			builder.AddProduct (Const.PREMIUM_PACK_NAME [i].ToLower () + PACK, ProductType.NonConsumable);
+		}
+		UnityPurchasing.Initialize (this, builder);
+	}
+
+	public void OnInitialized (IStoreController controller, IExtensionProvider extensions) {
+		storeController = controller;
+	}
+
+	public void OnInitializeFailed (InitializationFailureReason error) {
+		Debug.Log ("store not initialized: " + error);
 	}
 
 	public void buyHINT5 () { Buy (HINT5); }
@@ -50,15 +73,23 @@ public class InAppManager : MonoBehaviour {
 	/// Owned purchases are granted again; hints are used up, so they are not restored.
 	/// </summary>
 	public void RestorePurchases () {
-		foreach (string id in StoreStandIn.Owned) {
-			if (!id.StartsWith ("hint")) {
-				Grant (id);
+		if (storeController == null) {
+			return;
+		}
+		foreach (Product product in storeController.products.all) {
+			if (product.hasReceipt && product.definition.type == ProductType.NonConsumable) {
+				Grant (product.definition.id);
 			}
 		}
 	}
 
+	/// <summary>
+	/// Applies an unlock-all that was bought: UNLOCKED_ALL_PACKS is set only where that purchase is granted.
+	/// </summary>
 	public void OnUnlockAllPacks () {
-		PlayerPrefs.SetInt ("UNLOCKED_ALL_PACKS", 1);
+		if (PlayerPrefs.GetInt ("UNLOCKED_ALL_PACKS", 0) == 0) {
+			return;
+		}
 		for (int i = 0; i < Const.PREMIUM_PACK_NAME.Length; i++) {
 			PlayerPrefs.SetInt (Const.PREMIUM_PACK_NAME [i] + "LOCK", 1);
 		}
@@ -98,13 +129,22 @@ public class InAppManager : MonoBehaviour {
 	}
 
 	void Buy (string id) {
-		if (!StoreStandIn.Purchase (id)) {
+		if (storeController == null) {
 			return;
 		}
+		storeController.InitiatePurchase (id);
+	}
+
+	public PurchaseProcessingResult ProcessPurchase (PurchaseEventArgs e) {
+		string id = e.purchasedProduct.definition.id;
 		Grant (id);
 		if (onPurchaseSuccess != null) {
 			onPurchaseSuccess (id);
 		}
+		return PurchaseProcessingResult.Complete;
+	}
+
+	public void OnPurchaseFailed (Product product, PurchaseFailureReason reason) {
 	}
 
 	void Grant (string id) {
@@ -125,6 +165,7 @@ public class InAppManager : MonoBehaviour {
 			}
 			break;
 		case UNLOCKALLPACKS:
+			PlayerPrefs.SetInt ("UNLOCKED_ALL_PACKS", 1);
 			OnUnlockAllPacks ();
 			break;
 		case UNLIMITEDSLOT:

@@ -97,25 +97,25 @@ public class Manager : MonoBehaviour {
 				// refresh fails.
 				PlayerPrefs.SetInt("ChristmasLOCK",1);	
 				PlayerPrefs.Save();
-				uiPack?.OpenPremiumPacks();//perform unlock premium pack in xMasWinter
+				uiPack.OpenPremiumPacks();//perform unlock premium pack in xMasWinter
 				break;
 
 				case "TOKYO_PREMIUM_PACK":
 				PlayerPrefs.SetInt("TokyoLOCK",1);	
 				PlayerPrefs.Save();
-				uiPack?.OpenPremiumPacks();//perform unlock premium pack in tokyo
+				uiPack.OpenPremiumPacks();//perform unlock premium pack in tokyo
 				break;
 				
 				case "PARIS_PREMIUM_PACK":
 				PlayerPrefs.SetInt("ParisLOCK",1);	
 				PlayerPrefs.Save();
-				uiPack?.OpenPremiumPacks();//perform unlock premium pack in paris
+				uiPack.OpenPremiumPacks();//perform unlock premium pack in paris
 				break;
 
 				case "LONDON_PREMIUM_PACK":
 				PlayerPrefs.SetInt("LondonLOCK",1);	
 				PlayerPrefs.Save();
-				uiPack?.OpenPremiumPacks();//perform unlock premium pack in london
+				uiPack.OpenPremiumPacks();//perform unlock premium pack in london
 				break;
 
 				default:

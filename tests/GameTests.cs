@@ -32,7 +32,9 @@ public class GameTests {
 		play.Run("seconds 1");
 		if (tutorialSeen) { PlayerPrefs.SetInt("TUTORIAL", 1); PlayerPrefs.SetInt("TUTORIAL_BRIDGE", 1); }
 		prefs?.Invoke();
-		play.Run("call UImanager.onSinglePlayClick /Canvas/menuMiddle", "call PackManager.on" + (pack == "Kid" ? "KidPack" : pack.Split(' ')[0]) + "Click",
+		play.Run("call UImanager.onSinglePlayClick /Canvas/menuMiddle");
+		if (pack == "Kid") { StoreStandIn.PayNext(); play.Run("call PackManager.onKidPackClick"); }   // the premium pack is bought first
+		play.Run("call PackManager.on" + (pack == "Kid" ? "KidPack" : pack.Split(' ')[0]) + "Click",
 			"call LevelSelection.Clicked /Canvas/MenuLast/LevelGrid/Page0/" + Math.Min(level, 25));
 		if (level > 25) Engine.Run(() => { Gm.levelIndex = level; UnityEngine.SceneManagement.SceneManager.LoadScene("InGameScene"); });
 		play.Run("seconds 0.5");
@@ -91,7 +93,7 @@ public class GameTests {
 	[Fact]
 	public void ABridgeTakesOneLineEachWay() {
 		// Kid 101: cell 11 is a bridge; one line crosses it left to right, another bottom to top.
-		var play = Open("Kid", 101, prefs: () => PlayerPrefs.SetInt("KidLOCK", 1));   // bought earlier
+		var play = Open("Kid", 101);
 		Assert.Contains("Bridge(Clone)", Tree(play, "/Game/Screen1"));
 		play.Run(Draw("0-5-10-11-12-17-22-23-24-19-14-9-4-3-2-1"));
 		play.Run(Draw("7-6-11-16"));
@@ -249,12 +251,17 @@ public class GameTests {
 		Assert.Equal(0, SoundManager.instance.musicSource.volume);
 		Assert.Contains("purchase removeads: failed (unpaid)", play.Run("call PauseSettings.OnClickButtonRemoveAds"));
 		Assert.Contains("RemoveAds", Tree(play, "/Canvas/Dialogs"));
+		StoreStandIn.PayNext();
+		Assert.DoesNotContain("banner shown", play.Run("call PauseSettings.OnClickButtonRemoveAds", "call ADSManager.ShowBanner"));
+		Assert.DoesNotContain("RemoveAds", Tree(play, "/Canvas/Dialogs"));
+		Assert.Equal(145376, PlayerPrefs.GetInt("REMOVE_ADS"));
 		play.Run("call PauseSettings.CloseDialogPauseGame /Canvas/Dialogs/PauseScreen(Clone)", "seconds 0.3");
 		Assert.DoesNotContain("PauseScreen", Tree(play, "/Canvas/Dialogs"));
 		play.Run(Draw("6-5-0"));
 		Assert.Equal("10%", Percent);
+		Assert.DoesNotContain("interstitial fetched", new Play(freshFiles: false).Run("frames 1"));   // still removed after a restart
 		// Hidden on a premium pack; exit gives up the level.
-		play = Open("Kid", 1, prefs: () => PlayerPrefs.SetInt("KidLOCK", 1));
+		play = Open("Kid", 1);
 		Assert.DoesNotContain("RemoveAds", play.Run("call UIGameManager.OnClickOption", "tree /Canvas/Dialogs"));
 		play.Run("call PauseSettings.OnClickButtonExit", "frames 2");
 		Assert.Equal("MenuScene", Engine.ActiveScene);

@@ -98,7 +98,9 @@ public class MenuTests {
 		string output = play.Run(Packs, "call PackManager.onTokyoClick", "call UIPack.onUnlockAllPacks");
 		Assert.Contains("purchase tokyopack: failed (unpaid)", output);
 		Assert.Contains("purchase unlockallpacks: failed (unpaid)", output);
-		Assert.True(PlayerPrefs.GetInt("TokyoLOCK") == 0 && PlayerPrefs.GetInt("UNLOCKED_ALL_PACKS") == 0 && Shown(lockPath) && Shown("/Canvas/menuMiddle") && GM.packName == "");
+		// The start program reaches no grant member.
+		Assert.DoesNotContain("called", play.Run("call InAppManager.OnClickBuyTokyoPack", "call InAppManager.OnUnlockAllPacks", "call ADSManager.removeads"));
+		Assert.True(PlayerPrefs.GetInt("TokyoLOCK") == 0 && PlayerPrefs.GetInt("UNLOCKED_ALL_PACKS") == 0 && !PlayerPrefs.HasKey("REMOVE_ADS") && Shown(lockPath) && Shown("/Canvas/menuMiddle") && GM.packName == "");
 		StoreStandIn.PayNext();
 		Assert.Contains("purchase tokyopack: paid", play.Run("call PackManager.onTokyoClick"));
 		Assert.True(PlayerPrefs.GetInt("TokyoLOCK") == 1 && !Shown(lockPath) && Shown("/Canvas/menuMiddle"));
@@ -114,6 +116,11 @@ public class MenuTests {
 		Assert.Contains("purchase unlockallpacks: paid", play.Run("call UIPack.onUnlockAllPacks"));
 		Assert.True(PlayerPrefs.GetInt("UNLOCKED_ALL_PACKS") == 1 && Const.PREMIUM_PACK_NAME.All(p => PlayerPrefs.GetInt(p + "LOCK") == 1));
 		Assert.True(!Shown("/Canvas/menuMiddle/UnlockAll") && !Shown("/Canvas/menuMiddle/Page1/Viewport/Moscow/Lock"));
+		// Restore grants the owned ones again, as after a reinstall that lost the prefs.
+		PlayerPrefs.SetInt("UNLOCKED_ALL_PACKS", 0);
+		foreach (string p in Const.PREMIUM_PACK_NAME) PlayerPrefs.SetInt(p + "LOCK", 0);
+		play.Run("back", "call UImanager.onSettingsClick /Canvas/SettingsScreen", "call Settings.onRestoreInAppPurchases /Canvas/SettingsScreen", "seconds 0.2");
+		Assert.True(PlayerPrefs.GetInt("UNLOCKED_ALL_PACKS") == 1 && Const.PREMIUM_PACK_NAME.All(p => PlayerPrefs.GetInt(p + "LOCK") == 1));
 	}
 
 	[Fact]

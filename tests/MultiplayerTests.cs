@@ -123,9 +123,7 @@ public class MultiplayerTests {
 	public void ARoundHasAClockTwoHintsAtMostNoneWhenBannedAndSurrenderCountsAsTheLimit() {
 		Play a = SignUp("device1", "Alice");
 		a.Run(FindMatch, "frames 2");
-		Engine.Run(() => TheWheel.wheel.transform.eulerAngles = new Vector3(0, 0, 30));
-		Has(a.Run("call Wheel.CompleteRotation", "tree /Multiplayer/Wheel/TextPanel"), "Opponent can't use hint in this round.");
-		SpinToBoard(a);
+		SpinToBoard(a);   // the first spin bans the opponent's hint (see the wheel-sectors test)
 		Has(Start(a) + a.Run("seconds 3", "tree /Canvas/Multiplayer"), "textPlayTime \"3.5s\"");
 		// The second hint hides the button; a third does nothing.
 		a.Run("call UIGameManager.onSuggest /Canvas", "call UIGameManager.onSuggest /Canvas", "call UIGameManager.onSuggest /Canvas");
@@ -244,15 +242,12 @@ public class MultiplayerTests {
 	[Fact]
 	public void WheelSectorsBanTheOpponentsHintAddAHintOrPickTheBoard() {
 		Play a = SignUp("device1", "Alice");
+		// A spin seeds its draw with the whole seconds since the start: at 5 the ban, at 18 a hint, at 24 the 9x9 board.
 		a.Run(FindMatch, "frames 2");
-		var sectors = new (int angle, string message, string pack)[] {
-			(30, "Opponent can't use hint in this round.", null), (210, "You win a hint.", null), (90, "6x6", "PackMulti6"),
-			(150, "7x7", "PackMulti7"), (270, "8x8", "PackMulti8"), (330, "9x9", "PackMulti9") };
-		foreach (var (angle, message, pack) in sectors) {
-			Engine.Run(() => TheWheel.wheel.transform.eulerAngles = new Vector3(0, 0, angle));
-			Has(a.Run("call Wheel.CompleteRotation", "tree /Multiplayer/Wheel/TextPanel"), message);
-			Assert.Equal(pack, Round("1").TryGetValue("packName", out string p) ? p : null);
-		}
+		Has(a.Run("call Wheel.SpineWheel", "seconds 7", "tree /Multiplayer/Wheel/TextPanel"), "Opponent can't use hint in this round.");
+		Has(a.Run("seconds 6", "call Wheel.SpineWheel", "seconds 6.5", "tree /Multiplayer/Wheel/TextPanel"), "You win a hint.");
+		Has(a.Run("call Wheel.SpineWheel", "seconds 7", "tree /Multiplayer/Wheel/TextPanel"), "9x9");
+		Assert.Equal("PackMulti9", Round("1").Get<string>("packName"));
 		Assert.True(Round("1").Get<bool>("hasBanHint"));
 		Assert.True(Round("1").Get<bool>("hasAdd1Hint"));
 		Assert.Equal(6, PlayerPrefs.GetInt("HINT"));

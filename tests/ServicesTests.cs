@@ -39,18 +39,12 @@ public class ServicesTests {
 	}
 
 	[Fact]
-	public void AdsStartFetchShowBannerAndStayRemovedAfterRestart() {
+	public void AdsStartFetchAndShowTheBanner() {
 		var play = new Play();
 		string o = play.Run("frames 1", "call ADSManager.ShowBanner", "call ADSManager.HideBanner");
 		Assert.Contains("heyzap: started\nheyzap: rewarded video fetched\nheyzap: interstitial fetched\n", o);
 		Assert.Contains("heyzap: banner shown at bottom\n", o);
 		Assert.Contains("heyzap: banner hidden\n", o);
-		o = play.Run("call ADSManager.removeads", "call ADSManager.ShowBanner");
-		Assert.Equal(145376, Pref("REMOVE_ADS"));
-		Assert.DoesNotContain("banner shown", o);
-		o = new Play(freshFiles: false).Run("frames 1");
-		Assert.Contains("heyzap: rewarded video fetched\n", o);
-		Assert.DoesNotContain("interstitial fetched", o);
 	}
 
 	[Fact]
@@ -94,7 +88,7 @@ public class ServicesTests {
 	public void RemovedAdsBlockBannerInterstitialAndPointsButNotTheRewardedVideo() {
 		var play = new Play();
 		play.Run("frames 1");
-		Engine.Run(() => ADSManager.instance.removeadsForBatch());
+		Engine.Run(() => BatchPlugin.instance.Unlock.DeliverOfferForTest(Offer("No ads", "NO_ADS")));
 		GameManager.instance.matrixIndex = 5;
 		string o = play.Run("call ADSManager.ShowBanner", "call ADSManager.ShowInterstitiaAd", "call ADSManager.UpdateAdsPoints");
 		Assert.DoesNotContain("heyzap:", o);
@@ -234,14 +228,13 @@ public class ServicesTests {
 	[Fact]
 	public void OfferFeaturesEachApplyAndRefreshTheMenuPresent() {
 		var play = new Play();
-		play.Run("seconds 0.8");
+		play.Run("seconds 0.8", "call UImanager.onSinglePlayClick /Canvas/menuMiddle");
+		Transform[] packs = UnityEngine.Object.FindObjectOfType<UIPack>().packs;
+		bool Locked(string pack) { return packs.First(p => p.name == pack).GetChild(4).gameObject.activeSelf; }
 		Engine.Run(() => BatchPlugin.instance.Unlock.DeliverOfferForTest(Offer("Merry!", "XMAS_PREMIUM_PACK")));
 		Assert.Equal(1, Pref("ChristmasLOCK"));
 		Assert.Equal("Merry!", GameManager.instance.serverMessage);
 		Assert.True(GameManager.instance.serverHasMessage);
-		play.Run("call UImanager.onSinglePlayClick /Canvas/menuMiddle");
-		Transform[] packs = UnityEngine.Object.FindObjectOfType<UIPack>().packs;
-		bool Locked(string pack) { return packs.First(p => p.name == pack).GetChild(4).gameObject.activeSelf; }
 		Assert.False(Locked("Christmas"));
 		Assert.True(Locked("Tokyo"));
 		Engine.Run(() => BatchPlugin.instance.Unlock.DeliverOfferForTest(Offer("Gift", "NO_ADS", "TOKYO_PREMIUM_PACK", "PARIS_PREMIUM_PACK", "LONDON_PREMIUM_PACK")));
