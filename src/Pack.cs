@@ -118,6 +118,7 @@ public class Pack : GamePlay {
 		sliderComplete.value = 0;
 		uiGame.clearStar ();
 		move = 0;
+		colorIndexForCalcMove = Color.black;
 		uiGame.setTextComplete ("0");
         uiGame.setTextPackName(GameManager.instance.packName);
         try {
@@ -703,10 +704,10 @@ public class Pack : GamePlay {
 			String strLv = GameManager.instance.levelIndex+string.Empty;
 			string temp2 = string.Empty;
 			String strGameMap = GameManager.instance.packName + string.Empty + GameManager.instance.packIndex;
-			String strStar = PlayerPrefs.GetString(strGameMap,"1-0,");
+			String strStar = PlayerPrefs.GetString(strGameMap,"");
 			string[] temp=strStar.Split(',');
 			// Star record is "level-stars," entries; the trailing comma leaves an empty last
-			// element, which the loop skips. Default "1-0," means level 1 with 0 stars.
+			// element, which the loop skips. A page with no level finished has no record yet.
 			bool check = false;
 			for(int i=0;i<temp.Length-1;i++)
 				{

@@ -113,7 +113,7 @@ public class GameTests {
 		Assert.Equal(StateType.COMPLETE, Gm.stateType);
 		string tree = play.Run("seconds 4", "tree");
 		Assert.Equal(StateType.LOADEDALL, Gm.stateType);
-		Assert.Equal("1-0,20-3,", PlayerPrefs.GetString("Amsterdam1"));
+		Assert.Equal("20-3,", PlayerPrefs.GetString("Amsterdam1"));
 		Assert.Equal("20-", PlayerPrefs.GetString("Amsterdam"));
 		Assert.Equal(1, PlayerPrefs.GetInt("CACHED_TOTAL_COMPLETE_LEVELS"));
 		Assert.Equal(1, PlayerPrefs.GetInt("CACHED_TOTAL_COMPLETED_LEVELS_PERFECT"));
@@ -123,6 +123,15 @@ public class GameTests {
 		Assert.Equal(355, UIGameManager.instance.NextCompleteButton.transform.localPosition.y);
 		Assert.Contains("title \"Congratulations!\"", tree);
 		Assert.Contains("text \"You have unlocked Multiplayer mode.\"", tree);
+	}
+
+	[Fact]
+	public void ALevel1FinishedAsTheTenthLevelUnlocksMultiplayer() {
+		var play = Open("Hanoi", 1, prefs: () => PlayerPrefs.SetString("Saigon", "1-2-3-4-5-6-7-8-9-"));
+		play.Run(Solve());
+		Assert.Contains("text \"You have unlocked Multiplayer mode.\"", play.Run("seconds 4", "tree /Canvas"));
+		Assert.Equal("1-3,", PlayerPrefs.GetString("Hanoi1"));
+		Assert.Equal(1, PlayerPrefs.GetInt("CACHED_TOTAL_COMPLETE_LEVELS"));
 	}
 
 	[Fact]
@@ -141,7 +150,7 @@ public class GameTests {
 		play.Run(Tap(taps));
 		play.Run(Draw(cover));
 		play.Run("seconds 4");
-		return int.Parse(PlayerPrefs.GetString("Amsterdam1").Split(',')[1].Split('-')[1]);
+		return int.Parse(PlayerPrefs.GetString("Amsterdam1").Split(',')[0].Split('-')[1]);
 	}
 
 	[Fact]
@@ -160,10 +169,13 @@ public class GameTests {
 		Assert.Contains("LevelName \"21/125\"", Tree(play, "/Canvas/Top"));
 		Assert.Equal("0%", Percent);
 		Assert.Equal(StateType.RUNNING, Gm.stateType);
-		play.Run(Draw(string.Join("-", Board.mapLevel.lines[0].Split('-').Take(2))));
+		string part = string.Join("-", Board.mapLevel.lines[0].Split('-').Take(2));
+		play.Run(Draw(part));
 		Assert.NotEqual("0%", Percent);
 		play.Run("call UIGameManager.onRetry", "seconds 0.5");
 		Assert.Equal("0%", Percent);
+		play.Run(Draw(part));   // the colour drawn last before the retry: still a move
+		Assert.Equal(1, Board.move);
 		// Amsterdam's levels all count as finished: both arrows go.
 		play.Run("call UIGameManager.GoPrevLevel", "seconds 1");
 		Assert.Equal(20, Gm.levelIndex);
