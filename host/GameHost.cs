@@ -123,7 +123,7 @@ public class GameHost {
 		return p;
 	}
 
-	/// <summary>Prints the active hierarchy (or one subtree): names, texts and colours.</summary>
+	/// <summary>Prints the active hierarchy (or one subtree): names, texts, colours, sprite names, switched-off buttons.</summary>
 	void Tree(string path) {
 		var sb = new StringBuilder();
 		if (path != null) {
@@ -135,14 +135,20 @@ public class GameHost {
 		output.Write(sb.ToString());
 	}
 
+	static void Name(Sprite s, StringBuilder sb) {
+		if (s != null && !string.IsNullOrEmpty(s.name)) sb.Append(" [").Append(s.name).Append(']');
+	}
+
 	static void Print(Transform t, int depth, StringBuilder sb) {
 		sb.Append(' ', depth * 2).Append(t.name);
 		Text text = t.GetComponent<Text>();
 		if (text != null && !string.IsNullOrEmpty(text.text)) sb.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
 		SpriteRenderer sr = t.GetComponent<SpriteRenderer>();
-		if (sr != null && sr.enabled) sb.Append(" #").Append(ColorUtility.ToHtmlStringRGBA(sr.color));
+		if (sr != null && sr.enabled) Name(sr.sprite, sb.Append(" #").Append(ColorUtility.ToHtmlStringRGBA(sr.color)));
 		Image img = t.GetComponent<Image>();
-		if (img != null && img.sprite != null && !string.IsNullOrEmpty(img.sprite.name)) sb.Append(" [").Append(img.sprite.name).Append(']');
+		if (img != null) Name(img.sprite, sb);
+		Selectable button = t.GetComponent<Selectable>();
+		if (button != null && !button.interactable) sb.Append(" (off)");
 		sb.Append('\n');
 		for (int i = 0; i < t.childCount; i++) {
 			Transform c = t.GetChild(i);

@@ -140,6 +140,12 @@ public static partial class SceneTable {
 
 	/// <summary>InGameScene: the board (Pack with its two game screens) and the Canvas (UIGameManager and its panels).</summary>
 	static void InGame() {
+		// The camera of the README's pixel mapping: 9.6 world units above and below the centre, 100 pixels a unit.
+		GameObject cam = Obj("Main Camera", null, typeof(Camera));
+		cam.tag = "MainCamera";
+		cam.transform.position = new Vector3(0, 0, -10);
+		cam.GetComponent<Camera>().orthographicSize = 9.6f;
+
 		Pack pack = Add<Pack>(Obj("Game", null));
 		// A screen keeps its first 5 descendants (GamePlay.destroyOnFinish); everything placed later goes.
 		pack.gamescreen1 = Kids(Obj("Screen1", pack.transform), "Frame");
@@ -188,16 +194,7 @@ public static partial class SceneTable {
 		ui.panelStarsInfo = info;
 		info.SetActive(false);
 
-		GameObject store = Obj("Store", c, typeof(RectTransform), typeof(BuyHints));
-		Transform storePanel = Obj("Panel", store.transform, typeof(Image)).transform;
-		BuyHints bh = store.GetComponent<BuyHints>();
-		bh.bestDeal = Obj("Hint100", storePanel, typeof(Image), typeof(Button));
-		Obj("Hint20", storePanel, typeof(Image), typeof(Button));
-		Obj("Hint5", storePanel, typeof(Image), typeof(Button));
-		bh.watchVideo = Obj("WatchVideo", storePanel, typeof(Image), typeof(Button)).GetComponent<Button>();
-		bh.textWatchVideo = Obj("VideoWait", storePanel, typeof(Text)).GetComponent<Text>();
-		bh.close = Obj("Close", storePanel, typeof(Image), typeof(Button));
-		store.SetActive(false);
+		HintStore(c);
 
 		pack.panelTutorial = Obj("HowToPlay", c, typeof(RectTransform));
 		Obj("Title", pack.panelTutorial.transform, typeof(Text));
@@ -216,5 +213,19 @@ public static partial class SceneTable {
 
 		ui.pack = pack;
 		pack.uiGame = ui;
+	}
+
+	/// <summary>The hint store (InGameScene's and the menu's), hidden: child 0 the panel that pops in.</summary>
+	static void HintStore(Transform c) {
+		GameObject store = Obj("Store", c, typeof(RectTransform), typeof(BuyHints));
+		Transform storePanel = Obj("Panel", store.transform, typeof(Image)).transform;
+		BuyHints bh = store.GetComponent<BuyHints>();
+		bh.bestDeal = Obj("Hint100", storePanel, typeof(Image), typeof(Button));
+		Obj("Hint20", storePanel, typeof(Image), typeof(Button));
+		Obj("Hint5", storePanel, typeof(Image), typeof(Button));
+		bh.watchVideo = Obj("WatchVideo", storePanel, typeof(Image), typeof(Button)).GetComponent<Button>();
+		bh.textWatchVideo = Obj("VideoWait", storePanel, typeof(Text)).GetComponent<Text>();
+		bh.close = Obj("Close", storePanel, typeof(Image), typeof(Button));
+		store.SetActive(false);
 	}
 }

@@ -57,6 +57,9 @@ public static partial class SceneTable {
 		swich.MenuLast = last;
 		swich.titleText = Obj("Title", first.transform, typeof(RectTransform));
 		foreach (string b in new[] { "Play", "Multiplayer", "Settings" }) Obj(b, first.transform);
+		// The native ad's view: its Start shows the ad the boot scene's TapdaqNativeAdsManager kept.
+		GameObject ad = Obj("NativeAd", first.transform);
+		Add<TapDaqManager>(ad).adPlaceholder = Obj("Creative", ad.transform, typeof(Image)).GetComponent<Image>();
 
 		// The pack list: two pages 1700 apart; child 3 of a pack button is its count, child 4 its lock.
 		UIPack uiPack = Add<UIPack>(middle);
@@ -112,6 +115,8 @@ public static partial class SceneTable {
 		set.panelTutorial = Obj("Tutorial", settings.transform);
 		set.panelTutorial.SetActive(false);
 		set.tutorialBridge = (GameObject)Resources.Load("Menu/HowToPlay");
+		// The hint store that PackManager.buyHint and storeBackClick open and close.
+		HintStore(c);
 	}
 
 	/// <summary>A level-grid button: number, star and lock children at the indices LevelSelection reads.</summary>

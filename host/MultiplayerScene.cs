@@ -76,6 +76,7 @@ public static partial class SceneTable {
 			GameObject item = Obj("Round" + (i + 1), rounds.transform, typeof(RectTransform));
 			RoundItemController ri = Add<RoundItemController>(item);
 			ri.roundNumber = i + 1;
+			ri.overlayRound = Obj("Overlay", item.transform, typeof(Image));
 			ri.titleActiveRound = Obj("Active", item.transform);
 			ri.userScore = MpT("You", item.transform);
 			ri.opponentScore = MpT("Opponent", item.transform);

@@ -52,7 +52,7 @@ public class GameTests {
 		var play = Open("Amsterdam", 20, tutorialSeen: false);
 		string tree = play.Run("seconds 1", "tree");
 		Assert.Equal(10, Count(tree, "    Circle"));
-		foreach (string s in new[] { "Percent \"0%\"", "Count \"5\"", "PackName \"Amsterdam\"", "LevelName \"20/125\"", "Title \"TAP TO CONTINUE\"", "Tutorial(Clone)" })
+		foreach (string s in new[] { "\nMain Camera\n", "Percent \"0%\"", "Count \"5\"", "PackName \"Amsterdam\"", "LevelName \"20/125\"", "Title \"TAP TO CONTINUE\"", "Tutorial(Clone)" })
 			Assert.Contains(s, tree);
 		Assert.Equal(StateType.TUTORIAL, Gm.stateType);
 		tree = play.Run("tap 10 10", "tree");
@@ -228,7 +228,7 @@ public class GameTests {
 		Assert.Contains("Count \"20\"", Tree(play, "/Canvas/Controls"));
 		play.Run("call BuyHints.OnClickWatchVideo", "call BuyHints.OnClickWatchVideo");
 		Assert.Equal(22, PlayerPrefs.GetInt("HINT"));
-		Assert.False(UIGameManager.instance.GetComponentInChildren<BuyHints>().watchVideo.interactable);
+		Assert.Contains("    WatchVideo (off)\n", Tree(play, "/Canvas/Store"));
 		play.Run("call BuyHints.storeBackClick /Canvas/Store", "seconds 0.5");
 		Assert.DoesNotContain("Store", Tree(play, "/Canvas"));
 		Assert.Equal(StateType.RUNNING, Gm.stateType);

@@ -120,11 +120,8 @@ public class MenuTests {
 	public void LevelGridShowsProgressSwipesAndStartsALevel() {
 		var play = Menu(("Hanoi", "1-2-"), ("Hanoi1", "1-3,2-2,"));
 		play.Run(Packs, "call PackManager.onHanoiClick", "seconds 0.2");
-		LevelSelection grid = Object.FindObjectOfType<LevelSelection>();
-		Transform page = GameObject.Find(Grid + "Page0").transform;
-		Assert.Equal(new[] { false, false, false, true, true }, Enumerable.Range(1, 5).Select(i => page.GetChild(i).GetChild(2).gameObject.activeSelf));
-		Assert.Same(grid.ImageStars[3], page.GetChild(1).GetChild(1).GetComponent<SpriteRenderer>().sprite);
-		Assert.Same(grid.ImageStars[2], page.GetChild(2).GetChild(1).GetComponent<SpriteRenderer>().sprite);
+		Assert.Contains("  1 #99CC31FF\n    Number\n    Star #FFFFFFFF [Star3]\n  2 #99CC31FF\n    Number\n    Star #FFFFFFFF [Star2]\n  3 #99CC31FF\n    Number\n    Star #FFFFFFFF [Star0]\n  4 #99CC31FF\n    Star #FFFFFFFF [Star0]\n    Lock\n",
+			play.Run("tree " + Grid + "Page0"));
 		play.Run("tap 790 1560");   // level 4, locked
 		Assert.True(Engine.ActiveScene == "MenuScene" && GM.stateType == StateType.CHOOSELEVEL);
 		play.Run("back", "call PackManager.onSaigonClick", "seconds 0.2");
@@ -136,6 +133,18 @@ public class MenuTests {
 		play.Run("tap 540 1560");   // level 28: the third of page 2's top row
 		Assert.True(GM.levelIndex == 28 && GM.packName == "Saigon" && GM.matrixIndex == 6 && Screen == ST.PACKGAME);
 		Assert.Equal("InGameScene", Engine.ActiveScene);
+	}
+
+	[Fact]
+	public void TheMenuHintStoreOpensRefusesAnUnpaidPurchaseAndCloses() {
+		var play = Menu();
+		StateType before = GM.stateType;
+		play.Run("call PackManager.buyHint /Canvas/Store", "seconds 0.3");
+		Assert.True(Shown("/Canvas/Store/Panel/Hint5") && GM.stateType == StateType.PAUSE);
+		Assert.Contains("purchase hint5: failed (unpaid)", play.Run("call BuyHints.buyHINT5"));
+		Assert.Equal(5, PlayerPrefs.GetInt("HINT"));
+		play.Run("call PackManager.storeBackClick /Canvas/Store", "seconds 0.3");
+		Assert.True(!Shown("/Canvas/Store") && GM.stateType == before);
 	}
 
 	[Fact]

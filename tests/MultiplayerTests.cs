@@ -149,7 +149,7 @@ public class MultiplayerTests {
 		string s = PlayLevel(b, true);
 		Assert.Equal(((IDictionary<string, object>)Round("1").Get<List<object>>("playerData")[0]).Keys.Single(), GameManager.instance.levelIndex.ToString());
 		Has(s, "titleResult \"You Win\"", "titlePoints \"+4 pts\"");
-		Has(Close(b), "ROUND 2: Tap \"SPIN\" to start.", "Round1\n        You \"4\"\n        Opponent \"0\"");
+		Has(Close(b), "ROUND 2: Tap \"SPIN\" to start.", "Round1\n        You \"4\"\n        Opponent \"0\"\n      Round2\n        Overlay\n        Active\n");
 		SpinToBoard(b);
 		PlayLevel(b, false);
 		Has(Close(b), "Round \"Round 2/6\"", "Score \"4 : 0\"");

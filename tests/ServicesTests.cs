@@ -106,31 +106,10 @@ public class ServicesTests {
 	}
 
 	[Fact]
-	public void NativeAdViewShowsTheLargestPortraitBannerOfferedAndReportsItsClick() {
+	public void TheMainMenuShowsTheLargerPortraitBannerOfferedAtBootAndATapReportsIt() {
 		var play = new Play();
-		play.Run("frames 1");
-		TapDaqManager View() {
-			var go = new GameObject("NativeAd");
-			var view = go.AddComponent<TapDaqManager>();
-			view.adPlaceholder = new GameObject("Image").AddComponent<Image>();
-			return view;
-		}
-		TapDaqManager empty = null, shown = null;
-		Engine.Run(() => empty = View());
-		play.Run("frames 1");
-		Assert.False(empty.gameObject.activeSelf);
-		Engine.Run(() => {
-			Tapdaq.RaiseHasNativeAdvertsAvailableForAdUnit("3", "1", "0");
-			Tapdaq.RaiseHasNativeAdvertsAvailableForAdUnit("3", "0", "0");
-			Tapdaq.RaiseHasNativeAdvertsAvailableForAdUnit("3", "2", "1");
-			Tapdaq.RaiseHasNativeAdvertsAvailableForAdUnit("1", "2", "0");
-			shown = View();
-		});
-		Assert.Equal(Tapdaq.TDNativeAdSize.Medium, TapdaqNativeAdsManager.instance.nativeAd.adSize);
-		string o = play.Run("frames 1", "call TapDaqManager.onTapDaqClick");
-		Assert.True(shown.gameObject.activeSelf);
-		Assert.NotNull(shown.adPlaceholder.sprite);
-		Assert.Contains("tapdaq: impression Medium\ntapdaq: click Medium\n", o);
+		Assert.Contains("  NativeAd\n    Creative\n", play.Run("seconds 0.8", "tree /Canvas/MenuFirst"));
+		Assert.Contains("tapdaq: impression Medium\ntapdaq: click Medium\n", play.Run("call TapDaqManager.onTapDaqClick"));
 	}
 
 	[Fact]

@@ -152,19 +152,16 @@ namespace UnityEngine
         public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 9.6f;
 
+        // The first enabled camera tagged MainCamera in the active hierarchy, or null.
         public static Camera main
         {
             get
             {
-                Camera any = null;
                 foreach (var go in Engine.world)
-                    if (!go.destroyed && go.activeInHierarchy)
+                    if (!go.destroyed && go.activeInHierarchy && go.tag == "MainCamera")
                         foreach (var c in go.comps)
-                            if (c is Camera cam && cam.enabled) { if (go.tag == "MainCamera") return cam; any ??= cam; }
-                if (any != null) return any;
-                var made = new GameObject("Main Camera") { tag = "MainCamera" };
-                made.transform.position = new Vector3(0, 0, -10);
-                return made.AddComponent<Camera>();
+                            if (c is Camera cam && cam.enabled) return cam;
+                return null;
             }
         }
 

@@ -35,7 +35,7 @@ namespace UnityEngine
             building = null; buildingAsset = false; pendingScene = null; ActiveScene = ""; Quitting = false;
             scheduler = new LoopScheduler();
             Time.Reset(); Random.InitState(12345); Input.Reset(); Resources.index = null; AndroidJNI.Calls.Clear();
-            Batch.BatchPlugin.instance.Unlock.Forget(); global::Tapdaq.Forget(); Social.Forget(); global::LocalNotification.Scheduled.Clear();   // the SDKs' memory of the last run
+            Batch.BatchPlugin.instance.Unlock.Forget(); Social.Forget(); global::LocalNotification.Scheduled.Clear();   // the SDKs' memory of the last run
             Purchasing.StoreStandIn.Forget();
         }
 
