@@ -1,13 +1,13 @@
 // MenuScene's table (main menu, pack list, level grid, settings) and the menu's prefabs.
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
 public static partial class SceneTable {
 	// Pack buttons in the order UIPack.loadCountMapFinish reads them, seven to a page.
-	static readonly string[] PackButtons = { "Saigon", "Da Nang", "Amsterdam", "Hanoi", "Rio de Janeiro", "Sydney", "New York",
-		"Kid", "Tokyo", "London", "Paris", "Christmas", "Pisa", "Moscow" };
+	static readonly string[] PackButtons = Const.FREE_PACK_NAME.Concat(Const.PREMIUM_PACK_NAME).ToArray();
 
 	static void RegisterMenu() {
 		Engine.Scenes["MenuScene"] = Menu;

@@ -4,23 +4,11 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
+using static Play;
 
 public class GameTests {
-	// Amsterdam level 20 (5x5, 5 pairs, move limit 8): its solution, and another full cover whose last line holds the 2x2 block 3-4-8-9.
-	const string Solution = "11-16-21-22-23;20-15-10;1-2-3-4-9-14-13;6-5-0;8-7-12-17-18-19-24";
+	// Another full cover of Amsterdam level 20 whose last line holds the 2x2 block 3-4-8-9.
 	const string With2x2 = "11-16-21-22-23;20-15-10;1-2-7-12-17-18-13;6-5-0;8-3-4-9-14-19-24";
-
-	// A cell's centre in screen pixels (README): 39 + (x + 0.5) * 1002 / m, counted from the bottom left.
-	static string Px(int cell, int m = 5) {
-		double c = 1001.953125 / m;
-		return (int)Math.Round(39.02 + (cell % m + 0.5) * c) + " " + (int)Math.Round(459.02 + (cell / m + 0.5) * c);
-	}
-
-	/// <summary>Drags along each path ("a-b-c", cell indices), one touch a cell.</summary>
-	static string[] Draw(string paths, int m = 5) => paths.Split(';').SelectMany(p => {
-		int[] cells = p.Split('-').Select(int.Parse).ToArray();
-		return new[] { "touch down " + Px(cells[0], m) }.Concat(cells.Skip(1).Select(c => "touch move " + Px(c, m))).Append("touch up " + Px(cells[^1], m));
-	}).ToArray();
 
 	static string[] Solve() => Draw(string.Join(";", Board.mapLevel.lines), Board.mapLevel.matrix);
 
@@ -156,8 +144,8 @@ public class GameTests {
 	[Fact]
 	public void StarsCountTheMoveLimitAndSameColourBlocks() {
 		// Circle 11 starts the first line drawn, so its last tap adds no move there.
-		Assert.Equal(3, Stars(Solution, 20, 11, 20, 11));      // 4 + 4 = 8 moves: the limit
-		Assert.Equal(2, Stars(Solution, 11, 20, 11, 20, 11));  // 5 + 4 = 9 moves
+		Assert.Equal(3, Stars(Amsterdam20, 20, 11, 20, 11));      // 4 + 4 = 8 moves: the limit
+		Assert.Equal(2, Stars(Amsterdam20, 11, 20, 11, 20, 11));  // 5 + 4 = 9 moves
 		Assert.Equal(2, Stars(With2x2));                      // 5 moves, a 2x2 block
 	}
 
@@ -283,7 +271,7 @@ public class GameTests {
 	public void StarInfoShowsOncePerMissedRule() {
 		var play = Open("Amsterdam", 20);
 		play.Run(Tap(11, 20, 11, 20, 11));
-		play.Run(Draw(Solution));
+		play.Run(Draw(Amsterdam20));
 		string tree = play.Run("seconds 4", "tree /Canvas");
 		Assert.Contains("Moves \"9 / 8 moves.\"", tree);
 		Assert.Equal("OFF", PlayerPrefs.GetString("STARS_INFO_MOVE"));

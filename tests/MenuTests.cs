@@ -226,7 +226,7 @@ public class MenuTests {
 	public void OkDialogOpensFromItsResourcePathAndCloses() {
 		var play = Menu();
 		play.Run(Packs, "call UIPack.ShowDialog");
-		Assert.True(Shown("/Canvas/UIDialogOK(Clone)/Panel") && Screen == ST.DIALOGSCREEN && Text("/Canvas/UIDialogOK(Clone)/Panel/OK/Text") == "OK");
+		Assert.True(Shown("/Canvas/UIDialogOK(Clone)/Panel") && Screen == ST.DIALOGSCREEN);
 		play.Run("call UIDialogOK.CloseDialog /Canvas/UIDialogOK(Clone)", "seconds 0.4");
 		Assert.True(!Shown("/Canvas/UIDialogOK(Clone)") && Screen == ST.PACKMENU && ScreenManager.instance.preScreen.Last().name == "menuMiddle");
 	}

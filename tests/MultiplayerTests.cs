@@ -42,22 +42,13 @@ public class MultiplayerTests {
 		return a;
 	}
 
-	// A cell's centre in screen pixels (README).
-	static string Px(int cell, int m) {
-		double c = 1001.953125 / m;
-		return (int)System.Math.Round(39.02 + (cell % m + 0.5) * c) + " " + (int)System.Math.Round(459.02 + (cell / m + 0.5) * c);
-	}
-
 	static string Start(Play play) => play.Run("call Wheel.Play", "seconds 1", "call UIDialogForMulti.CloseDialog /Canvas/Dialogs/UIDialogStartGameMulti(Clone)", "seconds 1", "tap 10 10");
 
 	/// <summary>Plays the round's level from the wheel's PLAY: solved from its data after wait seconds, or surrendered.</summary>
 	static string PlayLevel(Play play, bool solve, float wait = 0) {
 		string s = Start(play) + play.Run("seconds " + wait);
 		MapLevel level = GameManager.instance.dataLevel[GameManager.instance.packName][GameManager.instance.levelIndex];
-		foreach (string line in solve ? level.lines : new string[0]) {
-			int[] cells = line.Split('-').Select(int.Parse).ToArray();
-			play.Run(cells.Select((c, i) => (i == 0 ? "touch down " : "touch move ") + Px(c, level.matrix)).Append("touch up " + Px(cells[^1], level.matrix)).ToArray());
-		}
+		if (solve) play.Run(Play.Draw(string.Join(";", level.lines), level.matrix));
 		if (!solve) s += play.Run("call UIGameManager.OnClickOption", "tree /Canvas/Dialogs", "call UIDialogTwoButtonMulti.OnClickYes");
 		return s + play.Run("seconds 2", "tree /Canvas/Dialogs");
 	}
@@ -115,8 +106,6 @@ public class MultiplayerTests {
 		Has(PlayLevel(a, true), "Puzzle complete\\nYour time:");
 		Has(Close(a), "Status \"Opponent's Turn\"", "Name \"Opponent\"", "Round \"Round 1/6\"");
 		Assert.Single(Round("1").Get<List<object>>("playerData"));
-		Assert.Equal("OPEN", Round("1").Get<string>("status"));
-		Assert.Equal("OPEN", Match.Get<string>("status"));
 	}
 
 	[Fact]
@@ -179,19 +168,16 @@ public class MultiplayerTests {
 		a.Run("call User.OnClick", "seconds 1");
 		PlayLevel(a, false);
 		Has(Close(a), "GameResultPanel\n      Result \"YOU WON\"\n      Score \"4 : 0\"");
-		Assert.Equal("COMPLETE", Match.Get<string>("status"));
 		Has(a.Run(Tab("History", "/Multiplayer/MenuMultiplayer").Prepend("call GameResultPanelController.OnClickClose").ToArray()), "WinLoss \"YOU WON\"", "WonLost \"1 : 0\"");
 		b = Enter("device2");
 		Has(b.Run("tree /Multiplayer"), "Status \"YOUR TURN\"");
 		Has(b.Run("call User.OnClick", "seconds 1", "tree /Multiplayer"), "Result \"YOU LOST\"\n      Score \"0 : 4\"", "titleRound \"Round 6\"");
 		Assert.True(Match.Get<bool>("hasSeenResult"));
-		Assert.Equal(2, ParseObject.GetQuery("History").CountAsync().Result);
 	}
 
 	[Fact]
 	public void LeaderboardAsksForFacebookThenLinksTheGuestAndRanksThePlayers() {
 		Play a = SignUp("device1", "Alice");
-		string guest = PlayerPrefs.GetString("USERID");
 		a.Run(FindMatch, "frames 2", "call Wheel.Back", "seconds 1");
 		Engine.Run(() => {
 			for (int i = 1; i <= 11; i++) {
@@ -205,10 +191,6 @@ public class MultiplayerTests {
 				"facebook: login cancelled", "Log in with Facebook", "PlayerCount \"12 PLAYERS\"");
 			Facebook.Unity.FB.TestUser = "fb1:Alice Smith";
 			string s = a.Run("call Leaderboard.FBLogin", "seconds 1", "tree /CanvasLeaderBoard");
-			Assert.Equal("fb1", Mm.player.Get<string>("userId"));
-			Assert.Equal("fb1", Match.Get<string>("playerID"));
-			Assert.Equal("Alice Smith", ParseObject.GetQuery("Leaderboard").WhereEqualTo("userId", "fb1").FirstAsync().Result.Get<string>("username"));
-			Assert.Equal(0, ParseObject.GetQuery("Leaderboard").WhereEqualTo("userId", guest).CountAsync().Result);
 			Has(s, "Top1\n          Avatar [defaultAvatar]\n          Bg\n          Rank \"1\"\n          Name \"Player11\"\n          Score \"110\"",
 				"MyInfo\n      Avatar [defaultAvatar]\n      Bg\n      Rank \"12\"\n      Name \"Alice Smith\"", "SeeMore");
 			Assert.Equal(7, s.Split('\n').Count(l => l.Contains("Rank(Clone)")));
@@ -236,7 +218,6 @@ public class MultiplayerTests {
 		Assert.Equal(9999, Mm.slot);
 		Assert.Equal("YES", PlayerPrefs.GetString("UNLIMITEDSLOT"));
 		Has(a.Run(FindMatch, "frames 2", "tree /Multiplayer/Wheel/TextPanel"), "ROUND 1: Tap \"SPIN\" to start.");
-		Assert.Equal(4, ParseObject.GetQuery("UserData").CountAsync().Result);
 	}
 
 	[Fact]

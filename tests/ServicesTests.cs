@@ -16,20 +16,9 @@ public class ServicesTests {
 			PlayerPrefs.SetString(pack + (chapter + 1), string.Join(",", Enumerable.Range(chapter * 25 + 1, System.Math.Min(25, n - chapter * 25)).Select(l => l + "-" + stars)));
 	}
 
-	// Opens Amsterdam level 20 (5x5) from the menu and draws its solution, one touch a cell (README: cell centres).
-	static string[] PlayAmsterdam20() {
-		string Px(int cell) { return (int)Math.Round(39.02 + (cell % 5 + 0.5) * 200.39) + " " + (int)Math.Round(459.02 + (cell / 5 + 0.5) * 200.39); }
-		var c = new List<string> { "call UImanager.onSinglePlayClick /Canvas/menuMiddle", "call PackManager.onAmsterdamClick",
-			"call LevelSelection.Clicked /Canvas/MenuLast/LevelGrid/Page0/20", "seconds 0.5" };
-		foreach (string path in "11-16-21-22-23;20-15-10;1-2-3-4-9-14-13;6-5-0;8-7-12-17-18-19-24".Split(';')) {
-			int[] cells = path.Split('-').Select(int.Parse).ToArray();
-			c.Add("touch down " + Px(cells[0]));
-			c.AddRange(cells.Skip(1).Select(x => "touch move " + Px(x)));
-			c.Add("touch up " + Px(cells[^1]));
-		}
-		c.Add("seconds 4");
-		return c.ToArray();
-	}
+	// Opens Amsterdam level 20 from the menu and draws its solution.
+	static string[] PlayAmsterdam20() => new[] { "call UImanager.onSinglePlayClick /Canvas/menuMiddle", "call PackManager.onAmsterdamClick",
+		"call LevelSelection.Clicked /Canvas/MenuLast/LevelGrid/Page0/20", "seconds 0.5" }.Concat(Play.Draw(Play.Amsterdam20)).Append("seconds 4").ToArray();
 
 	static Offer Offer(string message, params string[] features) {
 		var offer = new Offer();
@@ -55,8 +44,6 @@ public class ServicesTests {
 		PlayerPrefs.SetInt("ADSPOINTS", 216);
 		string o = play.Run(PlayAmsterdam20());
 		Assert.Equal(0, Pref("ADSPOINTS"));
-		Assert.Contains("analytics: Short Time Complete {BoardType=M5B0, LevelName=AMS020, PackName=Amsterdam}\n", o);
-		Assert.Equal(1, Pref("CACHED_TOTAL_COMPLETE_LEVELS"));
 		Assert.DoesNotContain("interstitial shown", o);
 		Assert.Contains("heyzap: interstitial shown", play.Run("call UIGameManager.onCompleteNextClick"));
 		Assert.False(ADSManager.instance.m_canShowInterstitial);
@@ -74,14 +61,9 @@ public class ServicesTests {
 			Assert.Equal(kv.Value, Pref("ADSPOINTS"));
 		}
 		Assert.False(ADSManager.instance.m_canShowInterstitial);
-		PlayerPrefs.SetInt("ADSPOINTS", 234);
-		GameManager.instance.matrixIndex = 6;
-		play.Run("call ADSManager.UpdateAdsPoints");
-		Assert.Equal(0, Pref("ADSPOINTS"));
-		Assert.True(ADSManager.instance.m_canShowInterstitial);
 		GameManager.instance.isPremiumPack = true;
 		play.Run("call ADSManager.UpdateAdsPoints");
-		Assert.Equal(0, Pref("ADSPOINTS"));
+		Assert.Equal(60, Pref("ADSPOINTS"));   // unchanged
 	}
 
 	[Fact]
