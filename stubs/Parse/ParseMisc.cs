@@ -8,7 +8,7 @@ namespace Parse
 {
 	public class ParseException : Exception
 	{
-		public enum ErrorCode { OtherCause = -1, ConnectionFailed = 100, ObjectNotFound = 101, ScriptFailed = 141, UsernameTaken = 202 }
+		public enum ErrorCode { ObjectNotFound = 101, ScriptFailed = 141, UsernameTaken = 202 }
 
 		public ParseException(ErrorCode code, string message) : base(message) { Code = code; }
 

@@ -17,7 +17,6 @@ namespace Spine.Unity
 
 public class SkeletonAnimation : MonoBehaviour
 {
-	public string AnimationName;
 	public bool loop;
 	public int sortingOrder;
 	[NonSerialized] Spine.AnimationState animationState;

@@ -7,7 +7,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
     public class Texture2D : Object
     {
@@ -85,7 +85,6 @@ namespace UnityEngine
         readonly byte[] data;
         public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] data) { this.data = data; }
-        public byte[] bytes => data;
         public string text => Encoding.UTF8.GetString(data).TrimStart('\uFEFF');
         public override string ToString() => text;
     }
@@ -106,7 +105,7 @@ namespace UnityEngine
     public sealed class MeshRenderer : Renderer { }
     public class AudioClip : Object { }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { MiddleCenter = 4 }
 
     public sealed class TextMesh : Component
     {
@@ -120,12 +119,11 @@ namespace UnityEngine
         public float volume { get; set; } = 1;
         public bool isPlaying { get; private set; }
         bool paused;
-        public List<AudioClip> oneShots = new List<AudioClip>();   // clips played with PlayOneShot, in order
         public void Play() { isPlaying = clip != null; paused = false; }
         public void Stop() { isPlaying = false; paused = false; }
         public void Pause() { if (isPlaying) { isPlaying = false; paused = true; } }
         public void UnPause() { if (paused) { isPlaying = true; paused = false; } }
-        public void PlayOneShot(AudioClip clip) { if (clip != null) oneShots.Add(clip); }
+        public void PlayOneShot(AudioClip clip) { }
     }
 
     public struct AnimatorStateInfo
@@ -149,7 +147,6 @@ namespace UnityEngine
 
     public sealed class Camera : Behaviour
     {
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 9.6f;
 
         // The first enabled camera tagged MainCamera in the active hierarchy, or null.

@@ -10,7 +10,7 @@ namespace UnityEngine
     {
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        internal static bool EngineType(Type t) => t.Namespace != null && (t.Namespace == "UnityEngine" || t.Namespace.StartsWith("UnityEngine.UI") || t.Namespace == "UnityEngine.EventSystems" || t.Namespace == "UnityEngine.Events");
+        internal static bool EngineType(Type t) => t.Namespace != null && (t.Namespace == "UnityEngine" || t.Namespace.StartsWith("UnityEngine.UI") || t.Namespace == "UnityEngine.EventSystems");
 
         // Fields the engine would serialize on a project class.
         internal static bool Serialized(FieldInfo f) =>
@@ -21,7 +21,7 @@ namespace UnityEngine
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || (t.IsValueType && EngineType(t))) return true;
             if (t.IsArray) return t.GetArrayRank() == 1 && !t.GetElementType().IsArray && SerializableType(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return SerializableType(t.GetGenericArguments()[0]);
-            return typeof(Events.UnityEventBase).IsAssignableFrom(t) || (t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !typeof(Delegate).IsAssignableFrom(t));
+            return t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !typeof(Delegate).IsAssignableFrom(t);
         }
 
         internal static object New(Type t) => t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
@@ -87,7 +87,7 @@ namespace UnityEngine
             for (var type = src.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(Behaviour) && type != typeof(Component) && type != typeof(Transform) && type != typeof(object); type = type.BaseType)
                 foreach (var f in type.GetFields(Fields))
                 {
-                    if (typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType) || !(EngineType(type) || Serialized(f))) continue;
+                    if (!(EngineType(type) || Serialized(f))) continue;
                     f.SetValue(dst, CopyValue(f.GetValue(src), map, depth));
                 }
         }

@@ -34,7 +34,7 @@ namespace UnityEngine
             world.Clear(); behaviours.Clear(); routines.Clear(); doomed.Clear(); prefabCache.Clear(); Exceptions.Clear();
             building = null; buildingAsset = false; pendingScene = null; ActiveScene = ""; Quitting = false;
             scheduler = new LoopScheduler();
-            Time.Reset(); Random.InitState(12345); Input.Reset(); Resources.index = null; AndroidJNI.Calls.Clear();
+            Time.Reset(); Random.InitState(12345); Input.Reset(); Resources.index = null;
             Batch.BatchPlugin.instance.Unlock.Forget(); Social.Forget(); global::LocalNotification.Scheduled.Clear();   // the SDKs' memory of the last run
             Purchasing.StoreStandIn.Forget();
         }
@@ -71,17 +71,6 @@ namespace UnityEngine
             if (t.IsFaulted) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(t.Exception.InnerException).Throw();
         }
 
-        public static T Set<T>(T target, string field, object value)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null) { f.SetValue(target, value); return target; }
-            }
-            throw new ArgumentException("no field " + field + " on " + target.GetType().Name);
-        }
-
-        public static bool IsPlaceholder(GameObject go) => go != null && go.placeholder;
         public static GameObject[] Roots => world.Where(g => g.transform._parent is null && !g.destroyed).ToArray();   // live roots, creation order
 
         static void FrameBody()

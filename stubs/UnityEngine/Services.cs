@@ -21,13 +21,10 @@ namespace UnityEngine
         internal static void Reset() { t = 0; deltaTime = Step; timeScale = 1; realtimeSinceStartup = 0; frameCount = 0; }
     }
 
-    public enum RuntimePlatform { Android = 11, IPhonePlayer = 8 }
-
     public static class Application
     {
         public static string persistentDataPath => Environment.GetEnvironmentVariable("GAME_DATA") ?? Directory.GetCurrentDirectory();
         public static string productName => "Game";
-        public static RuntimePlatform platform => RuntimePlatform.Android;
         public static bool isEditor => false;
         public static int targetFrameRate { get; set; } = -1;
         public static void Quit() { Engine.Quitting = true; Engine.Out.WriteLine("application quit"); }
@@ -46,14 +43,10 @@ namespace UnityEngine
     {
         public static void Log(object message) => Engine.Out.WriteLine(message ?? "Null");
         public static void Log(object message, Object context) => Log(message);
-        public static void LogWarning(object message) => Engine.Out.WriteLine("warning: " + message);
-        public static void LogWarning(object message, Object context) => LogWarning(message);
-        public static void LogError(object message) => Engine.Out.WriteLine("error: " + message);
-        public static void LogError(object message, Object context) => LogError(message);
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Menu = 319 }
+    public enum KeyCode { Escape = 27 }
 
     public struct Touch
     {
@@ -178,15 +171,13 @@ namespace UnityEngine
         public Texture2D texture => new Texture2D(8, 8);
     }
 
-    // The Java bridge: every call is recorded and printed; results are defaults (a Java object gets a blank one).
+    // The Java bridge: every call is printed; results are defaults (a Java object gets a blank one).
     public static class AndroidJNI
     {
-        public static List<string> Calls = new List<string>();
         public static int AttachCurrentThread() { Record<object>("AndroidJNI.AttachCurrentThread", new object[0]); return 0; }
         internal static T Record<T>(string what, object[] args)
         {
             var line = "jni: " + what + (args == null ? "" : "(" + string.Join(", ", args.Select(a => a is AndroidJavaObject j ? j.className : a?.ToString() ?? "null")) + ")");
-            Calls.Add(line);
             Engine.Out.WriteLine(line);
             return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(what, true) : default;
         }
@@ -213,11 +204,8 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene { public string name { get; internal set; } }
-
     public static class SceneManager
     {
         public static void LoadScene(string sceneName) => Engine.LoadScene(sceneName);
-        public static Scene GetActiveScene() => new Scene { name = Engine.ActiveScene };
     }
 }

@@ -1,20 +1,5 @@
-// Stand-in for the engine's UI (UnityEngine.UI, UnityEngine.EventSystems, UnityEngine.Events): plain data, nothing is drawn.
-using System;
-using System.Collections.Generic;
+// Stand-in for the engine's UI (UnityEngine.UI, UnityEngine.EventSystems): plain data, nothing is drawn.
 using UnityEngine.EventSystems;
-
-namespace UnityEngine.Events
-{
-    public delegate void UnityAction();
-    public abstract class UnityEventBase { }
-    public class UnityEvent : UnityEventBase
-    {
-        readonly List<UnityAction> calls = new List<UnityAction>();
-        public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveAllListeners() => calls.Clear();
-        public void Invoke() { foreach (var c in calls.ToArray()) c(); }
-    }
-}
 
 namespace UnityEngine.EventSystems
 {
@@ -26,8 +11,6 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.UI
 {
-    using UnityEngine.Events;
-
     public class Graphic : UIBehaviour
     {
         public Color color { get; set; } = Color.white;
@@ -46,22 +29,16 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         public Sprite sprite { get; set; }
-        public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
-        float fill = 1;
     }
 
     public struct ColorBlock
     {
         public Color normalColor { get; set; }
-        public Color highlightedColor { get; set; }
-        public Color pressedColor { get; set; }
         public Color disabledColor { get; set; }
-        public float colorMultiplier { get; set; }
-        public float fadeDuration { get; set; }
         public static ColorBlock defaultColorBlock => new ColorBlock
         {
-            normalColor = Color.white, highlightedColor = new Color(0.96f, 0.96f, 0.96f), pressedColor = new Color(0.78f, 0.78f, 0.78f),
-            disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f), colorMultiplier = 1, fadeDuration = 0.1f
+            normalColor = Color.white,
+            disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f)
         };
     }
 
@@ -72,13 +49,12 @@ namespace UnityEngine.UI
         public virtual void Select() { }
     }
 
-    public class Button : Selectable { public UnityEvent onClick { get; set; } = new UnityEvent(); }
+    public class Button : Selectable { }
     public class Toggle : Selectable { public bool isOn { get; set; } }
 
     public class Slider : Selectable
     {
         float min, max = 1, v;
-        public float minValue { get => min; set { min = value; this.value = v; } }
         public float maxValue { get => max; set { max = value; this.value = v; } }
         public float value { get => v; set => v = Mathf.Clamp(value, min, max); }
     }
@@ -94,9 +70,8 @@ namespace UnityEngine.UI
         public string text { get => t; set { t = value ?? ""; if (characterLimit > 0 && t.Length > characterLimit) t = t.Substring(0, characterLimit); if (textComponent != null) textComponent.text = t; } }
         public Text textComponent { get; set; }   // the label that shows the text
         public int characterLimit { get; set; }
-        public bool isFocused { get; private set; }
         public int selectionFocusPosition { get; set; }
-        public void ActivateInputField() { isFocused = true; selectionFocusPosition = t.Length; }
+        public void ActivateInputField() { selectionFocusPosition = t.Length; }
         public override void Select() => ActivateInputField();
         public virtual void OnPointerClick(PointerEventData eventData) => ActivateInputField();
     }
