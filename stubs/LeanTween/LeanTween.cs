@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum LeanTweenType { linear, easeOutExpo }
+public enum LeanTweenType { easeOutExpo }
 
 public class LTDescr
 {
