@@ -14,229 +14,229 @@ public class AchievementManager : MonoBehaviour {
 	/// A target of 1 makes a pack achievement a single-step unlock. The counting tiers below use
 	/// their threshold as the target.
 	/// </summary>
-	private MyAchievement ACHIEVEMENTS_SAIGONEXPLORER = new MyAchievement("ACHIEVEMENT_ID_SAIGON_EXPLORER",
+	private MyAchievement ACHIEVEMENTS_SAIGONEXPLORER = new MyAchievement(AchievementIDs.achievement_saigon_explorer,
 		"Saigon Explorer", 1, AchievementType.COMPLETE_PACK, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_HANOIEXPLORER = new MyAchievement("ACHIEVEMENT_ID_HANOI_EXPLORER",
+	private MyAchievement ACHIEVEMENTS_HANOIEXPLORER = new MyAchievement(AchievementIDs.achievement_hanoi_explorer,
 		"Hanoi Explorer", 1, AchievementType.COMPLETE_PACK, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_DANANGEXPLORER = new MyAchievement("ACHIEVEMENT_ID_DA_NANG_EXPLORER",
+	private MyAchievement ACHIEVEMENTS_DANANGEXPLORER = new MyAchievement(AchievementIDs.achievement_da_nang_explorer,
 		"Da Nang Explorer", 1, AchievementType.COMPLETE_PACK, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_RIOEXPLORER = new MyAchievement("ACHIEVEMENT_ID_RIO_DE_JANEIRO_EXPLORER",
+	private MyAchievement ACHIEVEMENTS_RIOEXPLORER = new MyAchievement(AchievementIDs.achievement_rio_de_janeiro_explorer,
 		"Rio de Janeiro Explorer", 1, AchievementType.COMPLETE_PACK, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_SYDNEYEXPLORER = new MyAchievement("ACHIEVEMENT_ID_SYDNEY_EXPLORER",
+	private MyAchievement ACHIEVEMENTS_SYDNEYEXPLORER = new MyAchievement(AchievementIDs.achievement_sydney_explorer,
 		"Sydney Explorer", 1, AchievementType.COMPLETE_PACK, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_NEWYORKEXPLORER = new MyAchievement("ACHIEVEMENT_ID_NEW_YORK_EXPLORER",
+	private MyAchievement ACHIEVEMENTS_NEWYORKEXPLORER = new MyAchievement(AchievementIDs.achievement_new_york_explorer,
 		"New York Explorer", 1, AchievementType.COMPLETE_PACK, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_TOKYOEXPLORER = new MyAchievement("ACHIEVEMENT_ID_TOKYO_EXPLORER",
+	private MyAchievement ACHIEVEMENTS_TOKYOEXPLORER = new MyAchievement(AchievementIDs.achievement_tokyo_explorer,
 		"Tokyo Explorer", 1, AchievementType.COMPLETE_PACK, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_PARISEXPLORER = new MyAchievement("ACHIEVEMENT_ID_PARIS_EXPLORER",
+	private MyAchievement ACHIEVEMENTS_PARISEXPLORER = new MyAchievement(AchievementIDs.achievement_paris_explorer,
 		"Paris Explorer", 1, AchievementType.COMPLETE_PACK, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_XMASEXPLORER = new MyAchievement("ACHIEVEMENT_ID_MERRY_CHRISTMAS",
+	private MyAchievement ACHIEVEMENTS_XMASEXPLORER = new MyAchievement(AchievementIDs.achievement_merry_christmas,
 		"Merry Christmas", 1, AchievementType.COMPLETE_PACK, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_LONDONEXPLORER = new MyAchievement("ACHIEVEMENT_ID_LONDON_EXPLORER",
+	private MyAchievement ACHIEVEMENTS_LONDONEXPLORER = new MyAchievement(AchievementIDs.achievement_london_explorer,
 		"London Explorer", 1, AchievementType.COMPLETE_PACK, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_PISAEXPLORER = new MyAchievement("ACHIEVEMENT_ID_PISA_EXPLORER",
+	private MyAchievement ACHIEVEMENTS_PISAEXPLORER = new MyAchievement(AchievementIDs.achievement_pisa_explorer,
 		"Pisa Explorer", 1, AchievementType.COMPLETE_PACK, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MOSCOWEXPLORER = new MyAchievement("ACHIEVEMENT_ID_MOSCOW_EXPLORER",
+	private MyAchievement ACHIEVEMENTS_MOSCOWEXPLORER = new MyAchievement(AchievementIDs.achievement_moscow_explorer,
 		"Moscow Explorer", 1, AchievementType.COMPLETE_PACK, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_AMSTERDAMEXPLORER = new MyAchievement("ACHIEVEMENT_ID_AMSTERDAM_EXPLORER",
+	private MyAchievement ACHIEVEMENTS_AMSTERDAMEXPLORER = new MyAchievement(AchievementIDs.achievement_amsterdam_explorer,
 		"Amsterdam Explorer", 1, AchievementType.COMPLETE_PACK, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_SMARTYKID = new MyAchievement("ACHIEVEMENT_ID_SMARTY_KID",
+	private MyAchievement ACHIEVEMENTS_SMARTYKID = new MyAchievement(AchievementIDs.achievement_smarty_kid,
 		"Smarty Kid", 1, AchievementType.COMPLETE_PACK, string.Empty
 	);
 	
-	private MyAchievement ACHIEVEMENTS_SAIGONEXPLORER_PERFECT = new MyAchievement("ACHIEVEMENT_ID_SAIGON_EXPLORER_PERFECTION",
+	private MyAchievement ACHIEVEMENTS_SAIGONEXPLORER_PERFECT = new MyAchievement(AchievementIDs.achievement_saigon_explorer__perfection,
 		"Saigon Explorer - Perfection!", 1, AchievementType.COMPLETE_PACK_PERFECT, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_HANOIEXPLORER_PERFECT = new MyAchievement("ACHIEVEMENT_ID_HANOI_EXPLORER_PERFECTION",
+	private MyAchievement ACHIEVEMENTS_HANOIEXPLORER_PERFECT = new MyAchievement(AchievementIDs.achievement_hanoi_explorer__perfection,
 		"Hanoi Explorer - Perfection!", 1, AchievementType.COMPLETE_PACK_PERFECT, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_DANANGEXPLORER_PERFECT = new MyAchievement("ACHIEVEMENT_ID_DA_NANG_EXPLORER_PERFECTION",
+	private MyAchievement ACHIEVEMENTS_DANANGEXPLORER_PERFECT = new MyAchievement(AchievementIDs.achievement_da_nang_explorer__perfection,
 		"Da Nang Explorer - Perfection!", 1, AchievementType.COMPLETE_PACK_PERFECT, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_RIOEXPLORER_PERFECT = new MyAchievement("ACHIEVEMENT_ID_RIO_DE_JANEIRO_EXPLORER_PERFECTION",
+	private MyAchievement ACHIEVEMENTS_RIOEXPLORER_PERFECT = new MyAchievement(AchievementIDs.achievement_rio_de_janeiro_explorer__perfection,
 		"Rio de Janeiro Explorer - Perfection!", 1, AchievementType.COMPLETE_PACK_PERFECT, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_SYDNEYEXPLORER_PERFECT = new MyAchievement("ACHIEVEMENT_ID_SYDNEY_EXPLORER_PERFECTION",
+	private MyAchievement ACHIEVEMENTS_SYDNEYEXPLORER_PERFECT = new MyAchievement(AchievementIDs.achievement_sydney_explorer__perfection,
 		"Sydney Explorer - Perfection!", 1, AchievementType.COMPLETE_PACK_PERFECT, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_NEWYORKEXPLORER_PERFECT = new MyAchievement("ACHIEVEMENT_ID_NEW_YORK_EXPLORER_PERFECTION",
+	private MyAchievement ACHIEVEMENTS_NEWYORKEXPLORER_PERFECT = new MyAchievement(AchievementIDs.achievement_new_york_explorer__perfection,
 		"New York Explorer - Perfection!", 1, AchievementType.COMPLETE_PACK_PERFECT, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_TOKYOEXPLORER_PERFECT = new MyAchievement("ACHIEVEMENT_ID_TOKYO_EXPLORER_PERFECTION",
+	private MyAchievement ACHIEVEMENTS_TOKYOEXPLORER_PERFECT = new MyAchievement(AchievementIDs.achievement_tokyo_explorer__perfection,
 		"Tokyo Explorer - Perfection!", 1, AchievementType.COMPLETE_PACK_PERFECT, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_PARISEXPLORER_PERFECT = new MyAchievement("ACHIEVEMENT_ID_PARIS_EXPLORER_PERFECTION",
+	private MyAchievement ACHIEVEMENTS_PARISEXPLORER_PERFECT = new MyAchievement(AchievementIDs.achievement_paris_explorer__perfection,
 		"Paris Explorer - Perfection!", 1, AchievementType.COMPLETE_PACK_PERFECT, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_XMASEXPLORER_PERFECT = new MyAchievement("ACHIEVEMENT_ID_MERRY_CHRISTMAS_PERFECTION",
+	private MyAchievement ACHIEVEMENTS_XMASEXPLORER_PERFECT = new MyAchievement(AchievementIDs.achievement_merry_christmas__perfection,
 		"Merry Christmas - Perfection!", 1, AchievementType.COMPLETE_PACK_PERFECT, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_LONDONEXPLORER_PERFECT = new MyAchievement("ACHIEVEMENT_ID_LONDON_EXPLORER_PERFECTION",
+	private MyAchievement ACHIEVEMENTS_LONDONEXPLORER_PERFECT = new MyAchievement(AchievementIDs.achievement_london_explorer__perfection,
 		"London Explorer - Perfection!", 1, AchievementType.COMPLETE_PACK_PERFECT, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_PISAEXPLORER_PERFECT = new MyAchievement("ACHIEVEMENT_ID_PISA_EXPLORER_PERFECTION",
+	private MyAchievement ACHIEVEMENTS_PISAEXPLORER_PERFECT = new MyAchievement(AchievementIDs.achievement_pisa_explorer__perfection,
 		"Pisa Explorer - Perfection!", 1, AchievementType.COMPLETE_PACK_PERFECT, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MOSCOWEXPLORER_PERFECT = new MyAchievement("ACHIEVEMENT_ID_MOSCOW_EXPLORER_PERFECTION",
+	private MyAchievement ACHIEVEMENTS_MOSCOWEXPLORER_PERFECT = new MyAchievement(AchievementIDs.achievement_moscow_explorer__perfection,
 		"Moscow Explorer - Perfection!", 1, AchievementType.COMPLETE_PACK_PERFECT, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_AMSTERDAMEXPLORER_PERFECT = new MyAchievement("ACHIEVEMENT_ID_AMSTERDAM_EXPLORER_PERFECTION",
+	private MyAchievement ACHIEVEMENTS_AMSTERDAMEXPLORER_PERFECT = new MyAchievement(AchievementIDs.achievement_amsterdam_explorer__perfection,
 		"Amsterdam Explorer - Perfection!", 1, AchievementType.COMPLETE_PACK_PERFECT, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_SMARTYKID_PERFECT = new MyAchievement("ACHIEVEMENT_ID_SMARTY_KID_PERFECTION",
+	private MyAchievement ACHIEVEMENTS_SMARTYKID_PERFECT = new MyAchievement(AchievementIDs.achievement_smarty_kid__perfection,
 		"Smarty Kid - Perfection!", 1, AchievementType.COMPLETE_PACK_PERFECT, string.Empty
 	);
 	
-	private MyAchievement ACHIEVEMENTS_NOVICE = new MyAchievement("ACHIEVEMENT_ID_NOVICE",
+	private MyAchievement ACHIEVEMENTS_NOVICE = new MyAchievement(AchievementIDs.achievement_novice,
 		"Novice", 10, AchievementType.TOTAL_COMPLETE_LEVELS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_APPRENTICE = new MyAchievement("ACHIEVEMENT_ID_APPRENTICE",
+	private MyAchievement ACHIEVEMENTS_APPRENTICE = new MyAchievement(AchievementIDs.achievement_apprentice,
 		"Apprentice", 25, AchievementType.TOTAL_COMPLETE_LEVELS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_ADEPT = new MyAchievement("ACHIEVEMENT_ID_ADEPT",
+	private MyAchievement ACHIEVEMENTS_ADEPT = new MyAchievement(AchievementIDs.achievement_adept,
 		"Adept", 50, AchievementType.TOTAL_COMPLETE_LEVELS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_EXPERT = new MyAchievement("ACHIEVEMENT_ID_EXPERT",
+	private MyAchievement ACHIEVEMENTS_EXPERT = new MyAchievement(AchievementIDs.achievement_expert,
 		"Expert", 100, AchievementType.TOTAL_COMPLETE_LEVELS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MASTER = new MyAchievement("ACHIEVEMENT_ID_MASTER",
+	private MyAchievement ACHIEVEMENTS_MASTER = new MyAchievement(AchievementIDs.achievement_master,
 		"Master", 250, AchievementType.TOTAL_COMPLETE_LEVELS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_GENIUS = new MyAchievement("ACHIEVEMENT_ID_GENIUS",
+	private MyAchievement ACHIEVEMENTS_GENIUS = new MyAchievement(AchievementIDs.achievement_genius,
 		"Genius", 500, AchievementType.TOTAL_COMPLETE_LEVELS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_SUPERMIND = new MyAchievement("ACHIEVEMENT_ID_SUPER_MIND",
+	private MyAchievement ACHIEVEMENTS_SUPERMIND = new MyAchievement(AchievementIDs.achievement_super_mind,
 		"Super Mind", 1000, AchievementType.TOTAL_COMPLETE_LEVELS, string.Empty
 	);
     
 	
-	private MyAchievement ACHIEVEMENTS_NOVICE_PERFECT = new MyAchievement("ACHIEVEMENT_ID_NOVICE_PERFECTION",
+	private MyAchievement ACHIEVEMENTS_NOVICE_PERFECT = new MyAchievement(AchievementIDs.achievement_novice__perfection,
 		"Novice - Perfection!", 10, AchievementType.TOTAL_COMPLETED_LEVELS_PERFECT, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_APPRENTICE_PERFECT = new MyAchievement("ACHIEVEMENT_ID_APPRENTICE_PERFECTION",
+	private MyAchievement ACHIEVEMENTS_APPRENTICE_PERFECT = new MyAchievement(AchievementIDs.achievement_apprentice__perfection,
 		"Apprentice - Perfection!", 25, AchievementType.TOTAL_COMPLETED_LEVELS_PERFECT, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_ADEPT_PERFECT = new MyAchievement("ACHIEVEMENT_ID_ADEPT_PERFECTION",
+	private MyAchievement ACHIEVEMENTS_ADEPT_PERFECT = new MyAchievement(AchievementIDs.achievement_adept__perfection,
 		"Adept - Perfection!", 50, AchievementType.TOTAL_COMPLETED_LEVELS_PERFECT, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_EXPERT_PERFECT = new MyAchievement("ACHIEVEMENT_ID_EXPERT_PERFECTION",
+	private MyAchievement ACHIEVEMENTS_EXPERT_PERFECT = new MyAchievement(AchievementIDs.achievement_expert__perfection,
 		"Expert - Perfection!", 100, AchievementType.TOTAL_COMPLETED_LEVELS_PERFECT, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MASTER_PERFECT = new MyAchievement("ACHIEVEMENT_ID_MASTER_PERFECTION",
+	private MyAchievement ACHIEVEMENTS_MASTER_PERFECT = new MyAchievement(AchievementIDs.achievement_master__perfection,
 		"Master - Perfection!", 250, AchievementType.TOTAL_COMPLETED_LEVELS_PERFECT, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_GENIUS_PERFECT = new MyAchievement("ACHIEVEMENT_ID_GENIUS_PERFECTION",
+	private MyAchievement ACHIEVEMENTS_GENIUS_PERFECT = new MyAchievement(AchievementIDs.achievement_genius__perfection,
 		"Genius - Perfection!", 500, AchievementType.TOTAL_COMPLETED_LEVELS_PERFECT, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_SUPERMIND_PERFECT = new MyAchievement("ACHIEVEMENT_ID_SUPER_MIND_PERFECTION",
+	private MyAchievement ACHIEVEMENTS_SUPERMIND_PERFECT = new MyAchievement(AchievementIDs.achievement_super_mind__perfection,
 		"Super Mind - Perfection!", 1000, AchievementType.TOTAL_COMPLETED_LEVELS_PERFECT, string.Empty
 	);
 	
-	private MyAchievement ACHIEVEMENTS_MULTI_AMATEUR = new MyAchievement("ACHIEVEMENT_ID_AMATEUR",
+	private MyAchievement ACHIEVEMENTS_MULTI_AMATEUR = new MyAchievement(AchievementIDs.achievement_amateur_player,
 		"Amateur Player", 1, AchievementType.TOTAL_WON_MULTIPLAYERS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MULTI_SEMIPRO = new MyAchievement("ACHIEVEMENT_ID_SEMIPRO",
+	private MyAchievement ACHIEVEMENTS_MULTI_SEMIPRO = new MyAchievement(AchievementIDs.achievement_semipro_player,
 		"Semi-Pro Player", 5, AchievementType.TOTAL_WON_MULTIPLAYERS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MULTI_PROFESSIONAL = new MyAchievement("ACHIEVEMENT_ID_PROFESSIONAL",
+	private MyAchievement ACHIEVEMENTS_MULTI_PROFESSIONAL = new MyAchievement(AchievementIDs.achievement_professional_player,
 		"Professional Player", 10, AchievementType.TOTAL_WON_MULTIPLAYERS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MULTI_WORLDCLASS = new MyAchievement("ACHIEVEMENT_ID_WORLDCLASS",
+	private MyAchievement ACHIEVEMENTS_MULTI_WORLDCLASS = new MyAchievement(AchievementIDs.achievement_worldclass_player,
 		"World-Class Player", 50, AchievementType.TOTAL_WON_MULTIPLAYERS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MULTI_LEGENDARY = new MyAchievement("ACHIEVEMENT_ID_LEGENDARY",
+	private MyAchievement ACHIEVEMENTS_MULTI_LEGENDARY = new MyAchievement(AchievementIDs.achievement_legendary_player,
 		"Legendary Player", 100, AchievementType.TOTAL_WON_MULTIPLAYERS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MULTI_CHAMPION = new MyAchievement("ACHIEVEMENT_ID_CHAMPION",
+	private MyAchievement ACHIEVEMENTS_MULTI_CHAMPION = new MyAchievement(AchievementIDs.achievement_champion,
 		"Champion", 500, AchievementType.TOTAL_WON_MULTIPLAYERS, string.Empty
 	);
 	
-	private MyAchievement ACHIEVEMENTS_MULTI_AMATEUR6X6 = new MyAchievement("ACHIEVEMENT_ID_AMATEUR_6X6",
+	private MyAchievement ACHIEVEMENTS_MULTI_AMATEUR6X6 = new MyAchievement(AchievementIDs.achievement_amateur__6x6,
 		"Amateur - 6x6", 5, AchievementType.TOTAL_WON_ROUNDS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MULTI_SEMIPRO6x6 = new MyAchievement("ACHIEVEMENT_ID_SEMIPRO_6X6",
+	private MyAchievement ACHIEVEMENTS_MULTI_SEMIPRO6x6 = new MyAchievement(AchievementIDs.achievement_semipro__6x6,
 		"Semi-Pro - 6x6", 10, AchievementType.TOTAL_WON_ROUNDS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MULTI_PROFESSIONAL6x6 = new MyAchievement("ACHIEVEMENT_ID_PROFESSIONAL_6X6",
+	private MyAchievement ACHIEVEMENTS_MULTI_PROFESSIONAL6x6 = new MyAchievement(AchievementIDs.achievement_professional__6x6,
 		"Professional - 6x6", 50, AchievementType.TOTAL_WON_ROUNDS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MULTI_WORLDCLASS6x6 = new MyAchievement("ACHIEVEMENT_ID_WORLDCLASS_6X6",
+	private MyAchievement ACHIEVEMENTS_MULTI_WORLDCLASS6x6 = new MyAchievement(AchievementIDs.achievement_worldclass__6x6,
 		"World-Class - 6x6", 100, AchievementType.TOTAL_WON_ROUNDS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MULTI_LEGENDARY6x6 = new MyAchievement("ACHIEVEMENT_ID_LEGENDARY_6X6",
+	private MyAchievement ACHIEVEMENTS_MULTI_LEGENDARY6x6 = new MyAchievement(AchievementIDs.achievement_legendary__6x6,
 		"Legendary - 6x6", 500, AchievementType.TOTAL_WON_ROUNDS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MULTI_CHAMPION6x6 = new MyAchievement("ACHIEVEMENT_ID_CHAMPION_6X6",
+	private MyAchievement ACHIEVEMENTS_MULTI_CHAMPION6x6 = new MyAchievement(AchievementIDs.achievement_champion__6x6,
 		"Champion - 6x6", 1000, AchievementType.TOTAL_WON_ROUNDS, string.Empty
 	);
 	
-	private MyAchievement ACHIEVEMENTS_MULTI_AMATEUR7x7 = new MyAchievement("ACHIEVEMENT_ID_AMATEUR_7X7",
+	private MyAchievement ACHIEVEMENTS_MULTI_AMATEUR7x7 = new MyAchievement(AchievementIDs.achievement_amateur__7x7,
 		"Amateur - 7x7", 5, AchievementType.TOTAL_WON_ROUNDS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MULTI_SEMIPRO7x7 = new MyAchievement("ACHIEVEMENT_ID_SEMIPRO_7X7",
+	private MyAchievement ACHIEVEMENTS_MULTI_SEMIPRO7x7 = new MyAchievement(AchievementIDs.achievement_semipro__7x7,
 		"Semi-Pro - 7x7", 10, AchievementType.TOTAL_WON_ROUNDS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MULTI_PROFESSIONAL7x7 = new MyAchievement("ACHIEVEMENT_ID_PROFESSIONAL_7X7",
+	private MyAchievement ACHIEVEMENTS_MULTI_PROFESSIONAL7x7 = new MyAchievement(AchievementIDs.achievement_professional__7x7,
 		"Professional - 7x7", 50, AchievementType.TOTAL_WON_ROUNDS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MULTI_WORLDCLASS7x7 = new MyAchievement("ACHIEVEMENT_ID_WORLDCLASS_7X7",
+	private MyAchievement ACHIEVEMENTS_MULTI_WORLDCLASS7x7 = new MyAchievement(AchievementIDs.achievement_worldclass__7x7,
 		"World-Class - 7x7", 100, AchievementType.TOTAL_WON_ROUNDS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MULTI_LEGENDARY7x7 = new MyAchievement("ACHIEVEMENT_ID_LEGENDARY_7X7",
+	private MyAchievement ACHIEVEMENTS_MULTI_LEGENDARY7x7 = new MyAchievement(AchievementIDs.achievement_legendary__7x7,
 		"Legendary - 7x7", 500, AchievementType.TOTAL_WON_ROUNDS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MULTI_CHAMPION7x7 = new MyAchievement("ACHIEVEMENT_ID_CHAMPION_7X7",
+	private MyAchievement ACHIEVEMENTS_MULTI_CHAMPION7x7 = new MyAchievement(AchievementIDs.achievement_champion__7x7,
 		"Champion - 7x7", 1000, AchievementType.TOTAL_WON_ROUNDS, string.Empty
 	);
 	
-	private MyAchievement ACHIEVEMENTS_MULTI_AMATEUR8x8 = new MyAchievement("ACHIEVEMENT_ID_AMATEUR_8X8",
+	private MyAchievement ACHIEVEMENTS_MULTI_AMATEUR8x8 = new MyAchievement(AchievementIDs.achievement_amateur__8x8,
 		"Amateur - 8x8", 5, AchievementType.TOTAL_WON_ROUNDS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MULTI_SEMIPRO8x8 = new MyAchievement("ACHIEVEMENT_ID_SEMIPRO_8X8",
+	private MyAchievement ACHIEVEMENTS_MULTI_SEMIPRO8x8 = new MyAchievement(AchievementIDs.achievement_semipro__8x8,
 		"Semi-Pro - 8x8", 10, AchievementType.TOTAL_WON_ROUNDS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MULTI_PROFESSIONAL8x8 = new MyAchievement("ACHIEVEMENT_ID_PROFESSIONAL_8X8",
+	private MyAchievement ACHIEVEMENTS_MULTI_PROFESSIONAL8x8 = new MyAchievement(AchievementIDs.achievement_professional__8x8,
 		"Professional - 8x8", 50, AchievementType.TOTAL_WON_ROUNDS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MULTI_WORLDCLASS8x8 = new MyAchievement("ACHIEVEMENT_ID_WORLDCLASS_8X8",
+	private MyAchievement ACHIEVEMENTS_MULTI_WORLDCLASS8x8 = new MyAchievement(AchievementIDs.achievement_worldclass__8x8,
 		"World-Class - 8x8", 100, AchievementType.TOTAL_WON_ROUNDS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MULTI_LEGENDARY8x8 = new MyAchievement("ACHIEVEMENT_ID_LEGENDARY_8X8",
+	private MyAchievement ACHIEVEMENTS_MULTI_LEGENDARY8x8 = new MyAchievement(AchievementIDs.achievement_legendary__8x8,
 		"Legendary - 8x8", 500, AchievementType.TOTAL_WON_ROUNDS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MULTI_CHAMPION8x8 = new MyAchievement("ACHIEVEMENT_ID_CHAMPION_8X8",
+	private MyAchievement ACHIEVEMENTS_MULTI_CHAMPION8x8 = new MyAchievement(AchievementIDs.achievement_champion__8x8,
 		"Champion - 8x8", 1000, AchievementType.TOTAL_WON_ROUNDS, string.Empty
 	);
 	
-	private MyAchievement ACHIEVEMENTS_MULTI_AMATEUR9x9 = new MyAchievement("ACHIEVEMENT_ID_AMATEUR_9X9",
+	private MyAchievement ACHIEVEMENTS_MULTI_AMATEUR9x9 = new MyAchievement(AchievementIDs.achievement_amateur__9x9,
 		"Amateur - 9x9", 5, AchievementType.TOTAL_WON_ROUNDS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MULTI_SEMIPRO9x9 = new MyAchievement("ACHIEVEMENT_ID_SEMIPRO_9X9",
+	private MyAchievement ACHIEVEMENTS_MULTI_SEMIPRO9x9 = new MyAchievement(AchievementIDs.achievement_semipro__9x9,
 		"Semi-Pro - 9x9", 10, AchievementType.TOTAL_WON_ROUNDS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MULTI_PROFESSIONAL9x9 = new MyAchievement("ACHIEVEMENT_ID_PROFESSIONAL_9X9",
+	private MyAchievement ACHIEVEMENTS_MULTI_PROFESSIONAL9x9 = new MyAchievement(AchievementIDs.achievement_professional__9x9,
 		"Professional - 9x9", 50, AchievementType.TOTAL_WON_ROUNDS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MULTI_WORLDCLASS9x9 = new MyAchievement("ACHIEVEMENT_ID_WORLDCLASS_9X9",
+	private MyAchievement ACHIEVEMENTS_MULTI_WORLDCLASS9x9 = new MyAchievement(AchievementIDs.achievement_worldclass__9x9,
 		"World-Class - 9x9", 100, AchievementType.TOTAL_WON_ROUNDS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MULTI_LEGENDARY9x9 = new MyAchievement("ACHIEVEMENT_ID_LEGENDARY_9X9",
+	private MyAchievement ACHIEVEMENTS_MULTI_LEGENDARY9x9 = new MyAchievement(AchievementIDs.achievement_legendary__9x9,
 		"Legendary - 9x9", 500, AchievementType.TOTAL_WON_ROUNDS, string.Empty
 	);
-	private MyAchievement ACHIEVEMENTS_MULTI_CHAMPION9x9 = new MyAchievement("ACHIEVEMENT_ID_CHAMPION_9X9",
+	private MyAchievement ACHIEVEMENTS_MULTI_CHAMPION9x9 = new MyAchievement(AchievementIDs.achievement_champion__9x9,
 		"Champion - 9x9", 1000, AchievementType.TOTAL_WON_ROUNDS, string.Empty
 	);
 	

@@ -123,31 +123,33 @@ public class ServicesTests {
 		var play = new Play();
 		Progress("Saigon", 125, 3);
 		Progress("Hanoi", 5, 1);
+		PlayerPrefs.SetInt("TOTAL_WONGAME_MULTI", 3);
 		play.Run("frames 1");
 		string o = play.Out.ToString();
 		Assert.Contains("play games: activated\n", o);
-		Assert.Contains("social: local user signed in\nachievement: ACHIEVEMENT_ID_SAIGON_EXPLORER: 100% (completed)\n", o);
-		Assert.Contains("achievement: ACHIEVEMENT_ID_SAIGON_EXPLORER_PERFECTION: 100% (completed)\n", o);
-		Assert.Contains("achievement: ACHIEVEMENT_ID_NOVICE: 10 steps\n", o);
-		Assert.Contains("achievement: ACHIEVEMENT_ID_SUPER_MIND: 130 steps\n", o);
-		Assert.Contains("achievement: ACHIEVEMENT_ID_SUPER_MIND_PERFECTION: 125 steps\n", o);
-		Assert.DoesNotContain("HANOI", o);
+		Assert.Contains($"social: local user signed in\nachievement: {AchievementIDs.achievement_saigon_explorer}: 100% (completed)\n", o);
+		Assert.Contains($"achievement: {AchievementIDs.achievement_saigon_explorer__perfection}: 100% (completed)\n", o);
+		Assert.Contains($"achievement: {AchievementIDs.achievement_novice}: 10 steps\n", o);
+		Assert.Contains($"achievement: {AchievementIDs.achievement_super_mind}: 130 steps\n", o);
+		Assert.Contains($"achievement: {AchievementIDs.achievement_super_mind__perfection}: 125 steps\n", o);
+		Assert.Contains($"achievement: {AchievementIDs.achievement_semipro_player}: 3 steps\n", o);
+		Assert.DoesNotContain(AchievementIDs.achievement_hanoi_explorer, o);
 		Assert.Equal(1, Pref("REPORT_ACHIEVEMENTlocal"));
 		play = new Play(freshFiles: false);
 		Assert.DoesNotContain("achievement:", play.Run("frames 1"));
 		for (int i = 0; i < 9; i++) Engine.Run(() => AchievementManager.instance.RegisterEvent(AchievementType.TOTAL_COMPLETE_LEVELS));
 		Assert.Equal(9, Pref("CACHED_TOTAL_COMPLETE_LEVELS"));
-		Assert.DoesNotContain("ACHIEVEMENT_ID_NOVICE", play.Out.ToString());
+		Assert.DoesNotContain(AchievementIDs.achievement_novice, play.Out.ToString());
 		Engine.Run(() => AchievementManager.instance.RegisterEvent(AchievementType.TOTAL_COMPLETE_LEVELS));
 		Engine.Run(() => AchievementManager.instance.RegisterEvent(AchievementType.TOTAL_WON_ROUNDS, 7));
 		o = play.Out.ToString();
-		Assert.Contains("achievement: ACHIEVEMENT_ID_NOVICE: 10 steps\n", o);
-		Assert.Contains("achievement: ACHIEVEMENT_ID_SAIGON_EXPLORER: 100% (completed)\n", o);
-		Assert.Contains("achievement: ACHIEVEMENT_ID_AMATEUR_7X7: 1 steps\n", o);
+		Assert.Contains($"achievement: {AchievementIDs.achievement_novice}: 10 steps\n", o);
+		Assert.Contains($"achievement: {AchievementIDs.achievement_saigon_explorer}: 100% (completed)\n", o);
+		Assert.Contains($"achievement: {AchievementIDs.achievement_amateur__7x7}: 1 steps\n", o);
 		Assert.Equal(0, Pref("CACHED_TOTAL_COMPLETE_LEVELS"));
 		Assert.Equal(1, Pref("TOTAL_WONROUND_7"));
 		o = play.Run("call AchievementManager.ShowAchievementsUI");
-		Assert.Contains("  ACHIEVEMENT_ID_AMATEUR_7X7: 1 steps\n", o);
+		Assert.Contains($"  {AchievementIDs.achievement_amateur__7x7}: 1 steps\n", o);
 	}
 
 	[Fact]
