@@ -24,7 +24,7 @@ public static partial class SceneTable {
 	static GameObject MpLoad(string path) { return (GameObject)Resources.Load(path); }
 
 	static void MultiplayerScene() {
-		GameObject root = Obj("Multiplayer", null, typeof(RectTransform));
+		GameObject root = Obj("Multiplayer", null, typeof(RectTransform), typeof(UImanager));
 		Transform r = root.transform;
 
 		// The lobby: header, tabs (toggles named as Multiplayer.GroupToggle reads them), find-match button, the list.

@@ -92,6 +92,9 @@ public class MultiplayerTests {
 		string s = a.Run(Tab("Games", ""));
 		Has(s, "Status \"YOUR TURN\"");
 		Assert.DoesNotContain("  Leaderboard", s);
+		// The Android back key opens the exit dialog, and a second one closes it.
+		Has(a.Run("back", "frames 2", "tree /Multiplayer"), "Text \"Quit the game?\"");
+		Assert.DoesNotContain("Quit the game?", a.Run("back", "frames 2", "tree /Multiplayer"));
 		a.Run("call Multiplayer.BackKey", "frames 2");
 		Assert.Equal("MenuScene", Engine.ActiveScene);
 		Assert.Equal(PlayMode.SINGLEPLAY, GameManager.instance.playMode);
