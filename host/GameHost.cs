@@ -147,7 +147,7 @@ public class GameHost {
 		Text text = t.GetComponent<Text>();
 		if (text != null && !string.IsNullOrEmpty(text.text)) sb.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
 		SpriteRenderer sr = t.GetComponent<SpriteRenderer>();
-		if (sr != null && sr.enabled) Name(sr.sprite, sb.Append(" #").Append(ColorUtility.ToHtmlStringRGBA(sr.color)));
+		if (sr != null && sr.enabled) Name(sr.sprite, sb.Append(" #").Append(sr.color.ToHexStringRGB()));
 		Image img = t.GetComponent<Image>();
 		if (img != null) Name(img.sprite, sb);
 		Selectable button = t.GetComponent<Selectable>();

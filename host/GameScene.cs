@@ -28,10 +28,9 @@ public static partial class SceneTable {
 		Engine.Prefabs["Dialog/UIDialogStartGameMulti"] = () => GameDialog("UIDialogStartGameMulti", typeof(UIDialogForMulti));
 		Engine.Prefabs["Dialog/UIDialogEndRound_1"] = () => GameDialog("UIDialogEndRound_1", typeof(UIDialogEndRound1));
 		Engine.Prefabs["Dialog/UIDialogQuitMulti"] = () => GameDialog("UIDialogQuitMulti", typeof(UIDialogTwoButtonMulti));
-		// Also loaded by the menu or the lobby: the first table that registers one keeps it.
-		Engine.Prefabs.TryAdd("Dialog/UIDialogEndRound_2", () => GameDialog("UIDialogEndRound_2", typeof(UIDialogEndRound)));
-		Engine.Prefabs.TryAdd("Dialog/UIDialogLoadingMulti", () => GameDialog("UIDialogLoadingMulti", null));
-		Engine.Prefabs.TryAdd("AddHintAnim", () => Obj("AddHintAnim", null, typeof(RectTransform), typeof(AssemblyCSharp.HintAnimEffect)));
+		Engine.Prefabs["Dialog/UIDialogEndRound_2"] = () => GameDialog("UIDialogEndRound_2", typeof(UIDialogEndRound));
+		Engine.Prefabs["Dialog/UIDialogLoadingMulti"] = () => GameDialog("UIDialogLoadingMulti", null);
+		Engine.Prefabs["AddHintAnim"] = () => Obj("AddHintAnim", null, typeof(RectTransform), typeof(AssemblyCSharp.HintAnimEffect));
 	}
 
 	static Sprite Spr(string name) {
@@ -53,7 +52,7 @@ public static partial class SceneTable {
 		return go;
 	}
 
-	/// <summary>A prefab that src never loads by path: the board templates GeneralObject and the pools copy.</summary>
+	/// <summary>A prefab that src never loads by path: the board templates GeneralObject and the pools copy, the lobby's rows.</summary>
 	static GameObject Asset(string path, Func<GameObject> build) {
 		Engine.Prefabs[path] = build;
 		return (GameObject)Resources.Load(path);

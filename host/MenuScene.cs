@@ -27,12 +27,6 @@ public static partial class SceneTable {
 		return t;
 	}
 
-	static Sprite Art(string name) {
-		Sprite s = Sprite.Create(null, new Rect(0, 0, 100, 100), Vector2.zero, 100);
-		s.name = name;
-		return s;
-	}
-
 	static void Menu() {
 		Obj("EventSystem", null, typeof(MouseEvents));
 		// The menu's camera shows the canvas one unit a pixel, so touches and the pages share units.
@@ -94,7 +88,7 @@ public static partial class SceneTable {
 		packManager.MenuNext = last;
 		packManager.titlepack = Label(last.transform, "Title");
 		packManager.imageCity = Obj("ImageCity", last.transform, typeof(Image));
-		packManager.ImageCities = System.Array.ConvertAll(Const.NOMAL_PACK_NAME, Art);
+		packManager.ImageCities = System.Array.ConvertAll(Const.NOMAL_PACK_NAME, Spr);
 		LevelSelection grid = Add<LevelSelection>(Obj("LevelGrid", last.transform));
 		grid.Display = new List<GameObject>();
 		for (int page = 0; page < 3; page++) {
@@ -102,7 +96,7 @@ public static partial class SceneTable {
 			Label(display.transform, "Header");
 			grid.Display.Add(display);
 		}
-		grid.ImageStars = new[] { Art("Star0"), Art("Star1"), Art("Star2"), Art("Star3") };
+		grid.ImageStars = new[] { Spr("Star0"), Spr("Star1"), Spr("Star2"), Spr("Star3") };
 		grid.btnPack = (GameObject)Resources.Load("Menu/LevelButton");
 		Obj("Back", last.transform);
 

@@ -5,23 +5,11 @@ using UnityEngine.UI;
 public static partial class SceneTable {
 	static void RegisterMultiplayer() {
 		Engine.Scenes["Multiplayer"] = MultiplayerScene;
-		Engine.Prefabs["Multiplayer/Slot"] = () => Obj("Slot", null, typeof(RectTransform));
-		Engine.Prefabs["Multiplayer/Match"] = () => MatchRow("Match", "Slot");
-		Engine.Prefabs["Multiplayer/History"] = () => MatchRow("HistoryRow", "Untagged");
-		Engine.Prefabs["Multiplayer/Rank"] = () => RankRow("Rank", null);
 		Engine.Prefabs["Dialog/UIDialogLogin"] = LoginDialog;
 		Engine.Prefabs["Dialog/UIDialogBuySlot"] = () => TwoButtonDialog("UIDialogBuySlot", "All your match slots are in use. Buy unlimited slots?");
 		Engine.Prefabs["Dialog/UIDialogWatchVideoAdsOffer"] = () => TwoButtonDialog("UIDialogWatchVideoAdsOffer", "Watch a video for one more hint?");
 		// UIDialogOK, UIDialogLoading(Multi), UIDialogEndRound_2 and AddHintAnim come from the menu and board tables.
 	}
-
-	static Text MpT(string name, Transform parent, string text = "") {
-		Text t = Obj(name, parent, typeof(Text)).GetComponent<Text>();
-		t.text = text;
-		return t;
-	}
-
-	static GameObject MpLoad(string path) { return (GameObject)Resources.Load(path); }
 
 	static void MultiplayerScene() {
 		GameObject root = Obj("Multiplayer", null, typeof(RectTransform), typeof(UImanager));
@@ -31,7 +19,7 @@ public static partial class SceneTable {
 		GameObject lobby = Obj("MenuMultiplayer", r, typeof(RectTransform));
 		GameObject header = Obj("Header", lobby.transform, typeof(RectTransform));
 		Add<MenuMultiplayerController>(lobby).header = header.GetComponent<RectTransform>();
-		Text userName = MpT("UserName", header.transform);
+		Text userName = Label(header.transform, "UserName");
 		GameObject avatar = Obj("UserAvatar", header.transform, typeof(Image));
 		GameObject tabs = Obj("Tabs", lobby.transform, typeof(RectTransform));
 		Toggle games = Obj("Games", tabs.transform, typeof(Toggle)).GetComponent<Toggle>();
@@ -41,36 +29,36 @@ public static partial class SceneTable {
 		Obj("FindMatch", lobby.transform, typeof(Button));
 		GameObject scroll = Obj("ScrollRect", lobby.transform, typeof(ScrollRect));
 		GameObject list = Obj("ScrollView", scroll.transform, typeof(RectTransform));
-		Add<SlotController>(list).slot = MpLoad("Multiplayer/Slot");
+		Add<SlotController>(list).slot = Asset("Multiplayer/Slot", () => Obj("Slot", null, typeof(RectTransform)));
 
 		// The wheel screen: children 0 text panel, 1 table (the wheel), 2 buttons, 3 end-of-match panel, 4 rounds panel.
 		GameObject wheelGo = Obj("Wheel", r, typeof(RectTransform));
 		wheelGo.SetActive(false);
 		Wheel w = Add<Wheel>(wheelGo);
 		Transform wt = wheelGo.transform;
-		w.message = MpT("Message", Obj("TextPanel", wt, typeof(RectTransform)).transform);
+		w.message = Label(Obj("TextPanel", wt, typeof(RectTransform)).transform, "Message");
 		GameObject table = Obj("Table", wt, typeof(RectTransform));
 		w.wheel = Obj("WheelDisc", table.transform, typeof(RectTransform));
 		w.player = Obj("PlayerAvatar", table.transform, typeof(Image));
-		w.playerNameText = MpT("PlayerName", table.transform);
+		w.playerNameText = Label(table.transform, "PlayerName");
 		w.opponent = Obj("OpponentAvatar", table.transform, typeof(Image));
-		w.opponentNameText = MpT("OpponentName", table.transform);
+		w.opponentNameText = Label(table.transform, "OpponentName");
 		Transform buttons = Obj("ButtonPanel", wt, typeof(RectTransform)).transform;
 		w.buttonSpin = Obj("Spin", buttons, typeof(Button), typeof(Animation));
 		w.buttonPlay = Obj("Play", buttons, typeof(Button));
 		w.buttonHints = Obj("Hints", buttons, typeof(RectTransform));
-		MpT("Count", w.buttonHints.transform);
+		Label(w.buttonHints.transform, "Count");
 		w.buttonBuyHints = Obj("BuyHints", buttons, typeof(Button));
-		w.blockedTextObject = MpT("HintBanned", buttons, "Your hint is banned this round").gameObject;
+		w.blockedTextObject = Label(buttons, "HintBanned", "Your hint is banned this round").gameObject;
 		GameObject result = Obj("GameResultPanel", wt, typeof(RectTransform));
 		result.SetActive(false);
 		GameResultPanelController resultPanel = Add<GameResultPanelController>(result);
-		resultPanel.resultText = MpT("Result", result.transform);
-		resultPanel.scoreText = MpT("Score", result.transform);
+		resultPanel.resultText = Label(result.transform, "Result");
+		resultPanel.scoreText = Label(result.transform, "Score");
 		GameObject rounds = Obj("RoundPanel", wt, typeof(RectTransform));
 		RoundPanelController roundPanel = Add<RoundPanelController>(rounds);
-		roundPanel.userScoreText = MpT("You", rounds.transform);
-		roundPanel.opponentScoreText = MpT("Opponent", rounds.transform);
+		roundPanel.userScoreText = Label(rounds.transform, "You");
+		roundPanel.opponentScoreText = Label(rounds.transform, "Opponent");
 		roundPanel.roundItemsController = new RoundItemController[6];
 		for (int i = 0; i < 6; i++) {
 			GameObject item = Obj("Round" + (i + 1), rounds.transform, typeof(RectTransform));
@@ -78,8 +66,8 @@ public static partial class SceneTable {
 			ri.roundNumber = i + 1;
 			ri.overlayRound = Obj("Overlay", item.transform, typeof(Image));
 			ri.titleActiveRound = Obj("Active", item.transform);
-			ri.userScore = MpT("You", item.transform);
-			ri.opponentScore = MpT("Opponent", item.transform);
+			ri.userScore = Label(item.transform, "You");
+			ri.opponentScore = Label(item.transform, "Opponent");
 			roundPanel.roundItemsController[i] = ri;
 		}
 		w.roundPanelController = roundPanel;
@@ -89,28 +77,24 @@ public static partial class SceneTable {
 		Leaderboard lb = Add<Leaderboard>(lbRoot);
 		GameObject lbUI = Obj("Leaderboard", lbRoot.transform, typeof(RectTransform));
 		lbUI.SetActive(false);
-		lb.playerCount = MpT("PlayerCount", lbUI.transform);
+		lb.playerCount = Label(lbUI.transform, "PlayerCount");
 		Transform view = Obj("Scroll View", lbUI.transform, typeof(RectTransform)).transform;
 		lb.contanView = Obj("Content", view, typeof(RectTransform)).transform;
 		for (int i = 0; i < 3; i++) RankRow("Top" + (i + 1), lb.contanView).SetActive(false);
 		lb.seeMoreBtn = Obj("SeeMore", lb.contanView, typeof(Button));
 		lb.seeMoreBtn.SetActive(false);
-		lb.loadingtxt = MpT("loading", view);
+		lb.loadingtxt = Label(view, "loading");
 		GameObject fb = Obj("FBLogin", lb.loadingtxt.transform, typeof(Image), typeof(ButtonFB));
-		fb.GetComponent<ButtonFB>().spriteLogOut = Sprite.Create(null, new Rect(0, 0, 100, 100), Vector2.zero, 100);
-		fb.GetComponent<ButtonFB>().spriteLogOut.name = "FBLogOut";
+		fb.GetComponent<ButtonFB>().spriteLogOut = Spr("FBLogOut");
 		lb.btnFb = Obj("Button", fb.transform, typeof(Button)).GetComponent<Button>();
-		lb.loadingMyinfotxt = MpT("LoadingMyInfo", lbUI.transform);
+		lb.loadingMyinfotxt = Label(lbUI.transform, "LoadingMyInfo");
 		lb.myInfo = RankRow("MyInfo", lbUI.transform);
 		Obj("Badge", lb.myInfo.transform, typeof(Image));
 		lb.myInfo.SetActive(false);
 		lb.imgLeaderBoardTmp = Obj("LeaderBoardTmp", lbUI.transform, typeof(Image)).GetComponent<Image>();
 		lb.top123 = new Sprite[3];
-		for (int i = 0; i < 3; i++) {
-			lb.top123[i] = Sprite.Create(null, new Rect(0, 0, 100, 100), Vector2.zero, 100);
-			lb.top123[i].name = "Top" + (i + 1);
-		}
-		lb.user = MpLoad("Multiplayer/Rank");
+		for (int i = 0; i < 3; i++) lb.top123[i] = Spr("Top" + (i + 1));
+		lb.user = Asset("Multiplayer/Rank", () => RankRow("Rank", null));
 
 		// Added last, so the list's SlotController has started before Multiplayer.Start can refresh it.
 		Multiplayer mp = Add<Multiplayer>(root);
@@ -118,8 +102,8 @@ public static partial class SceneTable {
 		mp.menuMultiplayer = lobby;
 		mp.spineWheel = wheelGo;
 		mp.scrollView = list;
-		mp.prefabUser = MpLoad("Multiplayer/Match");
-		mp.prefabHistory = MpLoad("Multiplayer/History");
+		mp.prefabUser = Asset("Multiplayer/Match", () => MatchRow("Match", "Slot"));
+		mp.prefabHistory = Asset("Multiplayer/History", () => MatchRow("HistoryRow", "Untagged"));
 		mp.userAvatar = avatar;
 		mp.userName = userName;
 		mp.scrollRect = scroll;
@@ -135,13 +119,13 @@ public static partial class SceneTable {
 		User u = Add<User>(row);
 		Transform t = row.transform;
 		u.statusImage = Obj("StatusImage", t, typeof(Image)).GetComponent<Image>();
-		u.status = MpT("Status", t);
-		u.displayName = MpT("Name", t);
-		u.turnTxt = MpT("Round", t);
-		u.expireTxt = MpT("TimeLeft", t);
-		u.ratioText = MpT("Score", t);
-		u.winLossTxt = MpT("WinLoss", t);
-		u.vsWinLose = MpT("WonLost", t);
+		u.status = Label(t, "Status");
+		u.displayName = Label(t, "Name");
+		u.turnTxt = Label(t, "Round");
+		u.expireTxt = Label(t, "TimeLeft");
+		u.ratioText = Label(t, "Score");
+		u.winLossTxt = Label(t, "WinLoss");
+		u.vsWinLose = Label(t, "WonLost");
 		u.winLossTxt.gameObject.SetActive(false);
 		u.vsWinLose.gameObject.SetActive(false);
 		u.userAvatar = Obj("Avatar", t, typeof(Image)).transform;
@@ -153,9 +137,9 @@ public static partial class SceneTable {
 		GameObject row = Obj(name, parent, typeof(RectTransform));
 		Obj("Avatar", row.transform, typeof(Image));
 		Obj("Bg", row.transform, typeof(Image));
-		MpT("Rank", row.transform);
-		MpT("Name", row.transform);
-		MpT("Score", row.transform);
+		Label(row.transform, "Rank");
+		Label(row.transform, "Name");
+		Label(row.transform, "Score");
 		return row;
 	}
 
@@ -164,10 +148,10 @@ public static partial class SceneTable {
 		GameObject d = Obj("UIDialogLogin", null, typeof(RectTransform));
 		Transform panel = Obj("Panel", d.transform, typeof(RectTransform)).transform;
 		UIDialogLogin login = Add<UIDialogLogin>(d);
-		login.message = MpT("Message", panel, "Enter your name");
+		login.message = Label(panel, "Message", "Enter your name");
 		GameObject field = Obj("InputField", panel, typeof(MyInput));
 		login.inputField = field.GetComponent<MyInput>();
-		login.username = MpT("Text", field.transform);
+		login.username = Label(field.transform, "Text");
 		login.inputField.textComponent = login.username;
 		Obj("OK", panel, typeof(Button));
 		return d;
@@ -177,8 +161,8 @@ public static partial class SceneTable {
 		GameObject d = Obj(name, null, typeof(RectTransform));
 		Transform panel = Obj("Panel", d.transform, typeof(RectTransform)).transform;
 		UIDialogTwoButtonMulti dialog = Add<UIDialogTwoButtonMulti>(d);
-		dialog.content = MpT("Content", panel, content);
-		dialog.sub_content = MpT("SubContent", panel);
+		dialog.content = Label(panel, "Content", content);
+		dialog.sub_content = Label(panel, "SubContent");
 		Obj("Yes", panel, typeof(Button));
 		Obj("No", panel, typeof(Button));
 		return d;

@@ -9,12 +9,10 @@ namespace Facebook.Unity
 	public delegate void HideUnityDelegate(bool isUnityShown);
 	public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-	public enum HttpMethod { GET, POST, DELETE }
+	public enum HttpMethod { GET }
 
 	public interface IResult
 	{
-		string Error { get; }
-		bool Cancelled { get; }
 		IDictionary<string, object> ResultDictionary { get; }
 	}
 
@@ -23,8 +21,6 @@ namespace Facebook.Unity
 
 	class Result : ILoginResult, IGraphResult
 	{
-		public string Error { get; set; }
-		public bool Cancelled { get; set; }
 		public IDictionary<string, object> ResultDictionary { get; set; } = new Dictionary<string, object>();
 		public AccessToken AccessToken { get; set; }
 	}
@@ -61,10 +57,7 @@ namespace Facebook.Unity
 		{
 			var result = new Result();
 			if (string.IsNullOrEmpty(TestUser))
-			{
-				result.Cancelled = true;
 				Engine.Out.WriteLine("facebook: login cancelled");
-			}
 			else
 			{
 				int colon = TestUser.IndexOf(':');
@@ -86,8 +79,6 @@ namespace Facebook.Unity
 			var result = new Result();
 			if (query.StartsWith("/me") && IsLoggedIn)
 				result.ResultDictionary = new Dictionary<string, object> { { "id", AccessToken.CurrentAccessToken.UserId }, { "name", name } };
-			else
-				result.Error = "not available here";
 			callback?.Invoke(result);
 		}
 	}

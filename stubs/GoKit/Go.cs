@@ -8,18 +8,17 @@ public enum GoEaseType { Linear, QuartInOut }
 
 public class GoTweenConfig
 {
-	internal readonly List<(int kind, Vector3 value, bool relative)> props = new List<(int, Vector3, bool)>(); // kind: 0 position, 1 localPosition, 2 scale
+	internal readonly List<(int kind, Vector3 value)> props = new List<(int, Vector3)>(); // kind: 0 position, 1 localPosition, 2 scale
 	internal float delay;
-	internal GoEaseType easeType;
 
-	GoTweenConfig Add(int kind, Vector3 value, bool relative) { props.Add((kind, value, relative)); return this; }
+	GoTweenConfig Add(int kind, Vector3 value) { props.Add((kind, value)); return this; }
 
-	public GoTweenConfig position(Vector3 endValue, bool isRelative = false) => Add(0, endValue, isRelative);
-	public GoTweenConfig localPosition(Vector3 endValue, bool isRelative = false) => Add(1, endValue, isRelative);
-	public GoTweenConfig scale(float endValue, bool isRelative = false) => Add(2, new Vector3(endValue, endValue, endValue), isRelative);
-	public GoTweenConfig scale(Vector3 endValue, bool isRelative = false) => Add(2, endValue, isRelative);
+	public GoTweenConfig position(Vector3 endValue, bool isRelative = false) => Add(0, endValue);
+	public GoTweenConfig localPosition(Vector3 endValue, bool isRelative = false) => Add(1, endValue);
+	public GoTweenConfig scale(float endValue, bool isRelative = false) => Add(2, new Vector3(endValue, endValue, endValue));
+	public GoTweenConfig scale(Vector3 endValue, bool isRelative = false) => Add(2, endValue);
 	public GoTweenConfig setDelay(float seconds) { delay = seconds; return this; }
-	public GoTweenConfig setEaseType(GoEaseType type) { easeType = type; return this; }
+	public GoTweenConfig setEaseType(GoEaseType type) => this;
 }
 
 public class AbstractGoTween
@@ -56,7 +55,7 @@ public class GoTween : AbstractGoTween
 		for (int i = 0; i < start.Length; i++)
 		{
 			var p = config.props[i];
-			Set(p.kind, Vector3.Lerp(start[i], p.relative ? start[i] + p.value : p.value, t));
+			Set(p.kind, Vector3.Lerp(start[i], p.value, t));
 		}
 		onUpdate?.Invoke(this);
 		return t >= 1;

@@ -18,7 +18,6 @@ namespace Parse
 		public string ClassName { get; }
 		public string ObjectId { get; internal set; }
 		public DateTime? CreatedAt { get; internal set; }
-		public DateTime? UpdatedAt { get; internal set; }
 		public bool IsDirty => ObjectId == null || dirty.Count > 0;
 
 		// A missing key throws KeyNotFoundException, as in Parse.
@@ -103,7 +102,7 @@ namespace Parse
 			{
 				case "objectId": ObjectId = (string)value; break;
 				case "createdAt": CreatedAt = Db.Time((string)value); break;
-				case "updatedAt": UpdatedAt = Db.Time((string)value); break;
+				case "updatedAt": break;
 				default: data[key] = value; break;
 			}
 		}

@@ -1,4 +1,4 @@
-// Stand-in for spine-unity: SkeletonDataAsset (Spine.Unity) reads the layout file; SkeletonAnimation (global, as GamePlay, Pack and Settings use it without an import) plays each animation for 1 s of game time, then raises state.Complete (again each second when loop is set).
+// Stand-in for spine-unity: SkeletonDataAsset (Spine.Unity) reads the layout file; SkeletonAnimation (global, as GamePlay, Pack and Settings use it without an import) plays each animation for 1 s of game time, then raises state.Complete.
 using System;
 using Spine;
 using UnityEngine;
@@ -17,19 +17,17 @@ namespace Spine.Unity
 
 public class SkeletonAnimation : MonoBehaviour
 {
-	public bool loop;
-	public int sortingOrder;
 	[NonSerialized] Spine.AnimationState animationState;
 	float played;
 	int loops;
 
 	public Spine.AnimationState state => animationState ?? (animationState = new Spine.AnimationState());
 
-	public void setSortingOrder(int order) => sortingOrder = order;
+	public void setSortingOrder(int order) { }
 
 	void Update()
 	{
-		if (loops > 0 && !loop) return;
+		if (loops > 0) return;
 		played += Time.deltaTime;
 		if (played < 1f) return;
 		played -= 1f;

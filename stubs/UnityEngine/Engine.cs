@@ -148,9 +148,7 @@ namespace UnityEngine
         internal static GameObject LoadPrefab(string path)
         {
             if (prefabCache.TryGetValue(path, out var p)) return p;
-            Func<GameObject> f = null;
-            foreach (var kv in Prefabs) if (string.Equals(kv.Key, path, StringComparison.OrdinalIgnoreCase)) { f = kv.Value; break; }
-            if (f == null) return null;
+            if (!Prefabs.TryGetValue(path, out var f)) return null;
             GameObject root = null;
             Build(() => root = f(), true);
             return prefabCache[path] = root;

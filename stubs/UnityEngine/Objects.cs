@@ -28,11 +28,8 @@ namespace UnityEngine
         internal Object ShallowCopy() => (Object)MemberwiseClone();
 
         public static Object Instantiate(Object original) => Copier.Instantiate(original, null, false, null);
-        public static Object Instantiate(Object original, Transform parent) => Copier.Instantiate(original, parent, false, null);
-        public static Object Instantiate(Object original, Transform parent, bool worldPositionStays) => Copier.Instantiate(original, parent, worldPositionStays, null);
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Copier.Instantiate(original, null, false, (position, rotation));
         public static T Instantiate<T>(T original) where T : Object => (T)Copier.Instantiate(original, null, false, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Copier.Instantiate(original, parent, false, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Copier.Instantiate(original, null, false, (position, rotation));
 
         public static void Destroy(Object obj) { if (!(obj is null) && !obj.destroyed && !Engine.doomed.Contains(obj)) Engine.doomed.Add(obj); }
@@ -52,6 +49,7 @@ namespace UnityEngine
                     Engine.world.Remove(g); g.destroyed = true;
                     foreach (var c in g.comps) { if (c is MonoBehaviour mb) { mb.StopAllCoroutines(); Engine.behaviours.Remove(mb); } c.destroyed = true; }
                     if (g.hidden != null) foreach (var h in g.hidden) DestroyNow(h);
+                    if (g.transform.ghosts != null) foreach (var t in g.transform.ghosts.Values) DestroyNow(t.go);
                 }
             }
             else if (obj is Transform) { }
@@ -190,11 +188,7 @@ namespace UnityEngine
         public Transform transform => go.transform;
         public override string name { get => go.name; set => go.name = value; }
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>(false);
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
     }
 
     public class Behaviour : Component

@@ -42,7 +42,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Engine.Out.WriteLine(message ?? "Null");
-        public static void Log(object message, Object context) => Log(message);
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }

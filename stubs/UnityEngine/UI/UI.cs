@@ -6,7 +6,6 @@ namespace UnityEngine.EventSystems
     public class UIBehaviour : MonoBehaviour { }
     public class EventSystem : UIBehaviour { }
     public class PointerEventData { public PointerEventData(EventSystem eventSystem) { } }
-    public interface IPointerClickHandler { void OnPointerClick(PointerEventData eventData); }
 }
 
 namespace UnityEngine.UI
@@ -33,11 +32,9 @@ namespace UnityEngine.UI
 
     public struct ColorBlock
     {
-        public Color normalColor { get; set; }
         public Color disabledColor { get; set; }
         public static ColorBlock defaultColorBlock => new ColorBlock
         {
-            normalColor = Color.white,
             disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f)
         };
     }
@@ -54,9 +51,9 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        float min, max = 1, v;
+        float max = 1, v;
         public float maxValue { get => max; set { max = value; this.value = v; } }
-        public float value { get => v; set => v = Mathf.Clamp(value, min, max); }
+        public float value { get => v; set => v = Mathf.Clamp(value, 0, max); }
     }
 
     public class ScrollRect : UIBehaviour
@@ -64,7 +61,7 @@ namespace UnityEngine.UI
         public float verticalNormalizedPosition { get; set; }
     }
 
-    public class InputField : Selectable, IPointerClickHandler
+    public class InputField : Selectable
     {
         string t = "";
         public string text { get => t; set { t = value ?? ""; if (characterLimit > 0 && t.Length > characterLimit) t = t.Substring(0, characterLimit); if (textComponent != null) textComponent.text = t; } }
