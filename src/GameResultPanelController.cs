@@ -22,6 +22,7 @@ public class GameResultPanelController : MonoBehaviour {
 		if (myScore > opponentScore) {
 			resultText.text = "YOU WON";
 			SoundManager.instance.PlaySingle(SoundManager.instance.game_win);
+			AchievementManager.instance.RegisterEvent(AchievementType.TOTAL_WON_MULTIPLAYERS);
 		} else if (myScore < opponentScore) {
 			resultText.text = "YOU LOST";
 			SoundManager.instance.PlaySingle(SoundManager.instance.game_lose);

@@ -138,6 +138,7 @@ public class InAppManager : MonoBehaviour, IStoreListener {
 	public PurchaseProcessingResult ProcessPurchase (PurchaseEventArgs e) {
 		string id = e.purchasedProduct.definition.id;
 		Grant (id);
+		AnalyticsManager.instance.PurchasedItem (id);
 		if (onPurchaseSuccess != null) {
 			onPurchaseSuccess (id);
 		}

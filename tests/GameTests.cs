@@ -225,7 +225,7 @@ public class GameTests {
 		Assert.Contains("purchase hint5: failed (unpaid)", play.Run("call BuyHints.buyHINT5"));
 		Assert.Equal(0, PlayerPrefs.GetInt("HINT"));
 		StoreStandIn.PayNext();
-		play.Run("call BuyHints.buyHINT20");
+		Assert.Contains("analytics: Purchase Item {ItemName=hint20}", play.Run("call BuyHints.buyHINT20"));
 		Assert.Equal(20, PlayerPrefs.GetInt("HINT"));
 		Assert.Contains("Count \"20\"", Tree(play, "/Canvas/Controls"));
 		play.Run("call BuyHints.OnClickWatchVideo", "call BuyHints.OnClickWatchVideo");

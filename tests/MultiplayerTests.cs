@@ -172,9 +172,14 @@ public class MultiplayerTests {
 		PlayLevel(a, false);
 		Has(Close(a), "GameResultPanel\n      Result \"YOU WON\"\n      Score \"4 : 0\"");
 		Has(a.Run(Tab("History", "/Multiplayer/MenuMultiplayer").Prepend("call GameResultPanelController.OnClickClose").ToArray()), "WinLoss \"YOU WON\"", "WonLost \"1 : 0\"");
+		string won = "achievement: " + AchievementIDs.achievement_amateur_player + ": 1 steps";
+		Has(a.Out.ToString(), won);
+		Assert.Equal(1, PlayerPrefs.GetInt("TOTAL_WONGAME_MULTI"));
 		b = Enter("device2");
 		Has(b.Run("tree /Multiplayer"), "Status \"YOUR TURN\"");
 		Has(b.Run("call User.OnClick", "seconds 1", "tree /Multiplayer"), "Result \"YOU LOST\"\n      Score \"0 : 4\"", "titleRound \"Round 6\"");
+		Assert.DoesNotContain(won, b.Out.ToString());
+		Assert.False(PlayerPrefs.HasKey("TOTAL_WONGAME_MULTI"));
 		Assert.True(Match.Get<bool>("hasSeenResult"));
 	}
 
