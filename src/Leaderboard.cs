@@ -103,6 +103,7 @@ public class Leaderboard : MonoBehaviour {
 		Task queryTask = (Task)query.FindAsync().ContinueWith(t => {
 			if (t.IsFaulted || t.IsCanceled) {
 				MyDebug.LogI("Error get leaderboard");
+				ldstate = LDSTATE.UNLOAD;
 			} else {
 			    results = t.Result;
 					DoOnMainThread.instans.QueueOnMainThread(() => {
@@ -287,7 +288,7 @@ public class Leaderboard : MonoBehaviour {
 		for (int i = 0; i < contanView.childCount; i++) {
 			if (i < 3) {
 				contanView.GetChild(i).gameObject.SetActive(false);
-			} else if (contanView.GetChild(i).gameObject != seeMoreBtn){
+			} else if (contanView.GetChild(i).gameObject != seeMoreBtn && !Lus.Contains(contanView.GetChild(i).gameObject)){
 				Lus.Add (contanView.GetChild(i).gameObject);
 				contanView.GetChild(i).gameObject.SetActive(false);
 			}
@@ -310,6 +311,9 @@ public class Leaderboard : MonoBehaviour {
 		query.FirstAsync().ContinueWith(t1 => {
 			if (t1.IsFaulted || t1.IsCanceled) {
 				MyDebug.LogI ("Error get leaderboard");
+				DoOnMainThread.instans.QueueOnMainThread(() => {
+					loadingMyinfotxt.text = "play and get your score!";
+				});
 			} else {
 				score = t1.Result.Get<int>("score");
 				MultiplayerManager.instance.playerScore = score;

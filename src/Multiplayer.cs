@@ -140,6 +140,8 @@ public class Multiplayer : MonoBehaviour {
 					MultiplayerManager.instance.refresh ();
 
 					loaded = false;
+
+					StartCoroutine(wait(1f));
 				}
 				else
 				{
@@ -326,6 +328,13 @@ public class Multiplayer : MonoBehaviour {
 					GameManager.instance.playStyle = PlayType.MENU;
 					BackKey ();
 				};
+			} else {
+
+				DestroyDialogLoading ();
+
+				GameObject dialog = (GameObject)Instantiate (Resources.Load ("Dialog/UIDialogOK"));
+				dialog.transform.SetParent(gameObject.transform, false);
+				dialog.GetComponent<UIDialogOK> ().text.text = "Connection error! Please try again later.";
 			}
 		}
 	}
@@ -429,9 +438,17 @@ public class Multiplayer : MonoBehaviour {
 							}
 								
 						}
+						else
+						{
+							TimedOut();
+						}
 
 
 					});
+				}
+				else
+				{
+					TimedOut();
 				}
 
 

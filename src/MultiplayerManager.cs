@@ -227,7 +227,14 @@ public class MultiplayerManager : MonoBehaviour
         ParseQuery<ParseObject> queryFB = new ParseQuery<ParseObject>("_User").WhereEqualTo("userId", AccessToken.CurrentAccessToken.UserId);
         queryFB.CountAsync().ContinueWith(c =>
         {
-            if (c.Result > 0)
+            if (c.IsFaulted || c.IsCanceled)
+            {
+                DoOnMainThread.instans.QueueOnMainThread(() =>
+                {
+                    GameObject.Find("/CanvasLeaderBoard").GetComponent<Leaderboard>().OnFBLoginCancel();
+                });
+            }
+            else if (c.Result > 0)
             {
                 DoOnMainThread.instans.QueueOnMainThread(() =>
                 {
@@ -247,9 +254,19 @@ public class MultiplayerManager : MonoBehaviour
     {
         if (!ParseFacebookUtils.IsLinked(ParseUser.CurrentUser))
         {
-            ParseFacebookUtils.LinkAsync(ParseUser.CurrentUser, AccessToken.CurrentAccessToken.UserId, AccessToken.CurrentAccessToken.TokenString, AccessToken.CurrentAccessToken.ExpirationTime);
-            FetchFBProfile();
-            InstallationDevice(AccessToken.CurrentAccessToken.UserId);
+            ParseFacebookUtils.LinkAsync(ParseUser.CurrentUser, AccessToken.CurrentAccessToken.UserId, AccessToken.CurrentAccessToken.TokenString, AccessToken.CurrentAccessToken.ExpirationTime).ContinueWith(t =>
+            {
+                DoOnMainThread.instans.QueueOnMainThread(() =>
+                {
+                    if (t.IsFaulted || t.IsCanceled)
+                    {
+                        GameObject.Find("/CanvasLeaderBoard").GetComponent<Leaderboard>().OnFBLoginCancel();
+                        return;
+                    }
+                    FetchFBProfile();
+                    InstallationDevice(AccessToken.CurrentAccessToken.UserId);
+                });
+            });
         }
 
     }
@@ -323,13 +340,18 @@ public class MultiplayerManager : MonoBehaviour
                 {"newUserId", newId },
                 {"userId", oldId }
         };
-        ParseCloud.CallFunctionAsync<string>("modifyData", para);
-        ParseCloud.CallFunctionAsync<string>("modifyResult", para);
-        ParseCloud.CallFunctionAsync<string>("modifyHistory", para);
-        ParseCloud.CallFunctionAsync<string>("modifyLeaderBoard", para).ContinueWith(con =>
+        Task.WhenAll(ParseCloud.CallFunctionAsync<string>("modifyData", para),
+        ParseCloud.CallFunctionAsync<string>("modifyResult", para),
+        ParseCloud.CallFunctionAsync<string>("modifyHistory", para),
+        ParseCloud.CallFunctionAsync<string>("modifyLeaderBoard", para)).ContinueWith(con =>
         {
             DoOnMainThread.instans.QueueOnMainThread(() =>
             {
+                if (con.IsFaulted || con.IsCanceled)
+                {
+                    TimedOut();
+                    return;
+                }
                 ButtonFB job = GameObject.Find("/CanvasLeaderBoard/Leaderboard/Scroll View/loading/FBLogin").GetComponent<ButtonFB>();
                 job.SetImageFBLogOut();
                 Multiplayer multi = Multiplayer.instance;
@@ -366,6 +388,13 @@ public class MultiplayerManager : MonoBehaviour
                     DoOnMainThread.instans.QueueOnMainThread(() =>
                     {
                         Multiplayer.instance.ShowEndMatchResult();
+                    });
+                }
+                else
+                {
+                    DoOnMainThread.instans.QueueOnMainThread(() =>
+                    {
+                        TimedOut();
                     });
                 }
             });
@@ -415,6 +444,13 @@ public class MultiplayerManager : MonoBehaviour
                         });
                     }
                 }
+                else
+                {
+                    DoOnMainThread.instans.QueueOnMainThread(() =>
+                    {
+                        TimedOut();
+                    });
+                }
             });
         }
     }
@@ -437,7 +473,8 @@ public class MultiplayerManager : MonoBehaviour
     {
         MyDebug.LogI("Register");
         ParseInstallation installation = ParseInstallation.CurrentInstallation;
-        ParseUser user = new ParseUser() { Username = installation.DeviceToken, Password = "123" };
+        if (!PlayerPrefs.HasKey("PASSWORD")) PlayerPrefs.SetString("PASSWORD", Guid.NewGuid().ToString("N"));
+        ParseUser user = new ParseUser() { Username = installation.DeviceToken, Password = PlayerPrefs.GetString("PASSWORD") };
         user["userId"] = "null";
         user["displayName"] = name;
         Multiplayer.instance.ShowDialogLoading();
@@ -446,7 +483,7 @@ public class MultiplayerManager : MonoBehaviour
     public void Login()
     {
         MyDebug.LogI("Login");
-        ParseUser.LogInAsync(ParseInstallation.CurrentInstallation.DeviceToken, "123").ContinueWith(t =>
+        ParseUser.LogInAsync(ParseInstallation.CurrentInstallation.DeviceToken, PlayerPrefs.GetString("PASSWORD")).ContinueWith(t =>
         {
             if (t.IsFaulted || t.IsCanceled)
             {
@@ -640,13 +677,13 @@ public class MultiplayerManager : MonoBehaviour
         if (isfull)
         {
             data = ParseUser.CurrentUser.Get<string>("userId");
-            data += now.Day.ToString() + now.Month.ToString() + now.Year.ToString();
-            data += now.Hour.ToString() + now.Minute.ToString() + now.Second.ToString();
+            data += now.Day.ToString("00") + now.Month.ToString("00") + now.Year.ToString();
+            data += now.Hour.ToString("00") + now.Minute.ToString("00") + now.Second.ToString("00");
         }
         else
         {
-            data = now.Day.ToString() + now.Month.ToString() + now.Year.ToString();
-            data += now.Hour.ToString() + now.Minute.ToString() + now.Second.ToString();
+            data = now.Day.ToString("00") + now.Month.ToString("00") + now.Year.ToString();
+            data += now.Hour.ToString("00") + now.Minute.ToString("00") + now.Second.ToString("00");
         }
         return data;
     }

@@ -22,9 +22,9 @@ public class MyInput : InputField {
 		
 		if(chr == "_backspace"){
 			
-			// Backspace at position 0 clears the whole text instead of doing nothing.
+			// Backspace at position 0 has nothing to delete.
 			if (indexFocus == 0) {
-				sb.Remove(0, sb.Length);
+				return;
 			} else {
 				sb.Remove (indexFocus - 1, 1);
 				

@@ -1009,6 +1009,7 @@ public class Pack : GamePlay {
 	{
 				matchData.FetchAsync().ContinueWith((t)=>{
 						if(!t.IsFaulted && !t.IsCanceled){
+									startTimerSendData = false;
 									DoOnMainThread.instans.QueueOnMainThread(()=>{
 										endRoundDialogScript.enClick = true;
 										endRoundDialogScript.Act = SwitchToMultiplayerMainscreen;

@@ -48,6 +48,7 @@ public class UIDialogLogin : MonoBehaviour {
 			if (t.IsFaulted || t.IsCanceled) {
 				bool isError = false;
 				// Only the first inner exception is examined.
+				if (t.IsFaulted)
 				foreach (Exception error in t.Exception.InnerExceptions) {
 					ParseException parseError = (ParseException)error;
 					MyDebug.LogI(parseError.Message + ":" + parseError.Code);

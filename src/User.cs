@@ -43,8 +43,8 @@ public class User : MonoBehaviour {
 		timeSinceLastUpdate += Time.deltaTime;
 		if (timeSinceLastUpdate >= 1.0f)
 		{
-			// Refreshes the countdown text at most once a second.
-			timeSinceLastUpdate = 0;
+			// Refreshes the countdown text once for each second that has passed.
+			timeSinceLastUpdate -= 1.0f;
 		}
 		else
 		{
@@ -65,9 +65,8 @@ public class User : MonoBehaviour {
 				expireTxt.text = Mathf.FloorToInt(timeLeft/3600) + " Hours left";
 			}
 
-			// Subtracts only the last frame's delta, not the whole second since the last refresh,
-			// so the countdown runs slower than real time.
-			timeLeft -= Time.deltaTime;
+			// Subtracts the second since the last refresh.
+			timeLeft -= 1.0f;
 		}
 	}
 

@@ -84,6 +84,7 @@ public class MultiplayerTests {
 		// A later run signs the saved player in again.
 		a = Enter("device1");
 		Has(a.Run("tree /Multiplayer"), "Status \"Opponent's Turn\"", "Round \"Round 1/6\"", "Hours left", "Score \"0 : 0\"");
+		Has(a.Run("seconds 7300", "tree /Multiplayer/MenuMultiplayer/ScrollRect"), "TimeLeft \"45 Hours left\"");
 		// The opponent's move reaches the backend, then its push.
 		Engine.Run(() => { ParseObject m = Match; m["playTurn"] = Mm.player.Get<string>("userId"); m.SaveAsync(); });
 		Has(a.Run("push {\"notify\":\"true\"}", "seconds 1", "tree /Multiplayer/MenuMultiplayer/ScrollRect"), "Status \"YOUR TURN\"");
@@ -109,6 +110,15 @@ public class MultiplayerTests {
 		Has(PlayLevel(a, true), "Puzzle complete\\nYour time:");
 		Has(Close(a), "Status \"Opponent's Turn\"", "Name \"Opponent\"", "Round \"Round 1/6\"");
 		Assert.Single(Round("1").Get<List<object>>("playerData"));
+	}
+
+	[Fact]
+	public void ABoardLeftAfterItsSpinIsPlayedFromTheListAndTheListComesBack() {
+		NewMatch("Alice");
+		Play a = Enter("device1");
+		a.Run("call User.OnClick", "seconds 1", "call UIDialogForMulti.CloseDialog /Canvas/Dialogs/UIDialogStartGameMulti(Clone)", "seconds 1", "tap 10 10");
+		a.Run("call UIGameManager.OnClickOption", "call UIDialogTwoButtonMulti.OnClickYes", "seconds 2");
+		Has(Close(a), "Status \"Opponent's Turn\"", "Round \"Round 1/6\"");
 	}
 
 	[Fact]
@@ -202,6 +212,8 @@ public class MultiplayerTests {
 			Has(s, "Top1\n          Avatar [defaultAvatar]\n          Bg\n          Rank \"1\"\n          Name \"Player11\"\n          Score \"110\"",
 				"MyInfo\n      Avatar [defaultAvatar]\n      Bg\n      Rank \"12\"\n      Name \"Alice Smith\"", "SeeMore");
 			Assert.Equal(7, s.Split('\n').Count(l => l.Contains("Rank(Clone)")));
+			// Closed and opened again, seeMore adds rows of its own, not ones on show.
+			a.Run(Tab("Games", "").Concat(Tab("LeaderBoard", "/CanvasLeaderBoard")).ToArray());
 			s = a.Run("call Leaderboard.seeMore 10", "tree /CanvasLeaderBoard");
 			Assert.Equal(9, s.Split('\n').Count(l => l.Contains("Rank(Clone)")));
 			Assert.DoesNotContain("SeeMore", s);
