@@ -637,6 +637,10 @@ public class AchievementManager : MonoBehaviour {
 					// which the once-per-user flag above relies on.
 					ReportProgress(progressAchievements[i]);
 				}
+				// The level totals above come from the saved stars, which already hold the cached
+				// level counts, so those are cleared rather than sent again.
+				PlayerPrefs.SetInt(CACHED_TOTAL_COMPLETE_LEVELS, 0);
+				PlayerPrefs.SetInt(CACHED_TOTAL_COMPLETED_LEVELS_PERFECT, 0);
 				PlayerPrefs.SetInt("REPORT_ACHIEVEMENT" + Social.localUser.id, 1);
 				PlayerPrefs.Save();
 			}
@@ -728,7 +732,8 @@ public class AchievementManager : MonoBehaviour {
 	
 	public void RegisterEvent(AchievementType type, int boardSize = 0) {
 		// While signed out, every event type is only counted locally. The counts are added to the
-		// next report of the same type after sign-in.
+		// next report of the same type after sign-in; a first sync's level totals already hold the
+		// level counts and clear them.
 		if (!IsLoggedIn()) {
 			CacheProgress(type, boardSize);
 			return;

@@ -58,8 +58,8 @@ public class GameManager : MonoBehaviour {
 
 	/// <summary>
 	/// Waits one frame, and is skipped once BATCHFREE is nonzero. Both message fields are written
-	/// in the continuation, so they can change some time after Start. On a fault or cancel they
-	/// keep their previous values.
+	/// together on the main thread after the query returns, so they can change some time after
+	/// Start. On a fault or cancel they keep their previous values.
 	/// </summary>
 	IEnumerator batchRedeemUseParse(){
 		yield return null;
@@ -71,8 +71,10 @@ public class GameManager : MonoBehaviour {
 					Debug.Log("can't get query");
 				}
 				else{
-					serverMessage = t.Result.Get<string>("message");
-					serverHasMessage = t.Result.Get<bool>("showappgratis");
+					DoOnMainThread.instans.QueueOnMainThread(() => {
+						serverMessage = t.Result.Get<string>("message");
+						serverHasMessage = t.Result.Get<bool>("showappgratis");
+					});
 				}
 			});
 		}

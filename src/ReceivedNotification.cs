@@ -41,8 +41,9 @@ public class ReceivedNotification : MonoBehaviour {
 
 					PlayerPrefs.SetString("PUSHTEST", "OK");
 			}
-			// This runs after the branch above, so "PUSHTEST" always ends as "NO".
-			PlayerPrefs.SetString("PUSHTEST", "NO");
+			else {
+				PlayerPrefs.SetString("PUSHTEST", "NO");
+			}
 			MultiplayerManager.instance.receivedPush = true;
 
 		};     

@@ -11,9 +11,7 @@ public class TapDaqManager : MonoBehaviour {
 	public void onTapDaqClick(){
 		TapdaqNativeAd tapDaqNativeAd = TapdaqNativeAdsManager.instance.nativeAd;
 		if (tapDaqNativeAd != null) {
-			// The impression is sent together with the click, so it is reported only when tapped,
-			// not on display.
-			Tapdaq.SendNativeImpression (tapDaqNativeAd);
+			// The impression was reported when the ad was shown, in Start.
 			Tapdaq.SendNativeClick (tapDaqNativeAd);
 		}
 	}
@@ -29,6 +27,7 @@ public class TapDaqManager : MonoBehaviour {
                 // Pixels-per-unit of 1 and a full-texture rect map the creative one texel per
                 // unit, pivoted at its centre.
                 adPlaceholder.sprite = Sprite.Create(tapDaqNativeAd.creativeImage, new Rect(0f, 0f, creativeW, creativeH), new Vector2(0.5f, 0.5f), 1f); //1st create a sprite from the tapdaq creativeImage texture
+                Tapdaq.SendNativeImpression (tapDaqNativeAd);
             }
             else
             {

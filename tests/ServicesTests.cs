@@ -84,8 +84,12 @@ public class ServicesTests {
 	[Fact]
 	public void TheMainMenuShowsTheLargerPortraitBannerOfferedAtBootAndATapReportsIt() {
 		var play = new Play();
-		Assert.Contains("  NativeAd\n    Creative\n", play.Run("seconds 0.8", "tree /Canvas/MenuFirst"));
-		Assert.Contains("tapdaq: impression Medium\ntapdaq: click Medium\n", play.Run("call TapDaqManager.onTapDaqClick"));
+		string o = play.Run("seconds 0.8", "tree /Canvas/MenuFirst");
+		Assert.Contains("  NativeAd\n    Creative\n", o);
+		Assert.Contains("tapdaq: impression Medium\n", o);
+		o = play.Run("call TapDaqManager.onTapDaqClick");
+		Assert.Contains("tapdaq: click Medium\n", o);
+		Assert.DoesNotContain("impression", o);
 	}
 
 	[Fact]
@@ -124,6 +128,7 @@ public class ServicesTests {
 		Progress("Saigon", 125, 3);
 		Progress("Hanoi", 5, 1);
 		PlayerPrefs.SetInt("TOTAL_WONGAME_MULTI", 3);
+		PlayerPrefs.SetInt("CACHED_TOTAL_COMPLETE_LEVELS", 4); // finished signed out: already in the stars
 		play.Run("frames 1");
 		string o = play.Out.ToString();
 		Assert.Contains("play games: activated\n", o);
@@ -135,6 +140,7 @@ public class ServicesTests {
 		Assert.Contains($"achievement: {AchievementIDs.achievement_semipro_player}: 3 steps\n", o);
 		Assert.DoesNotContain(AchievementIDs.achievement_hanoi_explorer, o);
 		Assert.Equal(1, Pref("REPORT_ACHIEVEMENTlocal"));
+		Assert.Equal(0, Pref("CACHED_TOTAL_COMPLETE_LEVELS"));
 		play = new Play(freshFiles: false);
 		Assert.DoesNotContain("achievement:", play.Run("frames 1"));
 		for (int i = 0; i < 9; i++) Engine.Run(() => AchievementManager.instance.RegisterEvent(AchievementType.TOTAL_COMPLETE_LEVELS));
@@ -218,7 +224,7 @@ public class ServicesTests {
 		var admin = new ParseObject("admin");
 		admin["message"] = "Free today"; admin["showappgratis"] = true;
 		admin.SaveAsync().Wait();
-		play.Run("frames 2");
+		play.Run("frames 3");
 		Assert.Equal("Free today", GameManager.instance.serverMessage);
 		Assert.True(GameManager.instance.serverHasMessage);
 		play = new Play();
