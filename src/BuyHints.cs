@@ -98,6 +98,11 @@ public class BuyHints : MonoBehaviour {
                         watchVideo.interactable = true;
                         ResetVideoAds();
                     }
+                    else if (PlayerPrefs.GetInt("VIDEOADS_NUMAVAIABLE", 2) > 0)
+                    {
+                        textWatchVideo.gameObject.SetActive(false);
+                        watchVideo.interactable = true;
+                    }
                 }
                 else
                 {

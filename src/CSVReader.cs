@@ -44,7 +44,7 @@ public class CSVReader {
 				// else stays a string.
 				if (int.TryParse(value, out n)) {
 					finalvalue = n;
-				} else if (float.TryParse(value, out f)) {
+				} else if (float.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out f)) {
 					finalvalue = f;
 				}
 				entry[header[j]] = finalvalue;

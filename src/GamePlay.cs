@@ -2366,9 +2366,9 @@ public abstract class GamePlay : MonoBehaviour {
         if (houselv3.Count == 0)
         {
             int hsLv2 = (int)(total * 35f / 100);
-            if (houselv1.Count > hsLv2)
+            if (hsLv2 > houselv2.Count)
             {
-                int numberLv1tolv2 = houselv1.Count - hsLv2;
+                int numberLv1tolv2 = hsLv2 - houselv2.Count;
                 for (int i = 0; i < numberLv1tolv2; i++)
                 {
                     Transform item = houselv1[0];
@@ -2378,9 +2378,9 @@ public abstract class GamePlay : MonoBehaviour {
 
                 }
             }
-            else if (hsLv2 > houselv1.Count)
+            else if (houselv2.Count > hsLv2)
             {
-                int numberLv1tolv2 = hsLv2 - houselv1.Count;
+                int numberLv1tolv2 = houselv2.Count - hsLv2;
                 for (int i = 0; i < numberLv1tolv2; i++)
                 {
                     Transform item = houselv2[0];

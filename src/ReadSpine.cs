@@ -20,6 +20,8 @@ public class ReadSpine : MonoBehaviour {
 
         // Quiet mode, so a missing atlas or JSON yields null without logging.
         SkeletonData temSkeData = this.GetSkeletonData(true);
+        if (temSkeData == null)
+            return;
         List<string> listName = new List<string>();
         // The name list rejects duplicates, so each item name appears once.
         foreach(SpineInfo info in temSkeData.ReadSpine)

@@ -58,6 +58,8 @@ public class ShareImage : MonoBehaviour {
 			screen.SetActive(false);
 			picture.transform.localScale = new Vector2(1,1);
 			picture.SetActive(false);
+			Destroy(sp);
+			Destroy(screenTexture);
 		});
 		byte[] dataToSave = screenTexture.EncodeToPNG();
 		string destination = Path.Combine(Application.persistentDataPath,  "citylines-screenshot.png");
@@ -75,7 +77,7 @@ public class ShareImage : MonoBehaviour {
 			intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"),  content);
 			intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_SUBJECT"),   subject);
 			intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TITLE"),   subject);
-			intentObject.Call<AndroidJavaObject>("setType", "image/jpeg");
+			intentObject.Call<AndroidJavaObject>("setType", "image/png");
 			AndroidJavaClass unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 			AndroidJavaObject currentActivity = unity.GetStatic<AndroidJavaObject>("currentActivity");
 			currentActivity.Call("startActivity",intentObject);

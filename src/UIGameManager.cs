@@ -82,6 +82,7 @@ public class UIGameManager : MonoBehaviour
 		var buttonRetry = RetryButton.GetComponent<Button>();
 		ColorBlock colorBlock = buttonPre.colors;
 		colorBlock.disabledColor = Color.gray;
+		buttonPre.colors = colorBlock;
 		buttonNext.colors = buttonPre.colors;
 		buttonRetry.colors = buttonPre.colors;
 		buttonPre.interactable = CanGoNextLevel();
@@ -751,7 +752,7 @@ public class UIGameManager : MonoBehaviour
 			if ((pack.move > pack.circleCount + 3 && PlayerPrefs.GetString("STARS_INFO_MOVE", "ON") == "ON") || (GameManager.instance.plusForPefectMove == 0 && PlayerPrefs.GetString("STARS_INFO_2X2", "ON") == "ON"))
 			{
 				ShowStarInfoDialog();
-				if (GameManager.instance.plusForPefectMove == 0)
+				if (GameManager.instance.plusForPefectMove == 0 && PlayerPrefs.GetString("STARS_INFO_2X2", "ON") == "ON")
 				{
 					PlayerPrefs.SetString("STARS_INFO_2X2", "OFF");
 					PlayerPrefs.Save();

@@ -280,6 +280,12 @@ public class GameTests {
 		play.Run(Solve());
 		Assert.DoesNotContain("StarInfo", play.Run("seconds 4", "tree /Canvas"));
 		Assert.Equal("ON", PlayerPrefs.GetString("STARS_INFO_2X2", "ON"));
+		// The 2x2 rule already shown: a 2x2 block over the move limit switches the move rule off.
+		play = Open("Amsterdam", 20, prefs: () => PlayerPrefs.SetString("STARS_INFO_2X2", "OFF"));
+		play.Run(Tap(11, 20, 11, 20, 11));
+		play.Run(Draw(With2x2));
+		Assert.Contains("StarInfo", play.Run("seconds 4", "tree /Canvas"));
+		Assert.Equal("OFF", PlayerPrefs.GetString("STARS_INFO_MOVE", "ON"));
 	}
 
 	[Fact]

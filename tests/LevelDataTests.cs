@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -24,5 +25,18 @@ public class LevelDataTests {
 		Assert.Equal(new[] { "4" }, gm.dataLevel["Da Nang"][2].bridges);
 		Assert.Equal(new[] { "6", "18" }, gm.dataLevel["Hanoi"][7].bridges);
 		Assert.Single(gm.dataLevel["PackMulti9"]);
+	}
+
+	[Fact]
+	public void DecimalsReadAlikeWhereTheLocaleWritesADecimalComma() {
+		var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		comma.NumberFormat.NumberGroupSeparator = ".";
+		CultureInfo.CurrentCulture = comma;
+		try {
+			Assert.Equal(1.5f, CSVReader.Read(new TextAsset("Level,Speed\n1,1.5\n"))[0]["Speed"]);
+		} finally {
+			CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+		}
 	}
 }
