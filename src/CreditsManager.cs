@@ -10,9 +10,11 @@ public class CreditsManager : MonoBehaviour {
 
     bool canDestroyCredits;    
 	
-	void Update () {
+	void Awake () {
         timer.Elapsed += OnTimedEvent;
+	}
 
+	void Update () {
         if (animatorCredits != null && canDestroyCredits)
         {
             // Destroy only once the closing clip, played backwards at speed -1, has run past its

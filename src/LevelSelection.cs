@@ -122,7 +122,7 @@ public class LevelSelection : MonoBehaviour
                 }
                 else if (Input.GetTouch(0).phase == TouchPhase.Moved)
                 {
-                    if (Mathf.Abs(Mathf.Abs(clickVector3.x) - Mathf.Abs(xDowTocuh)) >= 15)
+                    if (Mathf.Abs(clickVector3.x - xDowTocuh) >= 15)
                     {
                         moved = true;
                     }
@@ -312,7 +312,7 @@ public class LevelSelection : MonoBehaviour
                 loadstar(Display[0], tmpMatrix - indexDis);
             }
         }
-        else if (indexDisplay.Equals(Display[0]) || indexDisplay.Equals(Display[Display.Count - 1]))
+        else
         {
             changeIndexDislay(indexDis);
         }

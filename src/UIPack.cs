@@ -29,7 +29,7 @@ public class UIPack : MonoBehaviour
     {
         tweenConfigDefault = new GoTweenConfig()
             .setEaseType(GoEaseType.QuartInOut)
-            .position(new Vector2(0, 0));
+            .localPosition(new Vector2(0, 0));
     }
     // Use this for initialization
     void Start()

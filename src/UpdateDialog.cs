@@ -28,7 +28,7 @@ public class UpdateDialog : MonoBehaviour
 		btnUpdateText.text = button_ok_text;
 		btnCancelText.text = button_cancel_text;
 		
-		// A forced update hides Cancel, so the store button is the only way out of the dialog.
+		// A forced update hides Cancel, and the store button leaves the dialog up, so there is no way past it.
 		if (isForceUpdate) {
 			buttonCancel.SetActive (false);
 
@@ -46,7 +46,8 @@ public class UpdateDialog : MonoBehaviour
 	public void OnUpdateClick(){
 		SoundManager.instance.SoundButton ();
 		Application.OpenURL("market://details?id=com.tornelin.citylines2");
-		Destroy (gameObject);
+		if (buttonCancel.activeSelf)
+			Destroy (gameObject);
 	}
 	
 	public void OnCancelClick(){

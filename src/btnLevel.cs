@@ -58,7 +58,10 @@ public class btnLevel : MonoBehaviour
             // A release more than 20 world units sideways from the press is treated as a swipe and
             // does not fire onClick.
             if (Mathf.Abs(newp.x) > 20)
+            {
+                OnMouseExit();
                 return;
+            }
         }
 
         touchdown = false;

@@ -134,6 +134,8 @@ public class MenuTests {
 		play.Run("back", "call PackManager.onSaigonClick", "seconds 0.2");
 		Assert.DoesNotContain("exception", play.Run(Swipe));
 		Assert.True(GM.packIndex == 2 && GM.matrixIndex == 6 && GameObject.Find(Grid + "Page1").transform.localPosition.x == 0);
+		play.Run("touch down 900 960", "touch move 850 960", "touch up 850 960", "seconds 0.2");   // too short to page: the middle page settles back
+		Assert.True(GM.packIndex == 2 && GameObject.Find(Grid + "Page1").transform.localPosition.x == 0);
 		play.Run("touch down 200 960", "touch move 300 960", "touch move 400 960", "touch up 400 960", "seconds 0.2");
 		Assert.True(GM.packIndex == 1 && GM.matrixIndex == 5);
 		play.Run(Swipe);
@@ -214,7 +216,7 @@ public class MenuTests {
 			play = Run(16060305, true);
 			Assert.True(Shown(dialog + "Update") && !Shown(dialog + "Cancel"));
 			Assert.Contains("open url: market://details?id=", play.Run("call UpdateDialog.OnUpdateClick"));
-			Assert.False(Shown("/Canvas/UIDialogUpdate(Clone)"));
+			Assert.True(Shown("/Canvas/UIDialogUpdate(Clone)"));
 			Run(16060304, false);
 			Assert.True(Shown("/Canvas/MenuFirst") && !Shown("/Canvas/UIDialogUpdate(Clone)"));
 		} finally {
