@@ -652,8 +652,7 @@ public class AchievementManager : MonoBehaviour {
 	
 	private void UnlockAchievement(MyAchievement ach, bool isIncremental) 
 	{
-		// The check uses the local CurrentStep against StepToUnlock, so it reads what this object
-		// holds, not the server state.
+		// The check reads the service's record of the achievement, not the local CurrentStep.
 		if (ach.IsUnlocked()) {
 			return;
 		}

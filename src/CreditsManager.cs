@@ -10,11 +10,11 @@ public class CreditsManager : MonoBehaviour {
 
     bool canDestroyCredits;    
 	
-	void Awake () {
-        timer.Elapsed += OnTimedEvent;
-	}
-
 	void Update () {
+        // Taken off first, so the handler stays subscribed once however many frames run.
+        timer.Elapsed -= OnTimedEvent;
+        timer.Elapsed += OnTimedEvent;
+
         if (animatorCredits != null && canDestroyCredits)
         {
             // Destroy only once the closing clip, played backwards at speed -1, has run past its
