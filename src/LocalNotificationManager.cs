@@ -47,12 +47,12 @@ public class LocalNotificationManager : MonoBehaviour
 
 	private bool isSydneyUnlocked(PackStats rioPack)
 	{
-		return rioPack.TotalCompletedLevels >= 100;
+		return rioPack.TotalCompletedLevels >= Const.UNLOCK_SYDNEY_LEVEL;
 	}
 
 	private bool isNewYorkUnlocked(PackStats sydneyPack)
 	{
-		return sydneyPack.TotalCompletedLevels >= 100;
+		return sydneyPack.TotalCompletedLevels >= Const.UNLOCK_NEWYORK_LEVEL;
 	}
 
 	private void ScheduleLocalNotification()
@@ -142,12 +142,12 @@ public class LocalNotificationManager : MonoBehaviour
 
 			// Cycles through the shuffled packs until packs plus the multiplayer message total
 			// nine. For example, 2 packs and 1 multi message give 8 pack entries. A longer list is
-			// not trimmed. halfPacksDay is nonzero here, so the modulo is defined.
-			int halfPacksDay = randomOrderPacks.Count;
+			// not trimmed. shuffledPackCount is nonzero here, so the modulo is defined.
+			int shuffledPackCount = randomOrderPacks.Count;
 			int copyIndex = 0;
 			while (randomOrderPacks.Count < 9 - messages.Count) {
 				randomOrderPacks.Add (randomOrderPacks [copyIndex]);
-				copyIndex = (copyIndex + 1) % halfPacksDay;
+				copyIndex = (copyIndex + 1) % shuffledPackCount;
 			}
 
 			for (int i = 0; i < randomOrderPacks.Count; ++i) {
