@@ -20,8 +20,8 @@ public class ReceivedNotification : MonoBehaviour {
 			foreach (var key in args.Payload.Keys)
 			{
 				if(key == "notify"){
-					string t = args.Payload[key] as string;
-					if(t == "true"){
+					string notify = args.Payload[key] as string;
+					if(notify == "true"){
 						hasNotificationKey = true;
 					}
 					else
@@ -36,8 +36,8 @@ public class ReceivedNotification : MonoBehaviour {
 			if (PlayerPrefs.GetString("APPPAUSE") == "ON" || hasNotificationKey) {
 					AndroidJavaClass helperClass = new AndroidJavaClass("com.parse.ParsePushUnityHelper");
 					AndroidJavaClass classPlayer=new AndroidJavaClass("com.unity3d.player.UnityPlayer");  
-					AndroidJavaObject obj=classPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-					helperClass.CallStatic("handleParsePushNotificationReceived", obj , args.StringPayload);
+					AndroidJavaObject currentActivity=classPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+					helperClass.CallStatic("handleParsePushNotificationReceived", currentActivity , args.StringPayload);
 
 					PlayerPrefs.SetString("PUSHTEST", "OK");
 			}
@@ -54,26 +54,26 @@ public class ReceivedNotification : MonoBehaviour {
 		if (ParseUser.CurrentUser != null) {
 			string userId = ParseUser.CurrentUser.Get<string>("userId");
 
-			string idd = null;
+			string installationUserId = null;
 			
-			ParseInstallation installationId = ParseInstallation.CurrentInstallation;
-			installationId.TryGetValue("userId", out idd);
+			ParseInstallation installation = ParseInstallation.CurrentInstallation;
+			installation.TryGetValue("userId", out installationUserId);
 			// Saves only when the installation's userId differs, avoiding a write on every start.
-			if (userId != idd) {
-				installationId["userId"] = userId;
-				installationId.SaveAsync();
+			if (userId != installationUserId) {
+				installation["userId"] = userId;
+				installation.SaveAsync();
 			}
 		}
 	}
 //	Kiểm tra múi giờ
 	IEnumerator InstallationDevice()
 	{
-		string timeZ = string.Empty;
+		string timeZone = string.Empty;
 		
 		// The Java call below needs the current thread attached to the JVM.
 		AndroidJNI.AttachCurrentThread();
 		AndroidJavaClass androidClass = new AndroidJavaClass ("com.android.mysupport.Time");
-		timeZ = androidClass.CallStatic<String>("getTimeZoneLocal");
+		timeZone = androidClass.CallStatic<String>("getTimeZoneLocal");
 
 		// Waits three seconds before touching the installation; the time zone is already read by
 		// then.
@@ -81,8 +81,8 @@ public class ReceivedNotification : MonoBehaviour {
 		
 		ParseInstallation installation = ParseInstallation.CurrentInstallation;
 		// A null time zone on the installation always triggers a save.
-		if (installation.TimeZone == null || !installation.TimeZone.Equals(timeZ)) {
-			installation.TimeZone = timeZ;
+		if (installation.TimeZone == null || !installation.TimeZone.Equals(timeZone)) {
+			installation.TimeZone = timeZone;
 			installation.SaveAsync();
 		}
 	}
