@@ -55,12 +55,11 @@ public class ScreenManager : MonoBehaviour
 				
 			}
 			//		check the current pack position
-			string ShowPackKey = packKey;
 			string testShowValue = string.Empty;
 			for(int i=1; i <= 150;i++){
 				testShowValue = testShowValue + i + "-";
 			}
-			PlayerPrefs.SetString(ShowPackKey, testShowValue);
+			PlayerPrefs.SetString(packKey, testShowValue);
 		}
 		
 		PlayerPrefs.Save();
@@ -81,8 +80,8 @@ public class ScreenManager : MonoBehaviour
 			// Opening the exit dialog switches the state, so a second back press dismisses it
 			// instead of opening another.
 			Dialog = Resources.Load ("Dialog/UIDialogTwoButton") as GameObject;
-				GameObject newDialogMultiPlayer = (GameObject)Instantiate (Dialog);
-			    newDialogMultiPlayer.transform.SetParent (FindObjectOfType<UImanager> ().transform, false);
+				GameObject exitDialog = Instantiate (Dialog);
+			    exitDialog.transform.SetParent (FindObjectOfType<UImanager> ().transform, false);
 				screenType = ScreenType.DIALOGEXITGAME;
 			break;
 		// Back is ignored on this screen.
@@ -103,7 +102,7 @@ public class ScreenManager : MonoBehaviour
 			FindObjectOfType<UIDialogOK> ().CloseDialog (instance.preScreen [instance.preScreen.Count - 1]);
 			break;
 		case ScreenType.CREDITS:
-			FindObjectOfType<CreditsManager> ().OnBackClickCredits ((Animator)instance.preScreen [instance.preScreen.Count - 1].GetComponent<Animator> ());
+			FindObjectOfType<CreditsManager> ().OnBackClickCredits (instance.preScreen [instance.preScreen.Count - 1].GetComponent<Animator> ());
 			break;
 		case ScreenType.SETTINGSMENU:
 			FindObjectOfType<Settings> ().OnClickClose (instance.preScreen [instance.preScreen.Count - 1]);
