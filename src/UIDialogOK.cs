@@ -49,11 +49,11 @@ public class UIDialogOK : MonoBehaviour
 		});
 	}
 
-	private void OnBack (GameObject store)
+	private void OnBack (GameObject dialog)
 	{
 		// Removes the dialog from the back stack if it was added; Act runs last.
-		ScreenManager.instance.preScreen.Remove (store);
-		Destroy (store);
+		ScreenManager.instance.preScreen.Remove (dialog);
+		Destroy (dialog);
 		if (Act != null) {
 			Act ();
 		}
