@@ -58,10 +58,10 @@ public class CreditsScreen : MonoBehaviour {
 		// Parents taller than 2048 have the start position shifted up by the extra height, so a
 		// 2400-high parent shifts it by 352.
 		if (parentHeight > 2048)
-			quickHack = (float) parentHeight -2048;		
+			quickHack = parentHeight -2048;		
 		
 		// Starts the panel below the parent, half of both heights plus offset under the centre.
-		pos.y = -(((float) height+ (float) parentHeight)/2 + offset - quickHack);
+		pos.y = -((height+ parentHeight)/2 + offset - quickHack);
 		transform.position = pos;
 		versionText.text = "Version: " + Version.strVersionNumber + " (" + Version.strBuildNumber + ")";
 	}
@@ -74,9 +74,9 @@ public class CreditsScreen : MonoBehaviour {
 		
 		Vector3 pos = transform.position;
 		if (parentHeight > 2048)
-			quickHack = (float) parentHeight -2048;		
+			quickHack = parentHeight -2048;		
 		
-		pos.y = -(((float) height+ (float) parentHeight)/2 + offset- quickHack);
+		pos.y = -((height+ parentHeight)/2 + offset- quickHack);
 		transform.position = pos;
 		
 		
