@@ -55,7 +55,7 @@ public class SwichMenu : MonoBehaviour
 		float ratio = (float)Screen.width / (float)Screen.height;
 		if (ratio > 0.7f)
 			return;
-		RectTransform tit = titleText.GetComponent<RectTransform> ();
-		tit.anchoredPosition = new Vector2 (0, -300);
+		RectTransform titleRect = titleText.GetComponent<RectTransform> ();
+		titleRect.anchoredPosition = new Vector2 (0, -300);
 	}
 }
