@@ -8,7 +8,7 @@ public class btnLevel : MonoBehaviour
 
     private bool touchdown;
 
-    private Vector3 p;
+    private Vector3 touchDownPoint;
 
     public Color normalColor
     {
@@ -37,7 +37,7 @@ public class btnLevel : MonoBehaviour
         if (Input.touchCount > 0)
         {
             Camera cam = Camera.main;
-            p = cam.ScreenToWorldPoint(Input.GetTouch(0).position);
+            touchDownPoint = cam.ScreenToWorldPoint(Input.GetTouch(0).position);
         }
     }
 
@@ -54,10 +54,10 @@ public class btnLevel : MonoBehaviour
             return;
         if (Input.touchCount > 0)
         {
-            var newp = p - Camera.main.ScreenToWorldPoint(Input.GetTouch(0).position);
+            var drag = touchDownPoint - Camera.main.ScreenToWorldPoint(Input.GetTouch(0).position);
             // A release more than 20 world units sideways from the press is treated as a swipe and
             // does not fire onClick.
-            if (Mathf.Abs(newp.x) > 20)
+            if (Mathf.Abs(drag.x) > 20)
             {
                 OnMouseExit();
                 return;
