@@ -10,7 +10,7 @@ public class Settings : MonoBehaviour
 	public UnityEngine.UI.Text soundText;
 	public UnityEngine.UI.Text musicText;
 	public GameObject panelTutorial;
-	private GameObject go;
+	private GameObject tutorial;
 	private SkeletonAnimation ske;
 	public GameObject tutorialBridge;
 	private float delayAnim = 1.5f;
@@ -38,7 +38,7 @@ public class Settings : MonoBehaviour
 		// ske is only set while the tutorial runs, so this guards against closing twice.
 		if (ske != null) {
 			StopAllCoroutines ();
-			Object.Destroy (go);
+			Object.Destroy (tutorial);
 			ske = null;
 			panelTutorial.gameObject.SetActive (false);
 			ScreenManager.instance.screenType = ScreenManager.ScreenType.SETTINGSMENU;
@@ -110,11 +110,11 @@ public class Settings : MonoBehaviour
 		//Loading TutorialScreen
 		SoundManager.instance.SoundButton ();
 		panelTutorial.gameObject.SetActive (true);
-		go = (GameObject)Instantiate (tutorialBridge, Vector3.zero, Quaternion.identity);
-		go.transform.SetParent (panelTutorial.transform, false);
-		go.transform.localPosition = Vector3.zero;
-		go.transform.localScale = new Vector3 (1f, 1f, 1f);
-		ske = go.GetComponent<SkeletonAnimation> ();
+		tutorial = Instantiate (tutorialBridge, Vector3.zero, Quaternion.identity);
+		tutorial.transform.SetParent (panelTutorial.transform, false);
+		tutorial.transform.localPosition = Vector3.zero;
+		tutorial.transform.localScale = new Vector3 (1f, 1f, 1f);
+		ske = tutorial.GetComponent<SkeletonAnimation> ();
 		// When the animation completes, OnComplete starts a wait and then rebuilds the tutorial,
 		// looping it.
 		ske.state.Complete += new Spine.AnimationState.CompleteDelegate (OnComplete);
@@ -146,12 +146,12 @@ public class Settings : MonoBehaviour
 		// Holds for delayAnim (1.5s) between loops; the fresh copy restarts the animation from the
 		// start.
 		yield return new WaitForSeconds (delayAnim);
-		Object.Destroy (go);
-		go = (GameObject)Instantiate (tutorialBridge, Vector3.zero, Quaternion.identity);
-		go.transform.SetParent (panelTutorial.transform, false);
-		go.transform.localPosition = Vector3.zero;
-		go.transform.localScale = new Vector3 (1f, 1f, 1f);
-		ske = go.GetComponent<SkeletonAnimation> ();
+		Object.Destroy (tutorial);
+		tutorial = Instantiate (tutorialBridge, Vector3.zero, Quaternion.identity);
+		tutorial.transform.SetParent (panelTutorial.transform, false);
+		tutorial.transform.localPosition = Vector3.zero;
+		tutorial.transform.localScale = new Vector3 (1f, 1f, 1f);
+		ske = tutorial.GetComponent<SkeletonAnimation> ();
 		ske.state.Complete += new Spine.AnimationState.CompleteDelegate (OnComplete);
 	}
 }
