@@ -9,7 +9,7 @@ public class PackManager : MonoBehaviour
     public Sprite[] ImageCities;
     private Color titleColor;
     public GameObject MenuNext;
-    StateType stateTmp;
+    StateType stateBeforeStore;
 
     /// <summary>
     /// Restores the banner image and title for the pack chosen before, matching only normal pack
@@ -51,7 +51,7 @@ public class PackManager : MonoBehaviour
     /// </summary>
     public void buyHint(GameObject store)
     {
-        stateTmp = GameManager.instance.stateType;
+        stateBeforeStore = GameManager.instance.stateType;
         GameManager.instance.stateType = StateType.PAUSE;
         store.SetActive(true);
         // Only the first child is scaled, so the store's first child must be the panel that pops
@@ -75,7 +75,7 @@ public class PackManager : MonoBehaviour
 
     void onbackstore(GameObject store)
     {
-        GameManager.instance.stateType = stateTmp;
+        GameManager.instance.stateType = stateBeforeStore;
         store.SetActive(false);
     }
     #endregion
@@ -152,9 +152,7 @@ public class PackManager : MonoBehaviour
         SoundManager.instance.SoundButton();
         // Sydney opens only after 100 finished Rio de Janeiro levels; UIPack.loadCountMapFinish
         // hides the lock with the same threshold.
-        int levelNumber_RioDeJaneiro = 100;
-        bool checkUnlock = CheckUnlock("Rio de Janeiro", levelNumber_RioDeJaneiro);
-        if (!checkUnlock)
+        if (!CheckUnlock("Rio de Janeiro", Const.UNLOCK_SYDNEY_LEVEL))
         {
             nomalPack.ShowDialogSuggest(Texts.TXT_DIALOG_UNLOCK_SYDNEY_CONDITIONS);
             return;
@@ -176,9 +174,7 @@ public class PackManager : MonoBehaviour
         SoundManager.instance.SoundButton();
         // New York opens only after 100 finished Sydney levels, matching the lock hidden in
         // UIPack.loadCountMapFinish.
-        int levelNumber_Sydney = 100;
-        bool checkUnlock = CheckUnlock("Sydney", levelNumber_Sydney);
-        if (!checkUnlock)
+        if (!CheckUnlock("Sydney", Const.UNLOCK_NEWYORK_LEVEL))
         {
             nomalPack.ShowDialogSuggest(Texts.TXT_DIALOG_UNLOCK_NEWYORK_CONDITIONS);
             return;
@@ -385,13 +381,11 @@ public class PackManager : MonoBehaviour
         // Indexes past the end of ImageCities are ignored, leaving the current image in place.
         if (index >= ImageCities.Length)
             return;
-        // The X and Y names are crossed: handleImageX holds the sprite's pixel height and
-        // handleImageY its pixel width.
-        float handleImageX = ImageCities[index].bounds.size.y * ImageCities[index].pixelsPerUnit;
-        float handleImageY = ImageCities[index].bounds.size.x * ImageCities[index].pixelsPerUnit;
+        float imageHeight = ImageCities[index].bounds.size.y * ImageCities[index].pixelsPerUnit;
+        float imageWidth = ImageCities[index].bounds.size.x * ImageCities[index].pixelsPerUnit;
         // Width is fixed at 1536 and height keeps the sprite's aspect ratio; a 1024 by 768 sprite
         // gives 1536 by 1152.
-        Vector2 sizeImage = new Vector2(1536f, 1536f * handleImageX / handleImageY);
+        Vector2 sizeImage = new Vector2(1536f, 1536f * imageHeight / imageWidth);
         imageCity.GetComponent<Image>().sprite = ImageCities[index];
         imageCity.GetComponent<RectTransform>().sizeDelta = sizeImage;
     }
