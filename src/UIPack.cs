@@ -60,16 +60,16 @@ public class UIPack : MonoBehaviour
     {
     }
 
-    private bool ObjectContentVector(Vector2 vec, params GameObject[] goj)
+    private bool ObjectContentVector(Vector2 vec, params GameObject[] objects)
     {
-        for (var i = 0; i < goj.Length; i++)
+        for (var i = 0; i < objects.Length; i++)
         {
             //get witdh and height of object
-            var rect = goj[i].GetComponent<RectTransform>();
+            var rect = objects[i].GetComponent<RectTransform>();
             var objectWidth = rect.rect.width;
             var objectHeight = rect.rect.height;
             //get position of object
-            var posObject = (Vector2)goj[i].transform.position;
+            var posObject = (Vector2)objects[i].transform.position;
             //calculator distance of vector and object
             var distance = vec - posObject;
             if (Mathf.Abs(distance.x) < objectWidth && Mathf.Abs(distance.y) < objectHeight)
@@ -213,14 +213,14 @@ public class UIPack : MonoBehaviour
             row.transform.GetChild(i % numNommalPack).transform.GetChild(3).GetComponent<Text>().text =
                         map_count + " / " + GameManager.instance.dataLevel[packname[i]].Count;
 
-            if (packname[i].Equals("Rio de Janeiro") && (map_count >= 100))
+            if (packname[i].Equals("Rio de Janeiro") && (map_count >= Const.UNLOCK_SYDNEY_LEVEL))
             {
                 // Child 4 of a pack button is its lock overlay; packs[0] and packs[1] are the
                 // Sydney and New York buttons, which open at 100 finished levels of the pack
                 // before them.
                 packs[0].GetChild(4).gameObject.SetActive(false);
             }
-            if (packname[i].Equals("Sydney") && (map_count >= 100))
+            if (packname[i].Equals("Sydney") && (map_count >= Const.UNLOCK_NEWYORK_LEVEL))
             {
                 packs[1].GetChild(4).gameObject.SetActive(false);
             }
