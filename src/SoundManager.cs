@@ -152,26 +152,26 @@ public class SoundManager : MonoBehaviour
 	public void soundFinishLine (int index)
 	{
 		switch (index) {
-		case 6:
+		case Const.TERRAIN_STREET:
 			this.PlaySingle (road_finish);
 			break;
-		case 8:
+		case Const.TERRAIN_RAILWAY:
 			this.PlaySingle (train_finish);
 			break;
-		case 2:
+		case Const.TERRAIN_FLOWER:
 			this.PlaySingle (flower_finish);
 			break;
-		case 0:
-		case 1:
-		case 5:
-		case 7:
-		case 9:
+		case Const.TERRAIN_DESERT:
+		case Const.TERRAIN_ROCK:
+		case Const.TERRAIN_WOOD:
+		case Const.TERRAIN_WALL1:
+		case Const.TERRAIN_WALL2:
 			this.PlaySingle (land_appear);
 			break;
-		case 3:
+		case Const.TERRAIN_WATER:
 			this.PlaySingle (river_finish);
 			break;
-		case 4:
+		case Const.TERRAIN_TREE:
 			this.PlaySingle (tree_finish);
 			break;
 		default :
