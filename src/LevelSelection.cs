@@ -8,7 +8,7 @@ public class LevelSelection : MonoBehaviour
 {
     private const int CONST_DISPLAY = 1325;
     public int numberTransformGid;
-    private int tmpNumberGid;
+    private int gridCount;
     private float swipeDistan = 100;
     private int numFocus = 100;
     private Vector2 delta = Vector2.zero;
@@ -19,8 +19,8 @@ public class LevelSelection : MonoBehaviour
     public GameObject btnPack;
     private GameObject[] DisplayTmp;
 
-    int tmpMatrix = 1;
-    float DowX, xDowTocuh, UpX;
+    int currentPackIndex = 1;
+    float DowX, touchDownX, UpX;
     int indexDis;
     GameObject indexDisplay, nextDisplay;
     bool onehit, up, changedIndex;
@@ -76,7 +76,7 @@ public class LevelSelection : MonoBehaviour
     public void setNumberGid(int num)
     {
         numberTransformGid = num;
-        tmpNumberGid = num;
+        gridCount = num;
     }
 
     public void loadallstar()
@@ -102,7 +102,7 @@ public class LevelSelection : MonoBehaviour
                 Vector3 clickVector3 = cam.ScreenToWorldPoint(Input.GetTouch(0).position);
                 delta = clickVector3 - indexDisplay.transform.localPosition;
                 DowX = clickVector3.x;
-                xDowTocuh = clickVector3.x;
+                touchDownX = clickVector3.x;
             }
             if (Input.GetTouch(0).phase == TouchPhase.Stationary || Input.GetTouch(0).phase == TouchPhase.Moved)
             {
@@ -122,7 +122,7 @@ public class LevelSelection : MonoBehaviour
                 }
                 else if (Input.GetTouch(0).phase == TouchPhase.Moved)
                 {
-                    if (Mathf.Abs(clickVector3.x - xDowTocuh) >= 15)
+                    if (Mathf.Abs(clickVector3.x - touchDownX) >= 15)
                     {
                         moved = true;
                     }
@@ -160,8 +160,8 @@ public class LevelSelection : MonoBehaviour
         if (indexDisplay.transform.localPosition.x < -swipeDistan && !indexDisplay.Equals(Display[Display.Count - 1]))
         {
 
-            tmpMatrix++;
-            GameManager.instance.packIndex = tmpMatrix;
+            currentPackIndex++;
+            GameManager.instance.packIndex = currentPackIndex;
             changedIndex = true;
 #if UNITY_TVOS
 		Debug.Log ("mouseUp" + GameManager.instance.packName + "" + GameManager.instance.matrixIndex);
@@ -177,7 +177,7 @@ public class LevelSelection : MonoBehaviour
 	                GameManager.instance.matrixIndex += 1;
 	                break;
                 case "Tokyo":
-                    if (tmpMatrix > 3)
+                    if (currentPackIndex > 3)
                     {
                         GameManager.instance.matrixIndex = 9;
                     }
@@ -188,7 +188,7 @@ public class LevelSelection : MonoBehaviour
                     break;
                 case "London":
                 case "Paris":
-                    GameManager.instance.matrixIndex = (tmpMatrix < 3) ? 8 : (tmpMatrix >= 3 && tmpMatrix < 5) ? 9 : 10;
+                    GameManager.instance.matrixIndex = (currentPackIndex < 3) ? 8 : (currentPackIndex >= 3 && currentPackIndex < 5) ? 9 : 10;
                     break;
                 default:
                     break;
@@ -209,34 +209,34 @@ public class LevelSelection : MonoBehaviour
                 changeIndexDislay(indexDis);
 
                 Text textTmp = Display[Display.Count - 1].GetComponentInChildren<Text>();
-                textTmp.text = "" + (tmpMatrix + (Display.Count - 1 - indexDis));
+                textTmp.text = "" + (currentPackIndex + (Display.Count - 1 - indexDis));
 
 				switch (GameManager.instance.packName) {
 				case "Da Nang":
-					textTmp.text = DaNangLevelHeaders [tmpMatrix + (Display.Count - 2 - indexDis)];
+					textTmp.text = DaNangLevelHeaders [currentPackIndex + (Display.Count - 2 - indexDis)];
 					break;
 				case "Saigon":
-					textTmp.text = SaigonLevelHeaders[tmpMatrix + (Display.Count - 2 - indexDis)];
+					textTmp.text = SaigonLevelHeaders[currentPackIndex + (Display.Count - 2 - indexDis)];
 					break;
 				case "Kid":
-					textTmp.text = KidLevelHeaders[tmpMatrix + (Display.Count - 2 - indexDis)];
+					textTmp.text = KidLevelHeaders[currentPackIndex + (Display.Count - 2 - indexDis)];
 					break;
 				case "Amsterdam":
-					textTmp.text = AmsterdamLevelHeaders[tmpMatrix + (Display.Count - 2 - indexDis)];
+					textTmp.text = AmsterdamLevelHeaders[currentPackIndex + (Display.Count - 2 - indexDis)];
 					break;
 				default:
 					textTmp.text = "";
 					break;
 				}
-                loadstar(Display[Display.Count - 1], tmpMatrix + (Display.Count - 1 - indexDis));
+                loadstar(Display[Display.Count - 1], currentPackIndex + (Display.Count - 1 - indexDis));
             }
             delta = p - indexDisplay.transform.localPosition;
         }
 
         else if (indexDisplay.transform.localPosition.x > swipeDistan && !indexDisplay.Equals(Display[0]))
         {
-            tmpMatrix--;
-            GameManager.instance.packIndex = tmpMatrix;
+            currentPackIndex--;
+            GameManager.instance.packIndex = currentPackIndex;
             changedIndex = true;
 #if UNITY_TVOS
 		Debug.Log ("mouseUp" + GameManager.instance.packName + "" + GameManager.instance.matrixIndex);
@@ -252,7 +252,7 @@ public class LevelSelection : MonoBehaviour
 					GameManager.instance.matrixIndex -= 1;
 					break;
                 case "Tokyo":
-                    if (tmpMatrix > 3)
+                    if (currentPackIndex > 3)
                     {
                         GameManager.instance.matrixIndex = 9;
                     }
@@ -263,12 +263,12 @@ public class LevelSelection : MonoBehaviour
                     break;
                 case "London":
                 case "Paris":
-                    GameManager.instance.matrixIndex = (tmpMatrix < 3) ? 8 : (tmpMatrix >= 3 && tmpMatrix < 5) ? 9 : 10;
+                    GameManager.instance.matrixIndex = (currentPackIndex < 3) ? 8 : (currentPackIndex >= 3 && currentPackIndex < 5) ? 9 : 10;
                     break;
                 default:
                     break;
             }
-            if (indexDisplay.Equals(Display[Display.Count - 1]) || (numberTransformGid == tmpNumberGid))
+            if (indexDisplay.Equals(Display[Display.Count - 1]) || (numberTransformGid == gridCount))
             {
                 changeIndexDislay(indexDis - 1);
                 delta = p - indexDisplay.transform.localPosition;
@@ -290,26 +290,26 @@ public class LevelSelection : MonoBehaviour
                 changeIndexDislay(indexDis);
 
                 Text textTmp = Display[0].GetComponentInChildren<Text>();
-                textTmp.text = "" + (tmpMatrix - indexDis);
+                textTmp.text = "" + (currentPackIndex - indexDis);
 
 				switch (GameManager.instance.packName) {
 				case "Da Nang":
-					textTmp.text = DaNangLevelHeaders[tmpMatrix - indexDis - 1];
+					textTmp.text = DaNangLevelHeaders[currentPackIndex - indexDis - 1];
 					break;
 				case "Saigon":
-					textTmp.text = SaigonLevelHeaders[tmpMatrix - indexDis -1];
+					textTmp.text = SaigonLevelHeaders[currentPackIndex - indexDis -1];
 					break;
 				case "Kid":
-					textTmp.text = KidLevelHeaders[tmpMatrix-indexDis-1];
+					textTmp.text = KidLevelHeaders[currentPackIndex-indexDis-1];
 					break;
 				case "Amsterdam":
-					textTmp.text = AmsterdamLevelHeaders[tmpMatrix-indexDis-1];
+					textTmp.text = AmsterdamLevelHeaders[currentPackIndex-indexDis-1];
 					break;
 				default:
 					textTmp.text = "";
 					break;
 				}
-                loadstar(Display[0], tmpMatrix - indexDis);
+                loadstar(Display[0], currentPackIndex - indexDis);
             }
         }
         else
@@ -382,8 +382,8 @@ public class LevelSelection : MonoBehaviour
 
     public void resetall()
     {
-        numberTransformGid = tmpNumberGid;
-        tmpMatrix = 1;
+        numberTransformGid = gridCount;
+        currentPackIndex = 1;
         indexDis = 0;
         resetParam();
 
@@ -418,8 +418,8 @@ public class LevelSelection : MonoBehaviour
 
     void focusMid(int index)
     {
-        numberTransformGid = tmpNumberGid - (index - 2);
-        tmpMatrix = index;
+        numberTransformGid = gridCount - (index - 2);
+        currentPackIndex = index;
         indexDis = 1;
         resetParam();
 
@@ -454,7 +454,7 @@ public class LevelSelection : MonoBehaviour
     public void focusLast()
     {
         numberTransformGid = 3;
-        tmpMatrix = tmpNumberGid;
+        currentPackIndex = gridCount;
         indexDis = 2;
         resetParam();
 
@@ -465,43 +465,43 @@ public class LevelSelection : MonoBehaviour
             switch (GameManager.instance.packName)
             {
                 case "Saigon":
-                    Display[i].GetComponentInChildren<Text>().text = SaigonLevelHeaders[i + (tmpNumberGid - 3)];
+                    Display[i].GetComponentInChildren<Text>().text = SaigonLevelHeaders[i + (gridCount - 3)];
                     break;
 				case "Da Nang":
-					Display[i].GetComponentInChildren<Text>().text = DaNangLevelHeaders[i + (tmpNumberGid - 3)];
+					Display[i].GetComponentInChildren<Text>().text = DaNangLevelHeaders[i + (gridCount - 3)];
 					break;
 				case "Kid":
-					Display[i].GetComponentInChildren<Text>().text = KidLevelHeaders[i+(tmpNumberGid-3)];
+					Display[i].GetComponentInChildren<Text>().text = KidLevelHeaders[i+(gridCount-3)];
 					break;
 				case "Amsterdam":
-					Display[i].GetComponentInChildren<Text>().text = AmsterdamLevelHeaders[i+(tmpNumberGid-3)];
+					Display[i].GetComponentInChildren<Text>().text = AmsterdamLevelHeaders[i+(gridCount-3)];
 					break;
 				default:
 					Display[i].GetComponentInChildren<Text>().text = "";
 					break;
             }
 
-            loadstar(Display[i], i + (tmpNumberGid - 2));
+            loadstar(Display[i], i + (gridCount - 2));
         }
 
         changeIndexDislay(indexDis);
     }
 
-    public void setDisplayIndex(int dinndex)
+    public void setDisplayIndex(int index)
     {
-        if (dinndex == 1)
+        if (index == 1)
         {
             loadstar(indexDisplay, GameManager.instance.packIndex);
             loadallstar();
             resetall();
         }
-        else if (dinndex == tmpNumberGid)
+        else if (index == gridCount)
         {
             focusLast();
         }
         else
         {
-            focusMid(dinndex);
+            focusMid(index);
         }
     }
 
@@ -606,7 +606,7 @@ public class LevelSelection : MonoBehaviour
 
     public int getPackIndex()
     {
-        return tmpMatrix;
+        return currentPackIndex;
     }
 
     void resetStars(GameObject display, int packindex)
@@ -688,7 +688,7 @@ public class LevelSelection : MonoBehaviour
     GameObject InitUIElement(GameObject prefab, Transform parent)
     {
         //create new GameObject to this parent 
-        GameObject buttonTmp = Instantiate(prefab) as GameObject;
+        GameObject buttonTmp = Instantiate(prefab);
 
         //set parent and scale
         buttonTmp.transform.SetParent(parent);
