@@ -164,7 +164,7 @@ public class AchievementManager : MonoBehaviour {
 		"Champion", 500, AchievementType.TOTAL_WON_MULTIPLAYERS, string.Empty
 	);
 	
-	private MyAchievement ACHIEVEMENTS_MULTI_AMATEUR6X6 = new MyAchievement(AchievementIDs.achievement_amateur__6x6,
+	private MyAchievement ACHIEVEMENTS_MULTI_AMATEUR6x6 = new MyAchievement(AchievementIDs.achievement_amateur__6x6,
 		"Amateur - 6x6", 5, AchievementType.TOTAL_WON_ROUNDS, string.Empty
 	);
 	private MyAchievement ACHIEVEMENTS_MULTI_SEMIPRO6x6 = new MyAchievement(AchievementIDs.achievement_semipro__6x6,
@@ -455,7 +455,7 @@ public class AchievementManager : MonoBehaviour {
 		
 		wonRoundMultiAchievements = new Dictionary<int, List<MyAchievement>>();
 		wonRoundMultiAchievements.Add(6, new List<MyAchievement>() {
-					ACHIEVEMENTS_MULTI_AMATEUR6X6, ACHIEVEMENTS_MULTI_SEMIPRO6x6, ACHIEVEMENTS_MULTI_PROFESSIONAL6x6, ACHIEVEMENTS_MULTI_WORLDCLASS6x6, ACHIEVEMENTS_MULTI_LEGENDARY6x6, ACHIEVEMENTS_MULTI_CHAMPION6x6
+					ACHIEVEMENTS_MULTI_AMATEUR6x6, ACHIEVEMENTS_MULTI_SEMIPRO6x6, ACHIEVEMENTS_MULTI_PROFESSIONAL6x6, ACHIEVEMENTS_MULTI_WORLDCLASS6x6, ACHIEVEMENTS_MULTI_LEGENDARY6x6, ACHIEVEMENTS_MULTI_CHAMPION6x6
 		});
 		wonRoundMultiAchievements.Add(7, new List<MyAchievement>() {
 					ACHIEVEMENTS_MULTI_AMATEUR7x7, ACHIEVEMENTS_MULTI_SEMIPRO7x7, ACHIEVEMENTS_MULTI_PROFESSIONAL7x7, ACHIEVEMENTS_MULTI_WORLDCLASS7x7, ACHIEVEMENTS_MULTI_LEGENDARY7x7, ACHIEVEMENTS_MULTI_CHAMPION7x7
@@ -621,7 +621,7 @@ public class AchievementManager : MonoBehaviour {
 			// Runs only once per signed-in user id: the flag is per account, so a second account
 			// on the same device gets its own full sync. After the flag is set, later sign-ins
 			// never re-send the totals, and progress goes only through RegisterEvent.
-			bool has_synced = (PlayerPrefs.GetInt("REPORT_ACHIEVEMENT" + Social.localUser.id, 0) == 1) ? true : false;
+			bool has_synced = (PlayerPrefs.GetInt("REPORT_ACHIEVEMENT" + Social.localUser.id, 0) == 1);
 			if (!has_synced ) {
 				for (int i = 0; i < successAchievements.Count; i++) {
 					MyAchievement ach = successAchievements[i];
