@@ -179,7 +179,7 @@ public class Multiplayer : MonoBehaviour {
 
 						ParseUser enemy = new ParseUser();
 
-						string currentUser = ((ParseObject)MultiplayerManager.instance.player).Get<string>("userId");
+						string currentUser = MultiplayerManager.instance.player.Get<string>("userId");
 
 						string playerID = currentMatchData.Get<string>("playerID");
 
@@ -356,9 +356,9 @@ public class Multiplayer : MonoBehaviour {
         }
         else
         {
-            string currentUser = ((ParseObject)MultiplayerManager.instance.player).Get<string>("userId");
+            string currentUser = MultiplayerManager.instance.player.Get<string>("userId");
 
-			string currentUserName = ((ParseObject)MultiplayerManager.instance.player).Get<string>("displayName");
+			string currentUserName = MultiplayerManager.instance.player.Get<string>("displayName");
 
 			var request = new Dictionary<string, object> {
 				{"userId", currentUser},
@@ -602,7 +602,7 @@ public class Multiplayer : MonoBehaviour {
 
 		// The round record stores times from the round creator's side, so they are swapped when
 		// the current user is the opponent.
-		if (currentRoundData.Get<string>("player") == ((ParseObject)MultiplayerManager.instance.player).Get<string>("userId")) {
+		if (currentRoundData.Get<string>("player") == MultiplayerManager.instance.player.Get<string>("userId")) {
 
 			uiDialogEndRound.SetTimePlayer (timePlayer);
 
@@ -616,7 +616,7 @@ public class Multiplayer : MonoBehaviour {
 		}
 
 
-		if (currentRoundData.Get<string> ("winner") == ((ParseObject)MultiplayerManager.instance.player).Get<string>("userId")) {
+		if (currentRoundData.Get<string> ("winner") == MultiplayerManager.instance.player.Get<string>("userId")) {
 
 			uiDialogEndRound.SetTitleWin(currentRoundData.Get<string> ("packName"));
 
@@ -626,7 +626,7 @@ public class Multiplayer : MonoBehaviour {
 
 			AchievementManager.instance.RegisterEvent(AchievementType.TOTAL_WON_ROUNDS, GameManager.instance.matrixIndex);
 
-		} else if (currentRoundData.Get<string> ("winner") == ((ParseObject)MultiplayerManager.instance.enemy).Get<string>("userId")) {
+		} else if (currentRoundData.Get<string> ("winner") == MultiplayerManager.instance.enemy.Get<string>("userId")) {
 
 			uiDialogEndRound.SetTitleLost(currentRoundData.Get<string> ("packName"));
 
@@ -688,7 +688,7 @@ public class Multiplayer : MonoBehaviour {
 
 		scrollView.GetComponent<SlotController>().Clear();
 
-		var query = new ParseQuery<ParseObject>("History").WhereEqualTo ("playerId", ((ParseObject)MultiplayerManager.instance.player).Get<string>("userId")).OrderByDescending ("createdAt");
+		var query = new ParseQuery<ParseObject>("History").WhereEqualTo ("playerId", MultiplayerManager.instance.player.Get<string>("userId")).OrderByDescending ("createdAt");
 
 		query.FindAsync ().ContinueWith (t => {
 
@@ -747,7 +747,7 @@ public class Multiplayer : MonoBehaviour {
 			// Yielding each iteration spreads the row creation over frames.
 			yield return new WaitForSeconds (0f);
 
-			GameObject gameObj = (GameObject)Instantiate (prefabHistory);
+			GameObject gameObj = Instantiate (prefabHistory);
 			
 			try
 			{
@@ -769,7 +769,7 @@ public class Multiplayer : MonoBehaviour {
 					// A draw is stored as the literal string "null" in winner.
 					if (listHistory [i].Get<string>("winner").ToString () == "null") {
 						userScript.SetDraw (vs);
-					} else if (listHistory [i].Get<string>("winner").ToString () == ((ParseObject)MultiplayerManager.instance.player).Get<string>("userId")) {
+					} else if (listHistory [i].Get<string>("winner").ToString () == MultiplayerManager.instance.player.Get<string>("userId")) {
 						userScript.SetWin (vs);
 					} else {
 						userScript.SetLose (vs);
@@ -792,7 +792,7 @@ public class Multiplayer : MonoBehaviour {
 
 	public void GetPlayingMatches(){
 
-		string currentUser = ((ParseObject)MultiplayerManager.instance.player).Get<string> ("userId");
+		string currentUser = MultiplayerManager.instance.player.Get<string> ("userId");
 
 
 		// Three conditions: matches the user created and has not finished, matches they joined
@@ -861,7 +861,7 @@ public class Multiplayer : MonoBehaviour {
 
 			foreach (ParseObject p in MultiplayerManager.instance.PlayingMacthes) {
 
-				if ((p ["playTurn"]).ToString () == ((ParseObject)MultiplayerManager.instance.player).Get<string>("userId")) {
+				if ((p ["playTurn"]).ToString () == MultiplayerManager.instance.player.Get<string>("userId")) {
 
 					yourTurn.Add (p);
 
@@ -889,11 +889,11 @@ public class Multiplayer : MonoBehaviour {
 			// The age is computed in UTC: local offset removed from now, minus the server
 			// CreatedAt. 172800 seconds is 48 hours, so a match created 10 hours ago shows 136800
 			// seconds left; older matches go negative.
-			GameObject m = (GameObject)Instantiate (prefabUser);
+			GameObject row = Instantiate (prefabUser);
 
-			User userScript = m.GetComponent<User> ();
+			User userScript = row.GetComponent<User> ();
 
-			scrollView.GetComponent<SlotController>().AddItem (m.transform);
+			scrollView.GetComponent<SlotController>().AddItem (row.transform);
 
 			userScript.matchData = p;
 
@@ -910,7 +910,7 @@ public class Multiplayer : MonoBehaviour {
 
 			userScript.displayName.color = newBlue;
 				
-			if (p.Get<string>("playerID") == ((ParseObject)MultiplayerManager.instance.player).Get<string>("userId")) {
+			if (p.Get<string>("playerID") == MultiplayerManager.instance.player.Get<string>("userId")) {
 
 				playingIds.Add (p.Get<string>("enemyID"));
 
@@ -926,7 +926,7 @@ public class Multiplayer : MonoBehaviour {
 
 			}
 
-			if (p.Get<string>("enemyID") == ((ParseObject)MultiplayerManager.instance.player).Get<string>("userId")) {
+			if (p.Get<string>("enemyID") == MultiplayerManager.instance.player.Get<string>("userId")) {
                 
 				playingIds.Add (p.Get<string>("playerID"));
 
@@ -956,11 +956,11 @@ public class Multiplayer : MonoBehaviour {
 
 			TimeSpan time = (DateTime.Now-nowOffset) - (DateTime)p.CreatedAt;
 
-            GameObject m = (GameObject)Instantiate (prefabUser);
+            GameObject row = Instantiate (prefabUser);
 
-			scrollView.GetComponent<SlotController>().AddItem (m.transform);
+			scrollView.GetComponent<SlotController>().AddItem (row.transform);
 
-			User userScript = m.GetComponent<User>();
+			User userScript = row.GetComponent<User>();
 
 			userScript.matchData = p;
 
@@ -977,7 +977,7 @@ public class Multiplayer : MonoBehaviour {
 			userScript.displayName.color = newRed;
 
 
-			if (p.Get<string>("playerID") == ((ParseObject)MultiplayerManager.instance.player).Get<string>("userId")) {
+			if (p.Get<string>("playerID") == MultiplayerManager.instance.player.Get<string>("userId")) {
 
 				playingIds.Add (p.Get<string>("enemyID"));
 
@@ -997,7 +997,7 @@ public class Multiplayer : MonoBehaviour {
 
 			}
 
-			if (p.Get<string>("enemyID") == ((ParseObject)MultiplayerManager.instance.player).Get<string>("userId")) {
+			if (p.Get<string>("enemyID") == MultiplayerManager.instance.player.Get<string>("userId")) {
 
 				playingIds.Add (p.Get<string>("playerID"));
 
@@ -1063,7 +1063,7 @@ public class Multiplayer : MonoBehaviour {
 		ParseObject matchData = MultiplayerManager.instance.currentMatchData;
 
 		// Only the player whose turn it is sees the last round's result before the match summary.
-		if (matchData.Get<string> ("playTurn") == ((ParseObject)MultiplayerManager.instance.player).Get<string> ("userId")) {
+		if (matchData.Get<string> ("playTurn") == MultiplayerManager.instance.player.Get<string> ("userId")) {
 
 			var request = new Dictionary<string, object> {
 				{"matchId", matchData.Get<string>("userDataId")},
