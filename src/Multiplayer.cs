@@ -115,9 +115,9 @@ public class Multiplayer : MonoBehaviour {
 				MultiplayerManager.instance.fetchProComp = true;
 			}
 
-			// rePlay cast to 0 is the "not replaying" value: do a normal list load and arm the
+			// Not replaying: do a normal list load and arm the
 			// watchdog after a one-second delay.
-			if((int)MultiplayerManager.instance.rePlay == 0){
+			if(MultiplayerManager.instance.rePlay == REPLAY.NO){
 
 				ShowDialogLoading ();
 
@@ -160,7 +160,7 @@ public class Multiplayer : MonoBehaviour {
 					if(MultiplayerManager.instance.currentMatchData.Get<string>("status") == Status.COMPLETE.ToString()){
 						ShowEndMatchResult();
 					}
-					else if(MultiplayerManager.instance.currentMatchData.Get<string>("currentRound") == 6.ToString())
+					else if(MultiplayerManager.instance.currentMatchData.Get<string>("currentRound") == Const.MULTIPLAYER_NUMROUNDS.ToString())
 					{
 						Refresh();
 					}
@@ -255,7 +255,7 @@ public class Multiplayer : MonoBehaviour {
     }
 
     public void TimedOut() {
-		timerLoading = 10f;
+		timerLoading = Const.MULTIPLAYER_TIMEOUT;
 
         MyDebug.LogI("Force time out!");
     }
@@ -304,7 +304,7 @@ public class Multiplayer : MonoBehaviour {
 				CalculateSlot ();
 			}
 
-		} else if (timerLoading >= 10f) {
+		} else if (timerLoading >= Const.MULTIPLAYER_TIMEOUT) {
 
             // While the wheel is up the watchdog neither fires nor resets, so the timeout stays
             // pending until the wheel is left.
@@ -761,7 +761,7 @@ public class Multiplayer : MonoBehaviour {
 				
 				userScript.enClick = false;
 
-				userScript.turnTxt.text = "Round " + listHistory [i].Get<string>("round") + "/" + 6;
+				userScript.turnTxt.text = "Round " + listHistory [i].Get<string>("round") + "/" + Const.MULTIPLAYER_NUMROUNDS;
 
 				string vs = listHistory [i].Get<int>("numWon") + " : " + listHistory [i].Get<int>("numLost");
 
@@ -897,9 +897,9 @@ public class Multiplayer : MonoBehaviour {
 
 			userScript.matchData = p;
 
-			userScript.turnTxt.text = "Round "+p.Get<string>("currentRound") + "/" + 6;
+			userScript.turnTxt.text = "Round "+p.Get<string>("currentRound") + "/" + Const.MULTIPLAYER_NUMROUNDS;
 
-			userScript.SetTimeLeft (172800 - (float)time.TotalSeconds);
+			userScript.SetTimeLeft (Const.MATCH_TIMEOUT - (float)time.TotalSeconds);
 
 			userScript.enClick = true;
 
@@ -966,9 +966,9 @@ public class Multiplayer : MonoBehaviour {
 
 			userScript.enClick = false;
 
-			userScript.turnTxt.text = "Round "+p.Get<string>("currentRound") + "/" + 6;
+			userScript.turnTxt.text = "Round "+p.Get<string>("currentRound") + "/" + Const.MULTIPLAYER_NUMROUNDS;
 
-			userScript.SetTimeLeft (172800 - (float)time.TotalSeconds);
+			userScript.SetTimeLeft (Const.MATCH_TIMEOUT - (float)time.TotalSeconds);
 
 			userScript.status.text = "Opponent's Turn";
 
