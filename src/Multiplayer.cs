@@ -798,14 +798,14 @@ public class Multiplayer : MonoBehaviour {
 		// Three conditions: matches the user created and has not finished, matches they joined
 		// that are still playing, and finished matches on their turn whose result they have not
 		// seen yet.
-		var player1 = new ParseQuery<ParseObject>("UserData").WhereEqualTo("playerID",currentUser).WhereNotEqualTo("status",Status.COMPLETE.ToString());
+		var createdMatches = new ParseQuery<ParseObject>("UserData").WhereEqualTo("playerID",currentUser).WhereNotEqualTo("status",Status.COMPLETE.ToString());
 
-		var player2 = new ParseQuery<ParseObject>("UserData").WhereEqualTo("enemyID",currentUser).WhereEqualTo("status",Status.PLAYING.ToString());
+		var joinedMatches = new ParseQuery<ParseObject>("UserData").WhereEqualTo("enemyID",currentUser).WhereEqualTo("status",Status.PLAYING.ToString());
 
-		var player3 = new ParseQuery<ParseObject>("UserData").WhereEqualTo("playTurn",currentUser).WhereEqualTo("status",Status.COMPLETE.ToString()).WhereNotEqualTo("hasSeenResult",true);
+		var unseenResults = new ParseQuery<ParseObject>("UserData").WhereEqualTo("playTurn",currentUser).WhereEqualTo("status",Status.COMPLETE.ToString()).WhereNotEqualTo("hasSeenResult",true);
 
 
-		var allQueries = ParseQuery<ParseObject>.Or(player1, player2, player3);
+		var allQueries = ParseQuery<ParseObject>.Or(createdMatches, joinedMatches, unseenResults);
 
 		allQueries.FindAsync().ContinueWith(t =>
 		{
@@ -1226,17 +1226,17 @@ public class Multiplayer : MonoBehaviour {
 
 					} else {
 
-						bool flag = true;
+						bool isNewLevel = true;
 
 						for (int i = 0; i < packIndex.Count; i++) {
 
 							if (packIndex [i] == levelIndex) {
 
-								flag = false;
+								isNewLevel = false;
 							}
 						}
 
-						if (flag) {
+						if (isNewLevel) {
 
 							packIndex.Add (levelIndex);
 						}
@@ -1289,9 +1289,9 @@ public class Multiplayer : MonoBehaviour {
             }
 
 
-			GameObject dialogX = (GameObject)Instantiate (Resources.Load ("Dialog/UIDialogLoading"));
+			GameObject loadingDialog = (GameObject)Instantiate (Resources.Load ("Dialog/UIDialogLoading"));
 
-			dialogX.transform.SetParent(gameObject.transform, false);
+			loadingDialog.transform.SetParent(gameObject.transform, false);
 
 			GameManager.instance.stateType = StateType.LOADGAME;
 
@@ -1449,17 +1449,17 @@ public class Multiplayer : MonoBehaviour {
 		scrollRect.GetComponent<ScrollRect> ().verticalNormalizedPosition = 0;
 	}
 
-    public void GroupToggle(GameObject goj)
+    public void GroupToggle(GameObject toggleObject)
     {
         // Toggle groups raise the event for the toggle turning off as well; only the one turned on
         // acts.
-        if (!goj.GetComponent<Toggle>().isOn) return;
+        if (!toggleObject.GetComponent<Toggle>().isOn) return;
 
 		MyDebug.LogI("GroupToggle");
 
         SoundManager.instance.SoundButton();
 
-        switch (goj.name)
+        switch (toggleObject.name)
         {
             case "LeaderBoard":
                 toggleScreenMulti = ToggleScreenMulti.LEADERBOARD;
