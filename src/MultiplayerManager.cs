@@ -190,8 +190,8 @@ public class MultiplayerManager : MonoBehaviour
         else
         {
             CallFBLogin();
-            var temp = GameObject.Find("/CanvasLeaderBoard").GetComponent<Leaderboard>();
-            temp.OnClickFBLogin();
+            var leaderboard = GameObject.Find("/CanvasLeaderBoard").GetComponent<Leaderboard>();
+            leaderboard.OnClickFBLogin();
         }
     }
     void AuthCallback(ILoginResult result)
@@ -211,8 +211,8 @@ public class MultiplayerManager : MonoBehaviour
         }
         else
         {
-            var temp = GameObject.Find("/CanvasLeaderBoard").GetComponent<Leaderboard>();
-            temp.OnFBLoginCancel();
+            var leaderboard = GameObject.Find("/CanvasLeaderBoard").GetComponent<Leaderboard>();
+            leaderboard.OnFBLoginCancel();
             MyDebug.LogI("User cancelled login");
         }
     }
@@ -352,10 +352,9 @@ public class MultiplayerManager : MonoBehaviour
                     TimedOut();
                     return;
                 }
-                ButtonFB job = GameObject.Find("/CanvasLeaderBoard/Leaderboard/Scroll View/loading/FBLogin").GetComponent<ButtonFB>();
-                job.SetImageFBLogOut();
-                Multiplayer multi = Multiplayer.instance;
-                multi.RefreshToggle();
+                ButtonFB buttonFB = GameObject.Find("/CanvasLeaderBoard/Leaderboard/Scroll View/loading/FBLogin").GetComponent<ButtonFB>();
+                buttonFB.SetImageFBLogOut();
+                Multiplayer.instance.RefreshToggle();
             });
         });
     }
@@ -418,9 +417,9 @@ public class MultiplayerManager : MonoBehaviour
                     currentRound = int.Parse(matchData.Get<string>("currentRound"));
                     playerData = res.Get<List<object>>("playerData");
                     enemyData = res.Get<List<object>>("opponentData");
-                    string temp;
-                    bool hasPack = res.TryGetValue("packName", out temp);
-                    bool isWhoComp=matchData.Get<string>("enemyID") == userId ? playerData.Count > 0:enemyData.Count>0;
+                    string packName;
+                    bool hasPack = res.TryGetValue("packName", out packName);
+                    bool opponentHasPlayed=matchData.Get<string>("enemyID") == userId ? playerData.Count > 0:enemyData.Count>0;
                     if (!hasPack)
                     {
                         DoOnMainThread.instans.QueueOnMainThread(() =>
@@ -428,7 +427,7 @@ public class MultiplayerManager : MonoBehaviour
                             Multiplayer.instance.ShowWheelForPlayerToSpin();
                         });
                     }
-                    else if (isWhoComp)
+                    else if (opponentHasPlayed)
                     {
                         DoOnMainThread.instans.QueueOnMainThread(() =>
                         {
@@ -504,9 +503,9 @@ public class MultiplayerManager : MonoBehaviour
                     ParseUser.CurrentUser["displayName"] = PlayerPrefs.GetString("USERNAME");
                     if (ParseUser.CurrentUser.Get<string>("userId") == "null")
                     {
-                        string temp = ParseUser.CurrentUser.ObjectId + "GUEST";
-                        PlayerPrefs.SetString("USERID", temp);
-                        ParseUser.CurrentUser["userId"] = temp;
+                        string guestId = ParseUser.CurrentUser.ObjectId + "GUEST";
+                        PlayerPrefs.SetString("USERID", guestId);
+                        ParseUser.CurrentUser["userId"] = guestId;
                     }
                     CreateLeaderBoardData(PlayerPrefs.GetString("USERID"));
                     InstallationDevice(ParseUser.CurrentUser.Get<string>("userId"));
@@ -529,8 +528,8 @@ public class MultiplayerManager : MonoBehaviour
             {
                 IDictionary<string, object> joinLeader = new Dictionary<string, object>(){
                     {"score", 0},
-                    {"username", ((object)player["displayName"]).ToString()},
-                    {"userId", ((object)player["userId"]).ToString() }
+                    {"username", player["displayName"].ToString()},
+                    {"userId", player["userId"].ToString() }
                 };
                 ParseCloud.CallFunctionAsync<string>("LDBCreateUser", joinLeader);
             }    
