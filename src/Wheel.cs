@@ -34,10 +34,6 @@ public class Wheel : MonoBehaviour {
 
     public Action ActRePlay { get; set; }
 
-    static Dictionary<string, int> rs;
-
-    static Dictionary<string, int> rt;
-
     void Awake()
     {
         AlineUI();
@@ -119,8 +115,8 @@ public class Wheel : MonoBehaviour {
     public void SetWaitForOpponentInfo()
     {
         opponentNameText.text = "Opponent";
-        string ultiPlayername = MultiplayerManager.instance.player.Get<string>("displayName");
-        playerNameText.text = MyUtils.CutText(ultiPlayername, 15);      
+        string playerName = MultiplayerManager.instance.player.Get<string>("displayName");
+        playerNameText.text = MyUtils.CutText(playerName, 15);      
         StartCoroutine(Leaderboard.instance.DownloadAvatar(MultiplayerManager.instance.player.Get<string>("userId"), player.transform));
         opponent.GetComponent<Image>().sprite = noAvatar;
     }
@@ -384,15 +380,15 @@ public class Wheel : MonoBehaviour {
                 curPack.Add(levelIndex);
             } else
             {
-                bool check = true;
+                bool isNewLevel = true;
                 for (int j = 0; j < curPack.Count; j++)
                 {
                     if (curPack[j] == levelIndex)
                     {
-                        check = false;
+                        isNewLevel = false;
                     }
                 }
-                if (check)
+                if (isNewLevel)
                 {
                     curPack.Add(levelIndex);
                 }
@@ -473,9 +469,9 @@ public class Wheel : MonoBehaviour {
                 break;
         }
 
-        string time = lastRound.Get<string>("Turn");
+        string round = lastRound.Get<string>("Turn");
 
-        message.text = string.Format(Texts.TXT_MULTIPLAYER_WHEELSCREEN_OPPONENT_TIME, time);
+        message.text = string.Format(Texts.TXT_MULTIPLAYER_WHEELSCREEN_OPPONENT_TIME, round);
     }
 
     private void AlineUI()
