@@ -100,7 +100,7 @@ public class Leaderboard : MonoBehaviour {
 
 	public void getLeaderboard(){
 		ParseQuery<ParseObject> query = new ParseQuery<ParseObject>("Leaderboard").OrderByDescending("score").Limit(50);
-		Task queryTask = (Task)query.FindAsync().ContinueWith(t => {
+		query.FindAsync().ContinueWith(t => {
 			if (t.IsFaulted || t.IsCanceled) {
 				MyDebug.LogI("Error get leaderboard");
 				ldstate = LDSTATE.UNLOAD;
@@ -136,8 +136,8 @@ public class Leaderboard : MonoBehaviour {
 
 	public void GenericUser(IEnumerable<ParseObject> results){
 		int i = 0;
-		int k = 10;
-		loadedUser = k;
+		int pageSize = 10;
+		loadedUser = pageSize;
 		addResultToListLparseObj (results);
 		foreach (ParseObject result in LparseObj) {
 			GameObject us = null;
@@ -152,7 +152,7 @@ public class Leaderboard : MonoBehaviour {
 				lastAnchorUser = top3pos - i * ALINGE;
 				rs.anchoredPosition = new Vector3(XUSER, lastAnchorUser, 0f);
 			}
-			if (i < k) {
+			if (i < pageSize) {
 				us.transform.GetChild(2).GetComponent<Text>().text = (i + 1).ToString();
 
 				StartCoroutine(DownloadAvatar(result.Get<string>("userId"), us.transform.GetChild(0)));
@@ -164,10 +164,10 @@ public class Leaderboard : MonoBehaviour {
 				}
 			}
 			i++;
-			if (i >= k) break;
+			if (i >= pageSize) break;
 		}
-		MyDebug.LogI (i + "-" + k + " - " + loadedUser + "-" + LparseObj.Count);
-		if (i == k && loadedUser < LparseObj.Count) {
+		MyDebug.LogI (i + "-" + pageSize + " - " + loadedUser + "-" + LparseObj.Count);
+		if (i == pageSize && loadedUser < LparseObj.Count) {
 			MyDebug.LogI ("playersNum " + playersNum);
 				seeMoreBtn.gameObject.SetActive(true);
 				lastAnchorUser = top3pos - i * ALINGE;
@@ -271,7 +271,7 @@ public class Leaderboard : MonoBehaviour {
 
 	private GameObject getPrefabUser(){
 		if (Lus.Count == 0) {
-			return (GameObject)Instantiate (user);
+			return Instantiate (user);
 		} else {
 			GameObject pref = Lus [0];
 			Lus.RemoveAt(0);
@@ -296,7 +296,7 @@ public class Leaderboard : MonoBehaviour {
 	}
 	private void createUserPrefab(){
 		for (int i = 0; i < 10; i ++) {
-			GameObject user1 = (GameObject) Instantiate (user);
+			GameObject user1 = Instantiate (user);
 			user1.SetActive (false);
 			Lus.Add (user1);
 		}
