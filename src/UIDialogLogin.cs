@@ -13,7 +13,7 @@ public class UIDialogLogin : MonoBehaviour {
 	void Start(){
 		inputField.Select ();
 		inputField.ActivateInputField ();
-		inputField.characterLimit = 15;
+		inputField.characterLimit = Const.PLAYERNAME_CHARACTERS_LIMIT;
 	}
 
 	public Action Act { set; get; }
@@ -46,7 +46,7 @@ public class UIDialogLogin : MonoBehaviour {
 		// DoOnMainThread.
 		MultiplayerManager.instance.Register(username.text).ContinueWith(t =>{
 			if (t.IsFaulted || t.IsCanceled) {
-				bool isError = false;
+				bool usernameTaken = false;
 				// Only the first inner exception is examined.
 				if (t.IsFaulted)
 				foreach (Exception error in t.Exception.InnerExceptions) {
@@ -55,11 +55,11 @@ public class UIDialogLogin : MonoBehaviour {
 					// A taken username is treated as an existing account, so it logs in under that
 					// name instead of failing.
 					if(parseError.Code == ParseException.ErrorCode.UsernameTaken){
-						isError = true;
+						usernameTaken = true;
 					}
 					break;
 				}
-				if(isError){
+				if(usernameTaken){
 					MyDebug.LogI("Has Registered!");
 					DoOnMainThread.instans.QueueOnMainThread(() => {
 						PlayerPrefs.SetString("USERNAME", username.text);
