@@ -43,7 +43,7 @@ public class SlotController : MonoBehaviour {
 	}
 	
 	public void AddNewSlot(){
-		GameObject s = (GameObject)Instantiate (slot);
+		GameObject s = Instantiate (slot);
 		s.transform.SetParent (this.transform);
 		s.transform.localPosition = Vector3.zero;
 		s.transform.localScale = Vector3.one;

@@ -12,7 +12,6 @@ public class UIDialogEndRound : MonoBehaviour {
 	public Text titlePoints;
 	public Text txtMyTime;
 	public Text txtOpponentTime;
-	private static Dictionary<string,int> rp;
 
 	[HideInInspector]
 	public bool enClick = true;
