@@ -27,6 +27,6 @@ public static class ExtensionMethods {
 		if (hex.Length == 8){
 			a = byte.Parse (hex.Substring (6,2), NumberStyles.HexNumber);
 		}
-		return (Color)new Color32(r,g,b,a);
+		return new Color32(r,g,b,a);
 	}
 }

@@ -90,7 +90,7 @@ public abstract class GamePlay : MonoBehaviour {
     {       
         GenObj = GameObject.Find("/Manager/GeneralObject").GetComponent<GeneralObject>();
         GenObj.loadOnStar();
-        circleTouch = (GameObject)Instantiate(GenObj.circleTouch);
+        circleTouch = Instantiate(GenObj.circleTouch);
         circleTouch.transform.parent = transform;
         GameManager.instance.stateType = StateType.UNLOAD;
         onStarLoad();
@@ -177,7 +177,7 @@ public abstract class GamePlay : MonoBehaviour {
             else if (Input.GetTouch(0).phase == TouchPhase.Moved)
             {
 
-                Vector2 p = (Vector2)Camera.main.ScreenToWorldPoint(Input.GetTouch(0).position);
+                Vector2 p = Camera.main.ScreenToWorldPoint(Input.GetTouch(0).position);
                 Vector2 vec = ScreenToGrid(p.x, p.y);
                 circleTouch.transform.position = p;
                 // delta is measured against lastPos, the last cell the line reached, not the
@@ -1058,7 +1058,7 @@ public abstract class GamePlay : MonoBehaviour {
 
         }
 
-        float compelete = (float)count / (float)((m * m - circleCount) + GameManager.instance.bridgeCount) * 100;
+        float compelete = count / (float)((m * m - circleCount) + GameManager.instance.bridgeCount) * 100;
 
         sliderComplete.value = count;
         string letter = Mathf.FloorToInt(compelete).ToString();
@@ -1192,7 +1192,7 @@ public abstract class GamePlay : MonoBehaviour {
     protected void createBridge(int x, int y)
     {
 
-        Bridge[x, y] = (GameObject)Instantiate(GenObj.bridgePrefab);
+        Bridge[x, y] = Instantiate(GenObj.bridgePrefab);
         Bridge[x, y].transform.parent = gamescreen.transform;
         Bridge[x, y].transform.localPosition = MatrixToPixel(x, y);
         Bridge[x, y].transform.localScale = new Vector2(scale, scale);
@@ -2281,8 +2281,8 @@ public abstract class GamePlay : MonoBehaviour {
                 default: MyDebug.LogE("not found packName"); break;
             }
             
-            GameObject BigItGj = (GameObject)Instantiate(GenObj.GEmpty);
-            Transform BigItTf = (Transform)Instantiate(SpecialBuildingsPrefab.transform.GetChild(BigIndex));
+            GameObject BigItGj = Instantiate(GenObj.GEmpty);
+            Transform BigItTf = Instantiate(SpecialBuildingsPrefab.transform.GetChild(BigIndex));
             // Two cells: the landmark is centred between them on x.
             vectorTmp = bigItem[0].transform.position;
             if (bigItem.Count == 2)

@@ -23,7 +23,7 @@ public class LinePrefab : MonoBehaviour {
 		int _size = LCircle_line.Count;
 		for(int i = _size; i < size; i++)
 		{
-			GameObject tmp = (GameObject) Instantiate(lineColor);
+			GameObject tmp = Instantiate(lineColor);
 			tmp.transform.parent = gameObject.transform;
 			tmp.transform.localPosition = Vector2.zero;
 			LCircle_line.Add(tmp.GetComponent<Circle_line>());
@@ -42,7 +42,7 @@ public class LinePrefab : MonoBehaviour {
 				return LCircle_line[i];
 			}
 		}
-		GameObject tmp = (GameObject) Instantiate(lineColor);
+		GameObject tmp = Instantiate(lineColor);
 		tmp.transform.parent = gameObject.transform;
 		tmp.transform.localPosition = Vector2.zero;
 		LCircle_line.Add(tmp.GetComponent<Circle_line>());

@@ -12,7 +12,7 @@ public class SkeletonUtilityKinematicShadow : MonoBehaviour {
 
 	void Start () {
 
-		shadowRoot = (GameObject)Instantiate(gameObject);
+		shadowRoot = Instantiate(gameObject);
 
 		#if UNITY_3_5
 		#else

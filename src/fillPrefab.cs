@@ -24,7 +24,7 @@ public class fillPrefab : MonoBehaviour {
 				return Lfill[i];
 			}
 		}
-		GameObject tmp = (GameObject) Instantiate(fillObject);
+		GameObject tmp = Instantiate(fillObject);
 		tmp.transform.parent = gameObject.transform;
 		tmp.transform.localPosition = Vector2.zero;
 		Lfill.Add(tmp.GetComponent<fill>());
