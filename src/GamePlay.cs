@@ -1061,8 +1061,8 @@ public abstract class GamePlay : MonoBehaviour {
         float compelete = count / (float)((m * m - circleCount) + GameManager.instance.bridgeCount) * 100;
 
         sliderComplete.value = count;
-        string letter = Mathf.FloorToInt(compelete).ToString();
-        textComplete.GetComponent<Text>().text = letter + "%";
+        string percent = Mathf.FloorToInt(compelete).ToString();
+        textComplete.GetComponent<Text>().text = percent + "%";
 
         // Floored, so 99.9% still counts as not finished.
         return Mathf.FloorToInt(compelete) >= 100 ? true : false;
@@ -1408,8 +1408,8 @@ public abstract class GamePlay : MonoBehaviour {
                     for (int j = 1; j < points.Length; j++)
                     {
 
-                        int temp5 = int.Parse(points[j]);
-                        ConvertIntToGrid(temp5, ref GridTmpEnd);
+                        int cell = int.Parse(points[j]);
+                        ConvertIntToGrid(cell, ref GridTmpEnd);
 
                         if (circleArr[GridTmpEnd.X, GridTmpEnd.Y] == null)
                         {
@@ -1464,12 +1464,12 @@ public abstract class GamePlay : MonoBehaviour {
             // other colour already on that cell is wiped entirely, not cut.
             for (int i = 1; i < point.Length; i++)
             {
-                int temp5 = int.Parse(point[i - 1]);
-                int temp6 = int.Parse(point[i]);
-                ConvertIntToGrid(temp5, ref GridTmpStart);
+                int startCell = int.Parse(point[i - 1]);
+                int endCell = int.Parse(point[i]);
+                ConvertIntToGrid(startCell, ref GridTmpStart);
                 vecStart.x = GridTmpStart.X;
                 vecStart.y = GridTmpStart.Y;
-                ConvertIntToGrid(temp6, ref GridTmpEnd);
+                ConvertIntToGrid(endCell, ref GridTmpEnd);
                 vecEnd.x = GridTmpEnd.X;
                 vecEnd.y = GridTmpEnd.Y;
                 Vector2 delta = vecEnd - vecStart;
@@ -1774,12 +1774,12 @@ public abstract class GamePlay : MonoBehaviour {
         for (int j = 0; j < points.Length; j++)
         {
 
-            int temp5 = int.Parse(points[j]);
+            int cell = int.Parse(points[j]);
             // m = 5 gives cells 0..10, roughly the lower rows, matching the row limit used for the
             // landmark.
-            if (temp5 <= m * (m - 3))
+            if (cell <= m * (m - 3))
             {
-                LtempForTtitle.Add(temp5);
+                LtempForTtitle.Add(cell);
             }
         }
         if (LtempForTtitle.Count >= 2)
@@ -2467,7 +2467,7 @@ public abstract class GamePlay : MonoBehaviour {
         // Style 0 is vertical runs and 1 horizontal. It starts on whichever list begins at the
         // start circle, then alternates while either has runs left.
         int i = 1;
-        bool move = true;
+        bool endedOnLastCell = true;
         if (groupVH[0].Count > 0)
         {
             i = groupVH[0][0][0].GetComponent<Line_texture>().isFirst ? 0 : 1;
@@ -2476,11 +2476,11 @@ public abstract class GamePlay : MonoBehaviour {
         {
 
             int countL = groupVH[i].Count > 0 ? groupVH[i][0].Count : 0;
-            int nUM = 1;
+            int groupSize = 1;
             int nextIndex = 0;
             // When the previous run did not end exactly on its last cell, this run starts with a
             // gap.
-            if (move == false)
+            if (endedOnLastCell == false)
             {
                 int sub = Random.Range(1, style == "city" ? 2 : 3);
                 // Boards under 8 wide always leave a one-cell gap; larger ones can leave 2 between
@@ -2497,16 +2497,16 @@ public abstract class GamePlay : MonoBehaviour {
                 {
                     // Groups of 2 or 3 cells, or the leftover 1–2. The group name becomes e.g.
                     // "3w" for horizontal or "2h" for vertical.
-                    nUM = Random.Range(2, 4);
+                    groupSize = Random.Range(2, 4);
                 }
-                else nUM = countL;
-                countL -= nUM;
+                else groupSize = countL;
+                countL -= groupSize;
                 GameObject itemFirst = groupVH[i][0][nextIndex];
-                GameObject itemLast = groupVH[i][0][nextIndex + nUM - 1];
+                GameObject itemLast = groupVH[i][0][nextIndex + groupSize - 1];
                 Vector3 vectorCenter = itemFirst.transform.localPosition + itemLast.transform.localPosition;
                 vectorCenter.x = vectorCenter.x / 2;
                 vectorCenter.y = vectorCenter.y / 2;
-                GameObject itemIndextF = GenObj.GetBtn(style, nUM > 1 ? nUM + (i == 1 ? "w" : "h") : nUM.ToString(), this, vectorCenter);
+                GameObject itemIndextF = GenObj.GetBtn(style, groupSize > 1 ? groupSize + (i == 1 ? "w" : "h") : groupSize.ToString(), this, vectorCenter);
                 float offset = itemFirst.GetComponent<Line_texture>().offsetY;
                 itemIndextF.transform.SetParent(gamescreen.transform);
                 itemIndextF.transform.localPosition = vectorCenter;
@@ -2534,14 +2534,14 @@ public abstract class GamePlay : MonoBehaviour {
                         Litem.Add(item);
                     }
                 }
-                nextIndex += nUM;
+                nextIndex += groupSize;
 
                 int sub = Random.Range(1, style == "city" ? 2 : 3);
                 if (m < 8) sub = 1;
                 countL -= sub;
                 nextIndex += sub;
             }
-            move = countL == 0 ? true : false;
+            endedOnLastCell = countL == 0 ? true : false;
             if (groupVH[i].Count > 0)
             {
                 groupVH[i].RemoveAt(0);
