@@ -47,10 +47,10 @@ public class Circle : MonoBehaviour
 	/// </summary>
 	public void LoadanimationCompleLine ()
 	{
-		Go.to( transform, 0.1f, new GoTweenConfig()
+		Go.to( transform, Const.TIME_LOAD_CIRCLE_FNL, new GoTweenConfig()
 						.scale(Cscale*1.25f,false)
 					).setOnCompleteHandler((c) => {
-                       Go.to( transform, 0.1f, new GoTweenConfig()
+                       Go.to( transform, Const.TIME_LOAD_CIRCLE_FNL, new GoTweenConfig()
 						.scale(Cscale, false)
 						.setDelay(0.2f)
 					);

@@ -59,7 +59,7 @@ public abstract class GamePlay : MonoBehaviour {
     /// <summary>
     /// Mirrors GRID_WIDTH. All pixel/grid conversions below use this field.
     /// </summary>
-    protected float GridWith = 1425;
+    protected float GridWith = GRID_WIDTH;
 
     /// <summary>
     /// Boards wider than 0.7 width/height get shrunk to 0.88. ScreenToGrid divides by board_scale,
@@ -70,7 +70,7 @@ public abstract class GamePlay : MonoBehaviour {
         var screenRadio = (float)Screen.width / (float)Screen.height;
         if (screenRadio > (0.7f))
         { //ipad
-            board_scale = 0.88f;
+            board_scale = Const.IPAD_BOARD_SCALE;
             gamescreen1.GetComponent<RectTransform>().localScale = new Vector3(board_scale, board_scale, 1);
             gamescreen2.GetComponent<RectTransform>().localScale = new Vector3(board_scale, board_scale, 1);
         }
@@ -1535,7 +1535,7 @@ public abstract class GamePlay : MonoBehaviour {
         Dictionary<int, List<GameObject>> lineTextureIndex = new Dictionary<int, List<GameObject>>();
         // The whole board animates in about 0.75 s: m = 5 gives 0.03 s per segment, and each
         // texture animates over 10 steps.
-        float delayTime = 0.75f / (m * m);
+        float delayTime = Const.TIMELOAD_LINE_TEXTURE / (m * m);
 
 
         float delayForBridge = 0;
@@ -1814,7 +1814,7 @@ public abstract class GamePlay : MonoBehaviour {
                 switch (key)
                 {
 
-                    case 8:
+                    case Const.TERRAIN_RAILWAY:
                     // railway
                         {
                             for (int j = 0; j < groupVH[key].Count; j++)
@@ -1873,7 +1873,7 @@ public abstract class GamePlay : MonoBehaviour {
 
                             break;
                         }
-                    case 3:
+                    case Const.TERRAIN_WATER:
                         {// water                    
                             for (int j = 0; j < groupVH[key].Count; j++)
                             {
@@ -2016,7 +2016,7 @@ public abstract class GamePlay : MonoBehaviour {
                             BuildItem("city", groupVH[key], ref Litem, bigItem);
                             break;
                         }
-                    case 6:
+                    case Const.TERRAIN_STREET:
                         {// street
                             for (int j = 0; j < groupVH[key].Count; j++)
                             {
@@ -2126,7 +2126,7 @@ public abstract class GamePlay : MonoBehaviour {
                             BuildItem("city", groupVH[key], ref Litem, bigItem);
                             break;
                         }
-                    case 4:
+                    case Const.TERRAIN_TREE:
                         {
                             BuildItem("pineforest", groupVH[key], ref Litem, bigItem);
                             
@@ -2167,7 +2167,7 @@ public abstract class GamePlay : MonoBehaviour {
                     }
                 case "Da Nang":
                     {
-                        if (terrain == 3)//ocean
+                        if (terrain == Const.TERRAIN_WATER)//ocean
                         {
                             BigIndex = 0;
                         }
@@ -2179,7 +2179,7 @@ public abstract class GamePlay : MonoBehaviour {
                     }
                 case "Sydney":
                     {
-                        if (terrain == 3)//ocean
+                        if (terrain == Const.TERRAIN_WATER)//ocean
                         {
                             BigIndex = 0;
                         }
@@ -2341,13 +2341,13 @@ public abstract class GamePlay : MonoBehaviour {
             {
                 // Scales every plain item in after delay. Houses go to the subclass, which starts
                 // from the last plain item's completion callback.
-                Go.to(diffItem[i], 0.25f, new GoTweenConfig().scale(1f, false).setDelay(delay)).setOnCompleteHandler(c => {
+                Go.to(diffItem[i], Const.TIMELOAD_ITEM, new GoTweenConfig().scale(1f, false).setDelay(delay)).setOnCompleteHandler(c => {
                     onFinishLoadItem(houselv1, houselv2, houselv3, Litem[Litem.Count - 1]);
                 });
             }
             else
             {
-                Go.to(diffItem[i], 0.25f, new GoTweenConfig().scale(1f, false).setDelay(delay));
+                Go.to(diffItem[i], Const.TIMELOAD_ITEM, new GoTweenConfig().scale(1f, false).setDelay(delay));
             }
         }
 

@@ -126,10 +126,10 @@ public class Pack : GamePlay {
                 if (MultiplayerManager.instance.isNewMatch) {
                     uiGame.imageMultiplayer.GetComponent<ImageMultiplayer>().SetTextOpponentName("Opponent");
                 } else {
-                    uiGame.imageMultiplayer.GetComponent<ImageMultiplayer>().SetTextOpponentName(MyUtils.CutText(MultiplayerManager.instance.enemy.Get<string>("displayName"),15));
+                    uiGame.imageMultiplayer.GetComponent<ImageMultiplayer>().SetTextOpponentName(MyUtils.CutText(MultiplayerManager.instance.enemy.Get<string>("displayName"),Const.PLAYERNAME_CHARACTERS_LIMIT));
                 }
 
-                uiGame.imageMultiplayer.GetComponent<ImageMultiplayer>().SetTextPlayerName(MyUtils.CutText(MultiplayerManager.instance.player.Get<string>("displayName"),15));
+                uiGame.imageMultiplayer.GetComponent<ImageMultiplayer>().SetTextPlayerName(MyUtils.CutText(MultiplayerManager.instance.player.Get<string>("displayName"),Const.PLAYERNAME_CHARACTERS_LIMIT));
 
                 if (MultiplayerManager.instance.rePlay == REPLAY.YES) {
                     var currentRoundData = MultiplayerManager.instance.currentRoundData;
@@ -731,16 +731,16 @@ public class Pack : GamePlay {
  
                     // Checked before the new level is saved, so +1 counts the level just finished;
                     // the dialog fires when that total reaches exactly 10.
-                    if ( PackManager.CountMapFinished() + 1 == 10)
+                    if ( PackManager.CountMapFinished() + 1 == Const.NUMUNCLOCKMUL)
                     {
                          onFinishAnimation = ShowDialogMultiplayerUnlocked;
                     }else 
-                   if(GameManager.instance.packName == "Rio de Janeiro" && GameManager.instance.levelIndex == 100)
+                   if(GameManager.instance.packName == "Rio de Janeiro" && GameManager.instance.levelIndex == Const.UNLOCK_SYDNEY_LEVEL)
                     {
                         onFinishAnimation = ShowDialogSydneyUnlocked;
                     }
                     else
-                    if (GameManager.instance.packName == "Sydney" && GameManager.instance.levelIndex == 100)
+                    if (GameManager.instance.packName == "Sydney" && GameManager.instance.levelIndex == Const.UNLOCK_NEWYORK_LEVEL)
                     {
                         onFinishAnimation = ShowDialogNewYorkUnlocked;
                     }

@@ -27,7 +27,7 @@ public class ShareImage : MonoBehaviour {
 		float scale = 1f;
 		// Screens wider than 0.7 use only 88% of the width.
 		if(ratioScreen > 0.7f){
-			scale = 0.88f;
+			scale = Const.IPAD_BOARD_SCALE;
 		}
 		// Example: a 1080x1920 screen gives ratio 0.5625, scale 1, scaleX 0.703 and captureW 1037.
 		float scaleX = Screen.width*scale/1536f;

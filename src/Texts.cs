@@ -22,8 +22,8 @@ public class Texts
 	/// <summary>
 	/// Both unlock texts are built once on load with level 100.
 	/// </summary>
-	public static string TXT_DIALOG_UNLOCK_SYDNEY_CONDITIONS = string.Format ("Complete the {0}th level in Rio de Janerio City to unlock.", 100);
-	public static string TXT_DIALOG_UNLOCK_NEWYORK_CONDITIONS = string.Format ("Complete the {0}th level in Sydney City to unlock.", 100);
+	public static string TXT_DIALOG_UNLOCK_SYDNEY_CONDITIONS = string.Format ("Complete the {0}th level in Rio de Janerio City to unlock.", Const.UNLOCK_SYDNEY_LEVEL);
+	public static string TXT_DIALOG_UNLOCK_NEWYORK_CONDITIONS = string.Format ("Complete the {0}th level in Sydney City to unlock.", Const.UNLOCK_NEWYORK_LEVEL);
 
 	/// <summary>
 	/// {0} is the round number.

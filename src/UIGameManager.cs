@@ -324,18 +324,18 @@ public class UIGameManager : MonoBehaviour
 			{
 				if (j == lstItemAni.Count - 1)
 				{
-					Go.to(lstItemAni[j], 0.25f, new GoTweenConfig().scale(1f).setDelay(delay));
+					Go.to(lstItemAni[j], Const.TIMELOAD_ITEM, new GoTweenConfig().scale(1f).setDelay(delay));
 				}
 				else
 				{
-					Go.to(lstItemAni[j], 0.25f, new GoTweenConfig().scale(1f).setDelay(delay));
+					Go.to(lstItemAni[j], Const.TIMELOAD_ITEM, new GoTweenConfig().scale(1f).setDelay(delay));
 				}
 			}
 		         
         }
 		if (lstItemAni == null)
 		{
-			Go.to(spacialItem, 0.25f, new GoTweenConfig().scale(1f).setDelay(delay));
+			Go.to(spacialItem, Const.TIMELOAD_ITEM, new GoTweenConfig().scale(1f).setDelay(delay));
 		}
 
 	}
@@ -419,14 +419,14 @@ public class UIGameManager : MonoBehaviour
 		{
 			// A multiplayer round allows at most two hints; the button is hidden when the second
 			// is used.
-			if (MultiplayerManager.instance.hintUsed >= 2 || nhint == 0)
+			if (MultiplayerManager.instance.hintUsed >= Const.MAXHINTS_USED_MULTI || nhint == 0)
 			{
 				return;
 			}
 			AnalyticsManager.instance.UseHintMulti();
 			MultiplayerManager.instance.hintUsed += 1;
 			pack.suggestLines(GameManager.instance.matrixIndex, GameManager.instance.levelIndex, nhint);
-			if (MultiplayerManager.instance.hintUsed >= 2)
+			if (MultiplayerManager.instance.hintUsed >= Const.MAXHINTS_USED_MULTI)
 			{
 				HintButton.SetActive(false);
 			}

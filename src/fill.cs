@@ -35,7 +35,7 @@ public class fill : MonoBehaviour
             transform.parent = mParent;
             // Alpha is forced to 0.85 whatever the color passed in, so the cell stays slightly
             // see-through.
-            color.a = 0.85f;
+            color.a = Const.ALPHA_OF_LINE_FILL;
             GetComponent<SpriteRenderer>().color = color;
             vectorTmp.x = scale;
             vectorTmp.y = scale;
