@@ -226,11 +226,11 @@ public class Pack : GamePlay {
 		if (tutorial != null) {
 			pauseTimer = true;
 			GameManager.instance.stateType = StateType.TUTORIAL;
-			SkeletonAnimation ss = tutorial.GetComponent<SkeletonAnimation> ();
+			SkeletonAnimation tutorialAnimation = tutorial.GetComponent<SkeletonAnimation> ();
 			tutorialComplete = false;
 
 			panelTutorial.transform.GetChild (0).GetComponent<Text> ().text = "HOW TO PLAY";
-			ss.state.Complete += MyLoopListener;
+			tutorialAnimation.state.Complete += MyLoopListener;
 			tutorial.transform.parent = gamescreen.transform;
 			tutorial.transform.localScale = new Vector2 (1, 1);
 			if (GameManager.instance.levelHasBridges) {
@@ -496,10 +496,10 @@ public class Pack : GamePlay {
 		// Collects lines with at least one cell off the left and right edges and above the bottom
 		// three rows; on grids larger than 6 the top row is also excluded.
 		for(int i=0;i<mapLevel.lines.Length;i++){
-			string[] ArrCircles = mapLevel.lines [i].Split('-');
+			string[] cells = mapLevel.lines [i].Split('-');
 
-			for (int c=0; c<ArrCircles.Length; c++) {
-				int ia = int.Parse(ArrCircles [c]); 
+			for (int c=0; c<cells.Length; c++) {
+				int ia = int.Parse(cells [c]); 
 				Vector2 vC = ConvertIntToVecter(ia);
 				if(vC.y < m-3 && vC.x!=0 && vC.x!=m-1){
 					if(m>6?vC.y>0: true){
@@ -651,10 +651,10 @@ public class Pack : GamePlay {
 	// kiểm tra line có 2 title t4
 	bool checkLineHaveTowTitle(int indexLine,List<int> GrBtnBig){
 		List<int> listIndex = new List<int> ();
-		string[] ArrCircles = mapLevel.lines [indexLine].Split('-');
+		string[] cells = mapLevel.lines [indexLine].Split('-');
 		
-		for(int i=0;i<ArrCircles.Length;i++){
-			int ia = int.Parse(ArrCircles [i]); 
+		for(int i=0;i<cells.Length;i++){
+			int ia = int.Parse(cells [i]); 
 			Vector2 vC = ConvertIntToVecter(ia);
 			if(vC.y < m-3 && vC.x!=0 && vC.x!=m-1){
 				if(m>6?vC.y>0: true){
@@ -702,31 +702,31 @@ public class Pack : GamePlay {
 			
 			AnalyticsManager.instance.LevelCompleted(EndPlayingTimer());
 			String strLv = GameManager.instance.levelIndex+string.Empty;
-			string temp2 = string.Empty;
+			string updatedRecord = string.Empty;
 			String strGameMap = GameManager.instance.packName + string.Empty + GameManager.instance.packIndex;
 			String strStar = PlayerPrefs.GetString(strGameMap,"");
-			string[] temp=strStar.Split(',');
+			string[] entries=strStar.Split(',');
 			// Star record is "level-stars," entries; the trailing comma leaves an empty last
 			// element, which the loop skips. A page with no level finished has no record yet.
-			bool check = false;
-			for(int i=0;i<temp.Length-1;i++)
+			bool levelFound = false;
+			for(int i=0;i<entries.Length-1;i++)
 				{
-					string[] level=temp[i].Split('-');
+					string[] level=entries[i].Split('-');
                     // Only a higher star count replaces the stored one, so replaying a level never
                     // lowers its record.
                     if(level[0].Equals(strLv) && star > int.Parse(level[1]))
 					{
-						temp[i] = strLv+"-"+star;
+						entries[i] = strLv+"-"+star;
 					}
                     if (level[0].Equals(strLv))
-                        check = true;
-					temp2+=temp[i]+",";
+                        levelFound = true;
+					updatedRecord+=entries[i]+",";
 				}
             // First completion of this level in this pack: append it and fire first-time unlock
             // dialogs and achievements; replays skip all of this.
-            if (!check)
+            if (!levelFound)
             {
-                temp2 += strLv + "-" + star + ",";
+                updatedRecord += strLv + "-" + star + ",";
                 #region Dialog
  
                     // Checked before the new level is saved, so +1 counts the level just finished;
@@ -766,7 +766,7 @@ public class Pack : GamePlay {
 				pack_name += strLv+"-";
 				PlayerPrefs.SetString(GameManager.instance.packName,pack_name);
 			}
-            PlayerPrefs.SetString(strGameMap,temp2);
+            PlayerPrefs.SetString(strGameMap,updatedRecord);
             PlayerPrefs.Save();
             
 			if(getObjectEffect()!=null)
@@ -1167,9 +1167,9 @@ public class Pack : GamePlay {
 	{
 		foreach (var map in LData)
 		{
-			var m = map as IDictionary<string, object>;
-			if(m.ContainsKey(levelindex)){
-				m[levelindex] = time;
+			var entry = map as IDictionary<string, object>;
+			if(entry.ContainsKey(levelindex)){
+				entry[levelindex] = time;
 			}
 		}
 	}
@@ -1335,8 +1335,8 @@ public class Pack : GamePlay {
 				// Resuming a paused round counts the time elapsed since the stored pause moment as
 				// play time.
 				DateTime oldDate = DateTime.Parse (MultiplayerManager.instance.currentRoundData.Get<string>("dataTimePause"));
-				TimeSpan newDate = DateTime.Now - oldDate;
-				playTime = (float)newDate.TotalSeconds;
+				TimeSpan elapsed = DateTime.Now - oldDate;
+				playTime = (float)elapsed.TotalSeconds;
 			}else{
 				playTime = 0;
 			}
