@@ -77,16 +77,16 @@ public class UIGameManager : MonoBehaviour
 
 	private void InitButtons()
 	{
-		var buttonPre = NextButton.GetComponent<Button>();
-		var buttonNext = PreviousButton.GetComponent<Button>();
+		var buttonNext = NextButton.GetComponent<Button>();
+		var buttonPrev = PreviousButton.GetComponent<Button>();
 		var buttonRetry = RetryButton.GetComponent<Button>();
-		ColorBlock colorBlock = buttonPre.colors;
+		ColorBlock colorBlock = buttonNext.colors;
 		colorBlock.disabledColor = Color.gray;
-		buttonPre.colors = colorBlock;
-		buttonNext.colors = buttonPre.colors;
-		buttonRetry.colors = buttonPre.colors;
-		buttonPre.interactable = CanGoNextLevel();
-		buttonNext.interactable = CanGoPreviousLevel();
+		buttonNext.colors = colorBlock;
+		buttonPrev.colors = buttonNext.colors;
+		buttonRetry.colors = buttonNext.colors;
+		buttonNext.interactable = CanGoNextLevel();
+		buttonPrev.interactable = CanGoPreviousLevel();
 	}
 
     void Start () {
@@ -584,10 +584,10 @@ public class UIGameManager : MonoBehaviour
 
 	private void SetDefaultButtonSize()
 	{
-		float scale = (float)Screen.width / (float)Screen.height;
+		float ratio = (float)Screen.width / (float)Screen.height;
 		// Wider screens (e.g. 3:4, ratio 0.75) get smaller buttons (175 * 0.88 = 154) and a lower
 		// top row (375 * 0.82 = 307.5).
-		bool checkScale = scale > 0.7f;
+		bool isWide = ratio > 0.7f;
 
 		List<GameObject> arrayBtnAll = new List<GameObject>() { SettingsButton, PreviousButton, NextButton, RetryButton, HintButton, NextCompleteButton, ShareButton, QuestionButton };
 		List<GameObject> arrayBtnC1 = new List<GameObject>() { SettingsButton, PreviousButton, NextButton, RetryButton, HintButton};
@@ -595,7 +595,7 @@ public class UIGameManager : MonoBehaviour
 
 		float size = 175;
 		float posY = posUpY;
-		if (checkScale)
+		if (isWide)
 		{
 			size *= 0.88f;
 			posY *= 0.82f;
@@ -672,14 +672,14 @@ public class UIGameManager : MonoBehaviour
 
 	public void checkResizeBtnHint(int hint)
 	{
-		float scale = (float)Screen.width / (float)Screen.height;
+		float ratio = (float)Screen.width / (float)Screen.height;
 		RectTransform hintButtonRecHint = HintButton.transform.GetChild(0).GetComponent<RectTransform>();
 		RectTransform textHintRec = hintButtonRecHint.GetComponentInChildren<Text>().GetComponent<RectTransform>();
 		// Three-digit counts need the wider badge.
 		if (hint >= 100)
         {
 			hintButtonRecHint.sizeDelta = new Vector2(100, 90);
-			if (scale > 0.7f)
+			if (ratio > 0.7f)
             {
 				hintButtonRecHint.localPosition = new Vector2(80, 40);
 			}
@@ -692,7 +692,7 @@ public class UIGameManager : MonoBehaviour
 		}
 		else
 		{
-			if (scale > 0.7f)
+			if (ratio > 0.7f)
 			{
 				hintButtonRecHint.sizeDelta = new Vector2(78, 73);
 				hintButtonRecHint.localPosition = new Vector2(75, 40);
@@ -716,18 +716,18 @@ public class UIGameManager : MonoBehaviour
 			.setOnCompleteHandler(act);
 	}
 
-	public void aniFinish(bool tog)
+	public void aniFinish(bool finished)
     {
-		float scale = (float)Screen.width / (float)Screen.height;
+		float ratio = (float)Screen.width / (float)Screen.height;
 		float UpY = posUpY;
-		if (scale > 0.7f)
+		if (ratio > 0.7f)
         {
 			UpY *= 0.82f;
         }
         // Example: 375 on a 0.75 screen becomes 307.5, then 257.5; on a tall screen 405 becomes
         // 355.
         UpY -=50;
-		if (tog == true)
+		if (finished == true)
 		{
 			MoveToY(NextButton, posDownY, c => { });
 
@@ -806,9 +806,9 @@ public class UIGameManager : MonoBehaviour
         string levelData = PlayerPrefs.GetString(GameManager.instance.packName, string.Empty);
         string[] levels = levelData.Split(new char[] { '-' });
 
-        foreach (string i in levels)
+        foreach (string entry in levels)
         {
-            if (i != string.Empty && int.Parse(i) == level)
+            if (entry != string.Empty && int.Parse(entry) == level)
             {
                 return true;
             }
