@@ -13,21 +13,21 @@ public class PanelInfoStar : MonoBehaviour {
         // display.
         txtcolor = star2.GetComponentInChildren<Text>().color;
     }
-    public void showStarsInfo(int moves, int numTitles)
+    public void showStarsInfo(int moves, int moveLimit)
     {
-        var character = transform.GetChild(0);
-        character.localScale = Vector2.zero;
-        Go.to(character, 0.3f, new GoTweenConfig()
+        var panel = transform.GetChild(0);
+        panel.localScale = Vector2.zero;
+        Go.to(panel, 0.3f, new GoTweenConfig()
         .scale(1));
 
-        // The second star counts as missed once the moves used exceed numTitles; it is then dimmed
+        // The second star counts as missed once the moves used exceed moveLimit; it is then dimmed
         // to 35% opacity and its label turns red.
-        if (moves > numTitles)
+        if (moves > moveLimit)
         {
             Color t = star2.color;
             t.a = 0.35f;
             star2.color = t;
-            star2.GetComponentInChildren<Text>().text = moves + " / " + numTitles + " moves.";
+            star2.GetComponentInChildren<Text>().text = moves + " / " + moveLimit + " moves.";
             star2.GetComponentInChildren<Text>().color = Color.red;
         }
         else
@@ -35,7 +35,7 @@ public class PanelInfoStar : MonoBehaviour {
             Color t = star2.color;
             t.a = 1f;
             star2.color = t;
-            star2.GetComponentInChildren<Text>().text = moves + " / " + numTitles+" moves.";
+            star2.GetComponentInChildren<Text>().text = moves + " / " + moveLimit+" moves.";
             star2.GetComponentInChildren<Text>().color = txtcolor;
         }
 
