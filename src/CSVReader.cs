@@ -59,8 +59,7 @@ public class CSVReader {
     public static void saveTx(string path, string content)
     {
         path = Application.persistentDataPath + "/" + path;
-        string strContent = "";
-        strContent = content;
+        string strContent = content;
         if (!File.Exists(path))
         {
             // A new file gets the header row and its first row numbered 1.
@@ -78,8 +77,8 @@ public class CSVReader {
                 string[] lines = text.Split('\n');
                 if (lines.Length > 0)
                 {
-                    string[] a = lines[lines.Length - 1].Split(',');
-                    level = int.Parse(a[0]);
+                    string[] fields = lines[lines.Length - 1].Split(',');
+                    level = int.Parse(fields[0]);
                     level++;
                 }
             }

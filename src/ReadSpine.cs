@@ -102,7 +102,6 @@ public class ReadSpine : MonoBehaviour {
         }
         
         AttachmentLoader attachmentLoader = new AtlasAttachmentLoader(atlasArray);
-        float scale = this.scale;
         try
         {
             
