@@ -756,8 +756,8 @@ public abstract class GamePlay : MonoBehaviour {
                 {
                     Color color = colorManager[key][i].GetComponent<SpriteRenderer>().color;
                     Circle_line cl = colorManager[key][i].GetComponent<Circle_line>();
-                    Vector2 Grid = PixelToGrid(cl.position.x, cl.position.y);                    
-                    createLineColorAlpha((int)Grid.x, (int)Grid.y, cl.Delta, color);
+                    Vector2 grid = PixelToGrid(cl.position.x, cl.position.y);                    
+                    createLineColorAlpha((int)grid.x, (int)grid.y, cl.Delta, color);
                 }
             }
             int count = 0;
@@ -803,9 +803,9 @@ public abstract class GamePlay : MonoBehaviour {
                 Color color = colorAlphaManager[key][j].GetComponent<SpriteRenderer>().color;
                 color.a = 1;
                 Circle_line cl = colorAlphaManager[key][j].GetComponent<Circle_line>();
-                Vector2 Grid = PixelToGrid(cl.position.x, cl.position.y);
-                if (!circle_lineArrGrid[(int)Grid.x, (int)Grid.y].active) {
-                    createLineColorAgain((int)Grid.x, (int)Grid.y, cl.Delta, color);
+                Vector2 grid = PixelToGrid(cl.position.x, cl.position.y);
+                if (!circle_lineArrGrid[(int)grid.x, (int)grid.y].active) {
+                    createLineColorAgain((int)grid.x, (int)grid.y, cl.Delta, color);
                 }
                 else break;
             }
@@ -833,10 +833,10 @@ public abstract class GamePlay : MonoBehaviour {
             else if (colorAlphaManager[key].Count > 0)
             {
                 Vector2 position = colorManager[key][colorManager[key].Count - 1].GetComponent<Circle_line>().position;
-                Vector2 Grid = PixelToGrid(position.x, position.y);
+                Vector2 grid = PixelToGrid(position.x, position.y);
                 // The last segment is not on a circle, so the line is open and cannot count as
                 // joined.
-                if (circleArr[(int)Grid.x, (int)Grid.y] == null && circleIndex[key].Count == 2)
+                if (circleArr[(int)grid.x, (int)grid.y] == null && circleIndex[key].Count == 2)
                 {
                     circleIndex[key].RemoveAt(1);
                 }
@@ -1732,7 +1732,7 @@ public abstract class GamePlay : MonoBehaviour {
         }
 
 
-        List<GameObject> LtempTemp = new List<GameObject>();
+        List<GameObject> landmarkCells = new List<GameObject>();
         for (int i = 0; i < bigItem.Count - 1; i++)
         {
             for (int j = i + 1; j < bigItem.Count; j++)
@@ -1743,28 +1743,28 @@ public abstract class GamePlay : MonoBehaviour {
                     && Mathf.Abs(ptA.x - ptB.x) == 1 && ptA.y == ptB.y
                     && ptA.y < m - 3)
                 {
-                    LtempTemp.Add(bigItem[i]);
-                    LtempTemp.Add(bigItem[j]);
+                    landmarkCells.Add(bigItem[i]);
+                    landmarkCells.Add(bigItem[j]);
                     j = bigItem.Count;
                     i = bigItem.Count;
                 }
             }
         }
-        if (LtempTemp.Count == 0)
+        if (landmarkCells.Count == 0)
         {
             for (int i = 0; i < bigItem.Count; i++)
             {
                 Vector2 ptz = PixelToGrid(bigItem[i].transform.position.x, bigItem[i].transform.position.y);
                 if (ptz.y < m - 3 && Bridge[(int)ptz.x, (int)ptz.y] == null)
                 {
-                    LtempTemp.Add(bigItem[i]);
+                    landmarkCells.Add(bigItem[i]);
                     i = bigItem.Count;
                 }
             }
         }
 
 
-        return LtempTemp;
+        return landmarkCells;
     }
 
     bool checkTitleForBigItem(int indexLine)
@@ -2749,7 +2749,7 @@ public abstract class GamePlay : MonoBehaviour {
             return foundLine;
         }
          
-        List<GameObject> LBtnSe = new List<GameObject>();
+        List<GameObject> block = new List<GameObject>();
 
         Vector2 top = new Vector2(1, 0);
         Vector2 topRight = new Vector2(1, -1);
@@ -2772,13 +2772,13 @@ public abstract class GamePlay : MonoBehaviour {
                 TopLT.square4 = true;
                 TopRightLT.square4 = true;
                 TopLeftLT.square4 = true;
-                LBtnSe.Add(Lt.gameObject);
-                LBtnSe.Add(TopLT.gameObject);
-                LBtnSe.Add(TopRightLT.gameObject);
-                LBtnSe.Add(TopLeftLT.gameObject);
+                block.Add(Lt.gameObject);
+                block.Add(TopLT.gameObject);
+                block.Add(TopRightLT.gameObject);
+                block.Add(TopLeftLT.gameObject);
 
-                foundLine.Add(LBtnSe);
-                LBtnSe = new List<GameObject>();
+                foundLine.Add(block);
+                block = new List<GameObject>();
 
             }
 
@@ -2789,7 +2789,7 @@ public abstract class GamePlay : MonoBehaviour {
     protected bool checkSquareForLineBool(Dictionary<int, List<GameObject>> lineTextureManager, int f)
     {
         List<List<GameObject>> foundLine = new List<List<GameObject>>();
-        List<GameObject> LBtnSe = new List<GameObject>();
+        List<GameObject> block = new List<GameObject>();
 
         Vector2 top = new Vector2(1, 0);
         Vector2 topRight = new Vector2(1, -1);
@@ -2812,13 +2812,13 @@ public abstract class GamePlay : MonoBehaviour {
                 TopLT.square4 = true;
                 TopRightLT.square4 = true;
                 TopLeftLT.square4 = true;
-                LBtnSe.Add(Lt.gameObject);
-                LBtnSe.Add(TopLT.gameObject);
-                LBtnSe.Add(TopRightLT.gameObject);
-                LBtnSe.Add(TopLeftLT.gameObject);
+                block.Add(Lt.gameObject);
+                block.Add(TopLT.gameObject);
+                block.Add(TopRightLT.gameObject);
+                block.Add(TopLeftLT.gameObject);
 
-                foundLine.Add(LBtnSe);
-                LBtnSe = new List<GameObject>();
+                foundLine.Add(block);
+                block = new List<GameObject>();
 
             }
 
