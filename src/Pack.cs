@@ -755,14 +755,14 @@ public class Pack : GamePlay {
             // name, e.g. "1-2-5-"; a level is appended only once.
             String pack_name = PlayerPrefs.GetString(GameManager.instance.packName,string.Empty);
 			string[] pack_arr = pack_name.Split('-');
-			bool isPack = false;
+			bool levelListed = false;
 			for(int i=0; i < pack_arr.Length; i++){
 				if(pack_arr[i] == strLv){
-					isPack = true;
+					levelListed = true;
 					break;
 				}
 			}
-			if(isPack == false){
+			if(levelListed == false){
 				pack_name += strLv+"-";
 				PlayerPrefs.SetString(GameManager.instance.packName,pack_name);
 			}
@@ -1104,14 +1104,14 @@ public class Pack : GamePlay {
 		float timeOpponentResult = Mathf.Max(timePlayer,timeOpponent);
 		GameObject go = (GameObject)Instantiate(Resources.Load("dialog/UIDialogStartGameMulti"));
 		go.transform.SetParent (uiGame.InstantiateParent.transform, false);
-		var scriptOK = go.GetComponent<UIDialogForMulti>();
-		scriptOK.SetTitle(string.Format("<color=#DD6857FF>ROUND {0}</color>",currentRound));
+		var startDialog = go.GetComponent<UIDialogForMulti>();
+		startDialog.SetTitle(string.Format("<color=#DD6857FF>ROUND {0}</color>",currentRound));
 		if(timeOpponentResult > Mathf.Epsilon)
-			scriptOK.SetText(string.Format(Texts.TXT_DIALOG_MULTIPLAYER_STARTGAME_OPPONENTTIME,System.Math.Round(timeOpponentResult,1)));
+			startDialog.SetText(string.Format(Texts.TXT_DIALOG_MULTIPLAYER_STARTGAME_OPPONENTTIME,System.Math.Round(timeOpponentResult,1)));
 		else
-			scriptOK.SetText(Texts.TXT_DIALOG_MULTIPLAYER_STARTGAME_CONTENT);
-		scriptOK.Act = CloseDialogStaring;//bắt đầu tính thời gian
-		scriptOK.SetTextButton("GO");
+			startDialog.SetText(Texts.TXT_DIALOG_MULTIPLAYER_STARTGAME_CONTENT);
+		startDialog.Act = CloseDialogStaring;//bắt đầu tính thời gian
+		startDialog.SetTextButton("GO");
 		pauseGame = true;
 	}
 	
