@@ -124,19 +124,19 @@ public class GeneralObject : MonoBehaviour {
 	}
 	/// <summary>
 	/// Multiplayer always uses the Hanoi sprite pack. Singleplayer loads the pack named by
-	/// packName, and tmp is null if no such resource exists.
+	/// packName, and packSprites is null if no such resource exists.
 	/// </summary>
 	private void setHouseSprite(){
-		GameObject tmp;
+		GameObject packSprites;
 		if(GameManager.instance.playMode == PlayMode.SINGLEPLAY){
-			tmp = Resources.Load("PacksSprite/" + GameManager.instance.packName) as GameObject;
+			packSprites = Resources.Load("PacksSprite/" + GameManager.instance.packName) as GameObject;
 		}else{
-			tmp = Resources.Load("PacksSprite/Hanoi") as GameObject;
+			packSprites = Resources.Load("PacksSprite/Hanoi") as GameObject;
 		}
-		Sprite[] Sprite_House_Array = tmp.GetComponent<SpritesPacks>().Sprite_House_Array;
-		Sprite[] Sprite_Tree_Array = tmp.GetComponent<SpritesPacks>().Sprite_Tree_Array;
-		Sprite[] Sprite_Button_Array = tmp.GetComponent<SpritesPacks>().Sprite_Button_Array;
-		Sprite[] Sprite_Car_Array = tmp.GetComponent<SpritesPacks>().Sprite_Car_Array;
+		Sprite[] Sprite_House_Array = packSprites.GetComponent<SpritesPacks>().Sprite_House_Array;
+		Sprite[] Sprite_Tree_Array = packSprites.GetComponent<SpritesPacks>().Sprite_Tree_Array;
+		Sprite[] Sprite_Button_Array = packSprites.GetComponent<SpritesPacks>().Sprite_Button_Array;
+		Sprite[] Sprite_Car_Array = packSprites.GetComponent<SpritesPacks>().Sprite_Car_Array;
 		// Starts from the general bridge sprites; only the packs listed below replace them with
 		// their own.
 		bridgeSprite = BridgeGeneral_Sprite;
@@ -156,7 +156,7 @@ public class GeneralObject : MonoBehaviour {
 			case "Moscow":
 			case "Kid":
 			case "Amsterdam":
-				bridgeSprite = tmp.GetComponent<SpritesPacks>().bridgeSprite;
+				bridgeSprite = packSprites.GetComponent<SpritesPacks>().bridgeSprite;
 				break;
 		}
 		
