@@ -10,7 +10,7 @@ public class Line_texture : MonoBehaviour
     public int species;
     public Color shadowColor;
     public Sprite textureTmp;
-    float shDowH = 60f;
+    float shadowHeight = 60f;
 
     public float scale;
 
@@ -57,7 +57,7 @@ public class Line_texture : MonoBehaviour
             delta_Tx = delta;
             // The shadow sits at the bottom of the cell: with Wo = 100 and scale 1, subY is 60 and
             // the shadow is lowered by 50 - 30 = 20 units.
-            float subY = shDowH * scale;
+            float subY = shadowHeight * scale;
             Vector2 newShadowVec = new Vector2(vec.x, vec.y - (Wo / 2f - subY / 2f));
             Shadow = ObjectManager.instance.getShadow();
             Shadow.transform.parent = transform.parent;
