@@ -247,11 +247,11 @@ public class UIGameManager : MonoBehaviour
 			float y1 = stars.transform.position.y, x1 = stars.GetComponentsInChildren<Image>()[i].transform.position.x;
 
 
-			RectTransform ss = stars.GetComponentsInChildren<Image>()[i].rectTransform;
+			RectTransform starSlot = stars.GetComponentsInChildren<Image>()[i].rectTransform;
 
 			// The target scale is the header slot's size over the 152 x 143 reference, halved; a
 			// 153 x 143 slot gives about 0.50 x 0.50.
-			float starsclaleX = ss.rect.width / 152, starsclaleY = ss.rect.height / 143;
+			float starsclaleX = starSlot.rect.width / 152, starsclaleY = starSlot.rect.height / 143;
 			if (i == starNum)
 			{
 				 // Star i starts after 0.75 * (i - 1) seconds, so with three stars they start at
