@@ -157,7 +157,7 @@ public class Leaderboard : MonoBehaviour {
 
 				StartCoroutine(DownloadAvatar(result.Get<string>("userId"), us.transform.GetChild(0)));
 
-				us.transform.GetChild(3).GetComponent<Text>().text = MyUtils.CutText(result.Get<string>("username"), 15);
+				us.transform.GetChild(3).GetComponent<Text>().text = MyUtils.CutText(result.Get<string>("username"), Const.PLAYERNAME_CHARACTERS_LIMIT);
 				us.transform.GetChild(4).GetComponent<Text>().text = result.Get<int>("score").ToString();
 				if (i % 2 == 0 && i > 2) {
 					us.transform.GetChild(1).GetComponent<Image>().color = Color.white;
@@ -227,7 +227,7 @@ public class Leaderboard : MonoBehaviour {
 
 				StartCoroutine(DownloadAvatar(LparseObj[i].Get<string>("userId"), us.transform.GetChild(0)));
 
-				us.transform.GetChild(3).GetComponent<Text>().text = MyUtils.CutText(LparseObj[i].Get<string>("username"), 15);
+				us.transform.GetChild(3).GetComponent<Text>().text = MyUtils.CutText(LparseObj[i].Get<string>("username"), Const.PLAYERNAME_CHARACTERS_LIMIT);
 				us.transform.GetChild(4).GetComponent<Text>().text = LparseObj[i].Get<int>("score").ToString();
 				if (i % 2 == 0) {
 					us.transform.GetChild(1).GetComponent<Image>().color = Color.white;

@@ -757,7 +757,7 @@ public class Multiplayer : MonoBehaviour {
 				
 				StartCoroutine (Leaderboard.instance.DownloadAvatar (listHistory [i].Get<string>("opponentId"), userScript.userAvatar));
 
-				userScript.displayName.text = MyUtils.CutText(listHistory [i].Get<string>("opponentName").ToString(),15);
+				userScript.displayName.text = MyUtils.CutText(listHistory [i].Get<string>("opponentName").ToString(),Const.PLAYERNAME_CHARACTERS_LIMIT);
 				
 				userScript.enClick = false;
 
@@ -918,7 +918,7 @@ public class Multiplayer : MonoBehaviour {
 
 				userScript.enemyName = p.Get<string>("enemyName");
 
-				userScript.displayName.text = MyUtils.CutText(p.Get<string>("enemyName"),15);
+				userScript.displayName.text = MyUtils.CutText(p.Get<string>("enemyName"),Const.PLAYERNAME_CHARACTERS_LIMIT);
 
 				userScript.SetRatio (p.Get<int>("playerScore"), p.Get<int>("enemyScore"));
 				
@@ -934,7 +934,7 @@ public class Multiplayer : MonoBehaviour {
 
 				userScript.enemyName = p.Get<string>("playerName");
 
-				userScript.displayName.text = MyUtils.CutText(p.Get<string>("playerName"),15);
+				userScript.displayName.text = MyUtils.CutText(p.Get<string>("playerName"),Const.PLAYERNAME_CHARACTERS_LIMIT);
 
 				userScript.SetRatio (p.Get<int>("enemyScore"), p.Get<int>("playerScore"));
 
@@ -988,7 +988,7 @@ public class Multiplayer : MonoBehaviour {
 				if (p.Get<string>("status") == Status.OPEN.ToString()) {
 					userScript.displayName.text = "Opponent";
 				} else {
-					userScript.displayName.text = MyUtils.CutText(p.Get<string>("enemyName"),15);
+					userScript.displayName.text = MyUtils.CutText(p.Get<string>("enemyName"),Const.PLAYERNAME_CHARACTERS_LIMIT);
 				}
 
 				StartCoroutine(Leaderboard.instance.DownloadAvatar((p ["enemyID"]).ToString(), userScript.userAvatar));
@@ -1005,7 +1005,7 @@ public class Multiplayer : MonoBehaviour {
 
 				userScript.enemyName = p.Get<string>("playerName");
 
-				userScript.displayName.text = MyUtils.CutText(p.Get<string>("playerName"),15);
+				userScript.displayName.text = MyUtils.CutText(p.Get<string>("playerName"),Const.PLAYERNAME_CHARACTERS_LIMIT);
 
 				StartCoroutine(Leaderboard.instance.DownloadAvatar((p ["playerID"]).ToString(), userScript.userAvatar));
 

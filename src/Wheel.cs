@@ -116,7 +116,7 @@ public class Wheel : MonoBehaviour {
     {
         opponentNameText.text = "Opponent";
         string playerName = MultiplayerManager.instance.player.Get<string>("displayName");
-        playerNameText.text = MyUtils.CutText(playerName, 15);      
+        playerNameText.text = MyUtils.CutText(playerName, Const.PLAYERNAME_CHARACTERS_LIMIT);      
         StartCoroutine(Leaderboard.instance.DownloadAvatar(MultiplayerManager.instance.player.Get<string>("userId"), player.transform));
         opponent.GetComponent<Image>().sprite = noAvatar;
     }
@@ -127,8 +127,8 @@ public class Wheel : MonoBehaviour {
         var currentPlayer = MultiplayerManager.instance.player;
         string enemyName = enemyPlayer.Get<string>("displayName");
         string currentPlayerName = currentPlayer.Get<string>("displayName");
-        opponentNameText.text = MyUtils.CutText(enemyName, 15);
-        playerNameText.text = MyUtils.CutText(currentPlayerName, 15);      
+        opponentNameText.text = MyUtils.CutText(enemyName, Const.PLAYERNAME_CHARACTERS_LIMIT);
+        playerNameText.text = MyUtils.CutText(currentPlayerName, Const.PLAYERNAME_CHARACTERS_LIMIT);      
         StartCoroutine(LoadAvatar());
     }
 
