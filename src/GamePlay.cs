@@ -1065,7 +1065,7 @@ public abstract class GamePlay : MonoBehaviour {
         textComplete.GetComponent<Text>().text = percent + "%";
 
         // Floored, so 99.9% still counts as not finished.
-        return Mathf.FloorToInt(compelete) >= 100 ? true : false;
+        return Mathf.FloorToInt(compelete) >= 100;
     }
 
     Circle_line getLineColorInGrid(string key, Vector2 grid)
@@ -2541,7 +2541,7 @@ public abstract class GamePlay : MonoBehaviour {
                 countL -= sub;
                 nextIndex += sub;
             }
-            endedOnLastCell = countL == 0 ? true : false;
+            endedOnLastCell = countL == 0;
             if (groupVH[i].Count > 0)
             {
                 groupVH[i].RemoveAt(0);

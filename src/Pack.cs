@@ -204,7 +204,7 @@ public class Pack : GamePlay {
 			
 		}
 		
-		GameManager.instance.levelHasBridges = GameManager.instance.bridgeCount>0 ? true : false;
+		GameManager.instance.levelHasBridges = GameManager.instance.bridgeCount>0;
 		
 		if (GameManager.instance.playMode == PlayMode.SINGLEPLAY) {
 			uiGame.setTextLevel (lv + "/"+GameManager.instance.GetTotalLevelsInPack());
